@@ -1,0 +1,5 @@
+[System.Serializable]
+public class Music {
+    public string name;
+    public string songFile;
+}

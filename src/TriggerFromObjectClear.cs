@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Subclass that adds nothing and behaves exactly like Trigger.
+/// </summary>
+public class TriggerFromObjectClear : Trigger {
+
+}

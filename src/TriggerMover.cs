@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Subclass that adds nothing and behaves exactly like Trigger.
+/// </summary>
+public class TriggerMover : Trigger {
+}
