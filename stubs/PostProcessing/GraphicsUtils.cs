@@ -1,0 +1,11 @@
+// Stand-in for UnityEngine.PostProcessing.GraphicsUtils (the object disposal MaterialFactory calls).
+namespace UnityEngine.PostProcessing
+{
+    public static class GraphicsUtils
+    {
+        public static void Destroy(Object obj)
+        {
+            if (obj != null) Object.Destroy(obj);
+        }
+    }
+}

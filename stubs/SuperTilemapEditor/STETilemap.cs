@@ -1,0 +1,33 @@
+// Stand-in for CreativeSpore.SuperTilemapEditor.STETilemap and TilemapUtils (a grid of tiles a host fills, in local cells).
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace CreativeSpore.SuperTilemapEditor
+{
+    public class STETilemap : MonoBehaviour
+    {
+        public Vector2 CellSize = Vector2.one;
+        [NonSerialized] Dictionary<(int, int), Tile> tiles;
+
+        Dictionary<(int, int), Tile> Tiles { get { return tiles ?? (tiles = new Dictionary<(int, int), Tile>()); } }
+
+        public Tile GetTile(int gridX, int gridY)
+        {
+            Tile tile;
+            Tiles.TryGetValue((gridX, gridY), out tile);
+            return tile;
+        }
+
+        public void SetTile(int gridX, int gridY, Tile tile)
+        {
+            if (tile == null) Tiles.Remove((gridX, gridY)); else Tiles[(gridX, gridY)] = tile;
+        }
+    }
+
+    public static class TilemapUtils
+    {
+        public static int GetGridX(STETilemap tilemap, Vector2 locPosition) { return Mathf.FloorToInt(locPosition.x / tilemap.CellSize.x); }
+        public static int GetGridY(STETilemap tilemap, Vector2 locPosition) { return Mathf.FloorToInt(locPosition.y / tilemap.CellSize.y); }
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for UnityEngine.RaycastHit2D (one hit of a Physics2D stand-in query).
+namespace UnityEngine
+{
+	public struct RaycastHit2D
+	{
+		public Collider2D collider { get; internal set; }
+		public Vector2 point { get; internal set; }
+		public Vector2 normal { get; internal set; }
+		public float distance { get; internal set; }
+	}
+}

@@ -1,0 +1,43 @@
+// Stand-in for UnityEngine.ParticleSystem (no simulation: a play flag and the particle list it is given).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class ParticleSystem : Component
+    {
+        public struct Particle
+        {
+            public Vector3 position;
+            public Vector3 velocity;
+            public float angularVelocity;
+            public float remainingLifetime;
+        }
+
+        [NonSerialized] bool playing;
+        [NonSerialized] List<Particle> particles;
+
+        List<Particle> Particles { get { return particles ?? (particles = new List<Particle>()); } }
+
+        public bool isPlaying { get { return playing; } }
+
+        public void Play() { playing = true; }
+
+        public void Stop() { playing = false; }
+
+        public int GetParticles(Particle[] buffer)
+        {
+            int n = Math.Min(buffer.Length, Particles.Count);
+            Particles.CopyTo(0, buffer, 0, n);
+            return n;
+        }
+
+        // Particles whose remaining lifetime is zero or less are dropped, as Unity kills them.
+        public void SetParticles(Particle[] buffer, int size)
+        {
+            Particles.Clear();
+            for (int i = 0; i < size; i++)
+                if (buffer[i].remainingLifetime > 0f) Particles.Add(buffer[i]);
+        }
+    }
+}
