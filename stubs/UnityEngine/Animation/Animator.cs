@@ -7,7 +7,7 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public RuntimeAnimatorController runtimeAnimatorController;
-        float speedValue = 1f;
+        [NonSerialized] float speedValue = 1f;
 
         [NonSerialized] Dictionary<string, double> parameters;
         [NonSerialized] string state;

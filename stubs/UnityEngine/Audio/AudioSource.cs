@@ -18,7 +18,6 @@ namespace UnityEngine
         [NonSerialized] bool paused;
         [NonSerialized] float position;
         [NonSerialized] float mark;
-        [NonSerialized] float oneShotEnd;
 
         public float pitch
         {
@@ -28,7 +27,7 @@ namespace UnityEngine
 
         public bool isPlaying
         {
-            get { Advance(); return (playing && !paused) || Time.unscaledTime < oneShotEnd; }
+            get { Advance(); return playing && !paused; }
         }
 
         public float time
@@ -47,7 +46,7 @@ namespace UnityEngine
         void Advance()
         {
             float now = Time.unscaledTime;
-            if (!playing || paused || now <= mark)
+            if (!playing || paused)
                 return;
             position += (now - mark) * Mathf.Abs(pitchValue);
             mark = now;
@@ -63,12 +62,18 @@ namespace UnityEngine
             }
         }
 
-        public void Play()
+        void OnEnable()
         {
-            PlayDelayed(0f);
+            if (playOnAwake)
+                Play();
         }
 
-        public void PlayDelayed(float delay)
+        void OnDisable()
+        {
+            Stop();
+        }
+
+        public void Play()
         {
             Advance();
             if (clip == null)
@@ -77,13 +82,7 @@ namespace UnityEngine
                 position = 0f;
             playing = true;
             paused = false;
-            mark = Time.unscaledTime + delay;
-        }
-
-        public void PlayOneShot(AudioClip shot, float volumeScale = 1f)
-        {
-            if (shot != null && pitchValue != 0f)
-                oneShotEnd = Mathf.Max(oneShotEnd, Time.unscaledTime + shot.length / Mathf.Abs(pitchValue));
+            mark = Time.unscaledTime;
         }
 
         public void Pause()
@@ -105,7 +104,6 @@ namespace UnityEngine
             playing = false;
             paused = false;
             position = 0f;
-            oneShotEnd = 0f;
         }
     }
 }

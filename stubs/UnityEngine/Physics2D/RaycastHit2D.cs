@@ -7,5 +7,7 @@ namespace UnityEngine
 		public Vector2 point { get; internal set; }
 		public Vector2 normal { get; internal set; }
 		public float distance { get; internal set; }
+
+		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 }

@@ -7,22 +7,20 @@ namespace UnityEngine
 	public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
 
 	[Flags]
-	public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezeAll = 7 }
+	public enum RigidbodyConstraints2D { FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezeAll = 7 }
 
-	public enum RigidbodySleepMode2D { NeverSleep = 0, StartAwake = 1, StartAsleep = 2 }
+	public enum RigidbodySleepMode2D { StartAwake = 1, StartAsleep = 2 }
 
 	public class Rigidbody2D : Component
 	{
 		public float gravityScale = 1f;
 		public float drag;
-		public float mass = 1f;
 		public RigidbodyType2D bodyType;
 		public bool simulated = true;
 		public RigidbodyConstraints2D constraints;
 		public RigidbodySleepMode2D sleepMode = RigidbodySleepMode2D.StartAwake;
 
 		[NonSerialized] Vector2 linear;
-		[NonSerialized] float angular;
 		[NonSerialized] bool sleeping;
 		[NonSerialized] bool moveTo, turnTo;
 		[NonSerialized] Vector2 moveTarget;
@@ -31,7 +29,6 @@ namespace UnityEngine
 		[NonSerialized] internal Vector2 impactVelocity;
 
 		public Vector2 velocity { get { return linear; } set { linear = value; sleeping = false; } }
-		public float angularVelocity { get { return angular; } set { angular = value; sleeping = false; } }
 
 		public bool isKinematic
 		{
@@ -39,31 +36,40 @@ namespace UnityEngine
 			set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
 		}
 
-		public Vector2 position
+		internal Vector2 position
 		{
 			get { return transform.position; }
 			set { transform.position = new Vector3(value.x, value.y, transform.position.z); }
 		}
 
-		public float rotation
-		{
-			get { return transform.eulerAngles.z; }
-			set { transform.rotation = Quaternion.Euler(0f, 0f, value); }
-		}
-
 		public void MovePosition(Vector2 target) { moveTarget = target; moveTo = true; sleeping = false; }
 		public void MoveRotation(float angle) { turnTarget = angle; turnTo = true; sleeping = false; }
-		public void AddForce(Vector2 force) { velocity += force / mass * Time.fixedDeltaTime; }
+		public void AddForce(Vector2 force) { velocity += force * Time.fixedDeltaTime; }
 		public void Sleep() { sleeping = true; }
 		public bool IsSleeping() { return sleeping; }
 		public bool IsAwake() { return !sleeping; }
 
+		public int attachedColliderCount { get { return Attached().Count; } }
+
+		public int GetAttachedColliders(Collider2D[] results)
+		{
+			List<Collider2D> own = Attached();
+			int n = Mathf.Min(own.Count, results.Length);
+			own.CopyTo(0, results, 0, n);
+			return n;
+		}
+
 		public int Cast(Vector2 direction, ContactFilter2D contactFilter, RaycastHit2D[] results, float distance = Mathf.Infinity)
+		{
+			return Physics2D.CastColliders(Attached(), this, direction, contactFilter, results, distance);
+		}
+
+		List<Collider2D> Attached()
 		{
 			List<Collider2D> own = new List<Collider2D>();
 			foreach (Collider2D c in GetComponentsInChildren<Collider2D>())
 				if (c.attachedRigidbody == this) own.Add(c);
-			return Physics2D.CastColliders(own, this, direction, contactFilter, results, distance);
+			return own;
 		}
 
 		internal bool IsDynamic { get { return bodyType == RigidbodyType2D.Dynamic; } }
@@ -80,10 +86,9 @@ namespace UnityEngine
 			}
 			if ((constraints & RigidbodyConstraints2D.FreezePositionX) != 0) linear.x = 0f;
 			if ((constraints & RigidbodyConstraints2D.FreezePositionY) != 0) linear.y = 0f;
-			if ((constraints & RigidbodyConstraints2D.FreezeRotation) != 0) angular = 0f;
 			impactVelocity = linear;
 			position = moveTo ? moveTarget : position + linear * dt;
-			if (turnTo || angular != 0f) rotation = turnTo ? turnTarget : rotation + angular * dt;
+			if (turnTo) transform.rotation = Quaternion.Euler(0f, 0f, turnTarget);
 			moveTo = turnTo = false;
 		}
 	}
