@@ -17,6 +17,7 @@ public class BeatSpawner : MonoBehaviour {
         {
             // no duplicates
             Destroy(this.gameObject);
+            return;
         }
         else
         {

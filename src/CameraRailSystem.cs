@@ -112,7 +112,7 @@ public class CameraRailSystem : MonoBehaviour {
     private void ChangeOrthoSize() {
         Vector3 a = nextPoint.transform.position - currentPoint.transform.position;
         Vector3 b = nextPoint.transform.position - Camera.main.transform.position;
-        if (index == 0)
+        if (index == 1)
             a = nextPoint.transform.position - startingPoint;
         if (index == controlPoints.Length - 1)
             b = endingPoint - Camera.main.transform.position;
@@ -142,7 +142,7 @@ public class CameraRailSystem : MonoBehaviour {
     private void SetFirstPoints() {
         currentPoint = controlPoints[0];
         nextPoint = controlPoints[1];
-        index = 0;
+        index = 1; // index follows nextPoint, so the last segment is index == Length - 1
 
         // Invocamos eventos del punto inicial acá
         currentPoint.InvokeEvents();

@@ -12,8 +12,10 @@ public class ComboFiend : Upgrade
 
     public override void Unequip()
     {
-        // Divides out only this perk's share, leaving other multipliers intact.
-        Player.player.SetDamageMult(Player.player.GetDamageMult() / currMultiplier);
+        // Divides out only this perk's applied share, leaving other multipliers intact; the next
+        // equip starts from no share.
+        Player.player.SetDamageMult(Player.player.GetDamageMult() / lastMultiplier);
+        lastMultiplier = 1;
     }
 
     private void FixedUpdate()

@@ -484,7 +484,7 @@ public class CutsceneEvent : MonoBehaviour
 
                 // While the camera is following a room transition the event is not created, though
                 // input is still paused and the letterbox shown.
-                if (CameraMovement.main.camBehaviour != CameraMovement.CameraBehaviour.TransitionFollow)
+                if (CameraMovement.main.camBehaviour != CameraMovement.CameraBehaviour.Transitioning)
                 {
                     CreateEvent();
                     activated = true;

@@ -624,7 +624,7 @@ public class DialogueBoxHandler : MonoBehaviour
         {
             for (int i = 0; i < box.portraits.Length; i++)
             {
-                if (box.portraits[i].GetState() != DialoguePortraitHandler.PortraitState.off)
+                if (box.portraits[i].GetState() != DialoguePortraitHandler.PortraitState.OffScreen)
                 {
                     box.portraits[i].SetPortraitBools(false, false, false);
                 }
@@ -869,7 +869,7 @@ public class DialogueBoxHandler : MonoBehaviour
                 // Every portrait still showing is sent off screen as the full-screen box closes.
                 for (int i = 0; i < box.portraits.Length; i++)
                 {
-                    if (box.portraits[i].GetState() != DialoguePortraitHandler.PortraitState.off)
+                    if (box.portraits[i].GetState() != DialoguePortraitHandler.PortraitState.OffScreen)
                     {
                         box.portraits[i].SetPortraitBools(false, false, false);
                     }
@@ -930,7 +930,7 @@ public class DialogueBoxHandler : MonoBehaviour
                     // Script portrait positions are 1-based, and the portraits array is 0-based.
                     int pId = int.Parse(sentenceInformation.cueTagData[1]);
                     //prevent things from restarting
-                    if (box.portraits[pId - 1].GetState() != DialoguePortraitHandler.PortraitState.off)
+                    if (box.portraits[pId - 1].GetState() != DialoguePortraitHandler.PortraitState.OffScreen)
                     {
                         //set a ready image we need to bring on-screen (Hasn't been loaded yet)
                         box.portraits[pId - 1].SetLoadedSprite(sentenceInformation.name, sentenceInformation.portrait);
@@ -1050,7 +1050,7 @@ public class DialogueBoxHandler : MonoBehaviour
             foreach (DialoguePortraitHandler dp in box.portraits)
             {
                 //Set rest of portraits to exit focus
-                if (dp.GetState() != DialoguePortraitHandler.PortraitState.off && dp != dToFocus)
+                if (dp.GetState() != DialoguePortraitHandler.PortraitState.OffScreen && dp != dToFocus)
                 {
                     dp.SetPortraitBools(dp.GetOnScreen(), false, false);
                 }

@@ -313,7 +313,7 @@ public class Enemy : Actor
             if (CheckUpdateFrame())
             {
                 // Wall check - winds up stopping just before the wall.
-                canMove = CheckWall(FacingMult() * Mathf.Sign(currMoveSpeed), checkStep: true, longCheck: false);
+                canMove = CheckWall(FacingMult() * Mathf.Sign(currMoveSpeed));
                 // Edge check - looks for gaps.
                 gapAbove = !CheckEdge(FacingMult() * Mathf.Sign(currMoveSpeed));
                 // Enemy check - looks for enemies that are waiting for the player to reach their target area.
@@ -412,7 +412,7 @@ public class Enemy : Actor
         bool gapAbove, wallPresent, enemyPresent;
 
         // Wall check - winds up stopping just before the wall.
-        wallPresent = CheckWall(FacingMult(), checkStep: true, longCheck: false);
+        wallPresent = CheckWall(FacingMult());
         // Edge check - looks for gaps.
         gapAbove = !CheckEdge(FacingMult());
         // Enemy check - looks for enemies that are waiting for the player to reach their target area.
@@ -713,8 +713,8 @@ public class Enemy : Actor
         }
         // The combo increases before the stun check and whether or not the enemy is stunned.
         Player.player.IncreaseCombo();
-        // Stun when damaged past threshold.
-        if (currStunThresh >= stunThreshold * stunCurve.Evaluate((float)hurtBox.health / hurtBox.GetMaxHealth())){
+        // Stun when damaged past threshold; a threshold below 0 never stuns.
+        if (stunThreshold >= 0 && currStunThresh >= stunThreshold * stunCurve.Evaluate((float)hurtBox.health / hurtBox.GetMaxHealth())){
             Stun();
         }
     }

@@ -66,9 +66,8 @@ public class EnemyHPBarHandler : MonoBehaviour
 
     private void DeactivateCountdown()
     {
-        // With the default despawn time of 0 the bar hides on its first frame unless the countdown
-        // is reset.
-        if (despawnCounter >= timeUntilDespawn)
+        // A despawn time of 0 (the spawner's default) keeps the bar shown.
+        if (timeUntilDespawn > 0 && despawnCounter >= timeUntilDespawn)
         {
             Deactivate();
         }

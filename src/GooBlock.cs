@@ -126,7 +126,7 @@ public class GooBlock : Goo
                     tilePos.x = Mathf.Round(tilePos.x) + .5f;
                    
                     GooManager.ValidityStatus status = GooManager.instance.CheckTileValidity(hit2D.collider.gameObject, tilePos);
-                    if(status == GooManager.ValidityStatus.Free)
+                    if(status == GooManager.ValidityStatus.Pass)
                     {                        
                         newTile = true;
                         slime = GooManager.instance.PlaceGoo(tilePos, slipperySlimePrefab);
@@ -292,7 +292,7 @@ public class GooBlock : Goo
                 // then it is pulled in by downForce units per second.
                 if (inObject.transform.position == transform.position)
                 {
-                    inObject.HoldVel(Vector2.zero);
+                    inObject.HoldVel(Vector2.zero, Time.fixedDeltaTime * 2f);
                 }
                 else
                 {
@@ -392,7 +392,7 @@ public class GooBlock : Goo
                     position.x = Mathf.Ceil(position.x) - .5f;
 
 
-                    if (GooManager.instance.CheckTileValidity(hit2D[0].collider.gameObject, position) == GooManager.ValidityStatus.Free)
+                    if (GooManager.instance.CheckTileValidity(hit2D[0].collider.gameObject, position) == GooManager.ValidityStatus.Pass)
                     {
                         // Goo is only placed when the cell above the surface is free, so tiles are
                         // never laid under a wall.

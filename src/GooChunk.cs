@@ -71,7 +71,7 @@ public class GooChunk : Goo
             if (Player.player.GetHookTar() == physObj)
                 holdAtStart = false;
             else
-                physObj.HoldVel(Vector2.zero);
+                physObj.HoldVel(Vector2.zero, Time.fixedDeltaTime * 2f);
         }
 
         if (physObj != null)
@@ -106,7 +106,7 @@ public class GooChunk : Goo
                     oneWaySide = true;
             }
             if (deathParticle != null)
-                Instantiate(deathParticle, transform.position + 1 * physObj.GetRB().velocity.normalized, deathParticle.transform.rotation);
+                Instantiate(deathParticle, transform.position + 1 * (Vector3)physObj.GetRB().velocity.normalized, deathParticle.transform.rotation);
             switch (gooType)
             {
                 case GooType.Acidic:

@@ -68,6 +68,7 @@ public class HanchoHand : MonoBehaviour
         direction = (int)Mathf.Sign(transform.localScale.x);
         spawner = GetComponent<Spawner>();
         phys = GetComponent<PhysObject>();
+        hurtbox = GetComponent<Hurtbox>();
         // This replaces any FollowObject assigned in the inspector with the one on this object.
         grabFollow = GetComponent<FollowObject>();
     }

@@ -14,13 +14,17 @@ public static class InputParser
 	private static int lastChecked = 0;
 	private static Vector2 rawAnalog = Vector2.zero;
 	public static bool joyconDocked = false;
+
+	public enum ButtonType { Main = 1 }
 	
 	private static void Initialize()
 	{
         CustomInput.Init();
+        initialized = true;
 	}
 
 	public static void UpdateStates() {
+		if (!initialized) Initialize();
 		if(Time.frameCount != lastChecked) {
 			lastChecked = Time.frameCount;
 		}

@@ -70,10 +70,9 @@ public class CorrectDeduction {
 }
 
 [System.Serializable]
-public class CorrectAccusation {
+public class CorrectAccusation : InvestigationAccusation {
 
     public string bossName;
-    public string[] evidenceNames;
     public bool done;
 
     /// <summary>

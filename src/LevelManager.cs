@@ -195,12 +195,14 @@ public class LevelManager : MonoBehaviour
         }
               
         prePause = true;
+        prePauseTimer = 0.0f;
         postPauseTimer = 0.0f;
     }
 
     public void UnpauseGame()
     {
         preUnpause = true;
+        preUnpauseTimer = 0.0f;
     }
 
     public void LevelEnd(DialogueSpawner dSpawner = null)

@@ -162,11 +162,11 @@ public class LevelTransition : MonoBehaviour
                     // whose own branch already cleans them up.
                     if (levelName == "MenuMain" && previousLevelName != "ThankYou")
                     {
-                        MenuController.instance.CleanUpMenus();
+                        MenuController.instance.CleanUpMenus(true);
                     }
                     else if(levelName == "ThankYou")
                     {
-                        MenuController.instance.CleanUpMenus();
+                        MenuController.instance.CleanUpMenus(true);
                         UpgradeOrb.orbsCollected.Clear();
                         UpgradeManager.instance.DequipAll();
                         CheckpointManager.Instance.ClearEverything();

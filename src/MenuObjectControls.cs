@@ -54,7 +54,7 @@ public class MenuObjectControls : MenuObject
 
         if (inGameOptionsScreen != null)
         {
-            inGameOptionsScreen.ChangeState((int)MenuObjectOptions.OptionStates.Start);
+            inGameOptionsScreen.ChangeState((int)MenuObjectOptions.OptionsState.BaseMenu);
             Selectable[] sel = inGameOptionsScreen.GetComponentsInChildren<Selectable>(true);
             for (int i = 0; i < sel.Length; i++)
             {

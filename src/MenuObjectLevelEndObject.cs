@@ -101,8 +101,8 @@ public class MenuObjectLevelEndObject : MonoBehaviour {
 
 		Debug.Log ("Triggered the anim");
 		// Triggers the next one in the chain
-		if (type == MenuObjectLevelEnd.EndObjectType.NORMAL_ORB) {
-			// Only normal orbs chain into the next object, so other types end the sequence after
+		if (type == MenuObjectLevelEnd.EndObjectType.Upgradium) {
+			// Only Upgradium orbs chain into the next object, so other types end the sequence after
 			// their own animation.
 			MenuController.instance.GetLevelEndInfo().GetObjectCountArea(type).TriggerNextObject(this);
 		}

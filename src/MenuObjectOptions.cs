@@ -132,7 +132,7 @@ public class MenuObjectOptions : MenuObject {
                 Debug.Log("Initializing from player prefs type" + but.name);
                 but.SetCurrentItem(PlayerPrefs.GetInt("Settings" + but.inSaveName));
             } else {
-                but.SetCurrentItem(SaveManager.GetInt("Settings" + but.inSaveName));
+                but.SetCurrentItem(SaveManager.GetInt("Settings" + but.inSaveName) - (but.buttonType == MotionButton.ButtonType.Language ? 1 : 0));
             }
             
         }

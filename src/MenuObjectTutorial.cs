@@ -39,7 +39,7 @@ public class MenuObjectTutorial : MenuObject
     public void Initialize()
     {
         base.Initialize();
-        motionButton = GetComponentInChildren<MenuObjectTutorialMotionButton>();
+        motionButton = GetComponentInChildren<MenuObjectTutorialMotionButton>(true);
         tutorialSpawnArea = GetComponentInChildren<Mask>(true).gameObject;
         initialized = true;
     }

@@ -368,8 +368,8 @@ public class MenuPopUp : MonoBehaviour
             currentWaveCount.text = 1.ToString();
         }
 
-        // Colours follow the current world, using the world value cast to an int as the colour ID.
-        MenuColors c = MenuController.instance.GetColorFromID((int)LevelManager.levelManager.world);
+        // Colours follow the current world.
+        MenuColors c = MenuController.instance.GetColorFromID(LevelManager.levelManager.world);
 
         enemyIcon.color = c.secondaryColor;
         enemyIconBig.color = c.outlineColor;
@@ -414,7 +414,7 @@ public class MenuPopUp : MonoBehaviour
         // The value is shown raw here. Update reformats it with "n" on the next frame.
         timeRemaining.text = popInfo.totalTime.ToString();
 
-        MenuColors c = MenuController.instance.GetColorFromID((int)LevelManager.levelManager.world);
+        MenuColors c = MenuController.instance.GetColorFromID(LevelManager.levelManager.world);
         waveCounterBackground.color = c.backgroundColor;
         waveCounterFrame.color = c.outlineColor;
         timeRemaining.color = c.outlineColor;

@@ -47,7 +47,7 @@ public class MixerSwap : MonoBehaviour
             return group;
         }
 
-        if(group.audioMixer == mixer)
+        if(group == null || group.audioMixer == mixer)
         {
             return group;
         }

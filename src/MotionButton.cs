@@ -44,8 +44,8 @@ public class MotionButton : Selectable
             // Set before any work because SetCurrentItem and UpdateSelectionText call back into
             // Initialize.
             initialized = true; // This needs to be set here because the UpdateSettings functions can call this and that will create a forever loop
-            selectionText = GetComponentInChildren<Text>();
-            localizedText = GetComponentInChildren<LocalizedText>();
+            selectionText = GetComponentInChildren<Text>(true);
+            localizedText = GetComponentInChildren<LocalizedText>(true);
 
             Debug.Log("the button type of " + gameObject.name + " is " + buttonType);
 
@@ -88,9 +88,9 @@ public class MotionButton : Selectable
             }
             else if (buttonType == ButtonType.Language) // We have to offset the setting of language for this one because no language is also an option
             {
-                int loadedInt = SaveManager.GetInt("Settings" + inSaveName);
-                // The stored language is one higher than the option index, so the saved value
-                // minus one would be needed; here a negative value is clamped to index 0.
+                int loadedInt = SaveManager.GetInt("Settings" + inSaveName) - 1;
+                // The stored language is one higher than the option index; a negative value is
+                // clamped to index 0.
                 if (loadedInt < 0) loadedInt = 0; // When loaded active language will become -1, but there is no such thing as -1 in the options list, so we change to english
                 SetCurrentItem(loadedInt);
             }

@@ -51,7 +51,7 @@ public class MusicPlayer : MonoBehaviour
 
         // Players made before GameManager existed get no mixer group, so it is filled in here once
         // GameManager is available.
-        if (source.outputAudioMixerGroup == null)
+        if (source.outputAudioMixerGroup == null && GameManager.instance != null)
         {
             source.outputAudioMixerGroup = GameManager.instance.audioMixer.outputAudioMixerGroup;
         }

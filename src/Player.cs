@@ -227,7 +227,7 @@ public class Player : Actor
         UpgradeManager.CheckInstance();
         if (UpgradeManager.instance != null)
         {
-            hurtBox.SetMaxHealth(hurtBox.GetMaxHealth() + UpgradeManager.BonusHealth());
+            hurtBox.SetMaxHealth(hurtBox.health + UpgradeManager.BonusHealth());
             hurtBox.SetHealth(hurtBox.GetMaxHealth());
             UpgradeManager.instance.EquipAll();
         }

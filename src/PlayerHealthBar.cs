@@ -149,7 +149,7 @@ public class PlayerHealthBar : MonoBehaviour
 
         // Flashing only runs while alive and while no level-end transition is active.
         // MenuController.instance must be set.
-        if (lowHealth && Player.player != null && Player.player.hurtBox.GetHealth() > 0 && MenuController.instance.GetLevelEndInfo().GetState() == LevelEndTransition.levelEndStates.None)
+        if (lowHealth && Player.player != null && Player.player.hurtBox.GetHealth() > 0 && MenuController.instance.GetLevelEndInfo().GetState() == MenuObjectLevelEnd.LevelEndState.None)
         {
             FlashLowHealth();
         }

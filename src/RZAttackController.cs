@@ -169,13 +169,13 @@ public class RZAttackController : MonoBehaviour {
         if (phys != null) {
             // Ending the hold on a launched light target lets this hit's knockback take over from
             // the previous launch.
-            if (phys.GetLaunched() && phys.weight < Weight.Heavy) {
+            if (phys.GetLaunched() && phys.weight < PhysObject.Weight.Heavy) {
                 phys.EndHoldVel();
             }
 
             // Air-hang applies only when Zahra is airborne and the target is lighter than Heavy,
             // freezing her for airHang seconds.
-            if (GetActiveAttackInfo().airHang > 0 && !zahra.GetGrounded() && phys.weight < Weight.Heavy) {
+            if (GetActiveAttackInfo().airHang > 0 && !zahra.GetGrounded() && phys.weight < PhysObject.Weight.Heavy) {
                 zahra.HoldVel(Vector2.zero, GetActiveAttackInfo().airHang);
                 // Targets are only frozen when the attack has no knockback, so launching attacks
                 // still send them flying.
@@ -184,7 +184,7 @@ public class RZAttackController : MonoBehaviour {
                 }
                 if (phys is Enemy) {
                     Enemy enemy = (Enemy)phys;
-                    if (!enemy.GetGrounded() && enemy.weight < Weight.Heavy) {
+                    if (!enemy.GetGrounded() && enemy.weight < PhysObject.Weight.Heavy) {
                         // Snaps an airborne enemy to the hitbox centre plus a facing-mirrored
                         // offset, minus its collider offset so the collider, not the pivot, lands
                         // there.

@@ -279,7 +279,7 @@ public class RZHook : MonoBehaviour
         player.effectTrigger.PlayEffect(hookedEffect, target.gameObject);
         // Heavy targets are treated like anchors: the player is pulled to them rather than the
         // reverse.
-        isAnchor = target.gameObject.tag == "Anchor" || target.weight >= Weight.Heavy;
+        isAnchor = target.gameObject.tag == "Anchor" || target.weight >= PhysObject.Weight.Heavy;
 
         tarPhys = target;
 

@@ -413,8 +413,8 @@ public class SpringHook : MonoBehaviour
 
         player.effectTrigger.PlayEffect(hookedEffect, target.gameObject, new Vector2(), new Vector2());
 
-        // Anchors and objects of platform weight or more pull the player instead of being pulled.
-        isAnchor = (target.gameObject.tag == "Anchor" || target.weight >= PhysicsMaster.Weight.Platform);
+        // Anchors and Heavy or heavier objects pull the player instead of being pulled.
+        isAnchor = (target.gameObject.tag == "Anchor" || target.weight >= PhysObject.Weight.Heavy);
         if (isAnchor)
         {
             player.SetIgnorePlats(true);

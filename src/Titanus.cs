@@ -398,7 +398,7 @@ public class Titanus : Enemy
 
     public void Stomp()
     {
-        stomping = true;
+        this.stomping = true;
         Vector2 titanusPosition = new Vector2(transform.position.x, transform.position.y);
         Vector2 stompPos1 = new Vector2(stompLocation1.transform.position.x, stompLocation1.transform.position.y);
         Vector2 stompPos2 = new Vector2(stompLocation2.transform.position.x, stompLocation2.transform.position.y);

@@ -47,7 +47,8 @@ public class Turret : Actor {
     }
 
     public void Fire() {
-        thrower.Throw(trackDir);
+        // Untracked, trackDir is only the unit facing, so the thrower works out the velocity itself.
+        thrower.Throw(trackTarget ? trackDir : Vector2.zero);
     }
 
     protected virtual void UpdateStates() {

@@ -196,7 +196,7 @@ public class ForceZone : MonoBehaviour
                             // objects do not flicker between the held and pulled states.
                             if (distToCol < col.bounds.size.y * 0.8f)
                             {
-                                movingObjects[i].HoldVel(Vector2.zero, cancelSidewaysMomentum: true, cancelUpwardsMomentum: true);
+                                movingObjects[i].HoldVel(Vector2.zero, Time.fixedDeltaTime * 2f);
                                 continue;
                             }
                         }

@@ -1,0 +1,7 @@
+public enum InvestigationType
+{
+    profile,
+    bossProfile,
+    clue,
+    evidence
+}

@@ -1,0 +1,5 @@
+public enum NarrativeChanges
+{
+    enlarge,
+    reduce
+}

@@ -1,0 +1,940 @@
+using System.Collections.Generic;
+using System.Linq;
+using CreativeSpore.SuperTilemapEditor;
+using UnityEngine;
+using UnityEngine.Events;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// Builds what a level scene holds for the world-object tests.
+static class WorldScene
+{
+	public static Camera MainCamera(float size = 5f)
+	{
+		GameObject go = new GameObject("Main Camera");
+		go.tag = "MainCamera";
+		go.transform.position = new Vector3(0, 0, -10);
+		Camera cam = go.AddComponent<Camera>();
+		cam.orthographicSize = size;
+		return cam;
+	}
+
+	public static GameObject Box(string name, Vector2 center, Vector2 size, string layer = "Default")
+	{
+		GameObject go = new GameObject(name);
+		go.layer = LayerMask.NameToLayer(layer);
+		go.transform.position = center;
+		go.AddComponent<BoxCollider2D>().size = size;
+		return go;
+	}
+
+	// A trigger zone on the Trigger layer, left inactive so its components can be wired first.
+	public static GameObject Zone(string name, Vector2 center, Vector2 size)
+	{
+		GameObject go = Box(name, center, size, "Trigger");
+		go.SetActive(false);
+		go.GetComponent<BoxCollider2D>().isTrigger = true;
+		return go;
+	}
+
+	public static GameObject Floor(float width = 80f) { return Box("Floor", new Vector2(0, -0.5f), new Vector2(width, 1)); }
+
+	// The player as its prefab holds it, with the menu input a level always has.
+	public static Player Player(Vector2 pos)
+	{
+		if (MenuInput.instance == null)
+			new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>().gameObject.AddComponent<MenuInput>();
+		GameObject go = new GameObject("Player");
+		go.SetActive(false);
+		go.tag = "Player";
+		go.layer = LayerMask.NameToLayer("Player");
+		go.transform.position = pos;
+		go.AddComponent<Rigidbody2D>();
+		go.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 1.6f);
+		go.AddComponent<Animator>();
+		go.AddComponent<Hurtbox>().health = 10;
+		go.AddComponent<PlayerInput>();
+		go.AddComponent<EffectTrigger>();
+		Player p = go.AddComponent<Player>();
+		Child(go, "Hook").AddComponent<SpringHook>();
+		Child(go, "Attacks").AddComponent<AttackController>();
+		go.SetActive(true);
+		return p;
+	}
+
+	public static GameObject Child(GameObject parent, string name)
+	{
+		GameObject c = new GameObject(name);
+		c.transform.SetParent(parent.transform, false);
+		return c;
+	}
+
+	static GameObject UI(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.AddComponent<RectTransform>();
+		go.transform.SetParent(parent.transform, false);
+		return go;
+	}
+
+	// The menu prefab's root under its UI camera, with the MenuController.
+	public static MenuController Menus()
+	{
+		GameObject root = new GameObject("Menu Camera");
+		root.SetActive(false);
+		root.AddComponent<Camera>();
+		MenuController mc = UI(root, "MenuController").AddComponent<MenuController>();
+		root.SetActive(true);
+		return mc;
+	}
+
+	// What the menu prefab holds for world objects: the hidden level start, the interactable prompts
+	// (one "Interact" prompt prefab) and the popups with the arcade score popup.
+	public static void WorldMenus(MenuController mc)
+	{
+		GameObject start = UI(mc.gameObject, "Level Start");
+		start.SetActive(false);
+		mc.startLevel = start.AddComponent<MenuObjectStartLevel>();
+
+		GameObject prompt = Engine.MakePrefab("Interact Popup");
+		prompt.AddComponent<RectTransform>();
+		prompt.AddComponent<Animator>();
+		InteractablePopup popup = prompt.AddComponent<InteractablePopup>();
+		popup.steamSprite = new Sprite { name = "Steam Y" };
+		UI(prompt, "Prompt").AddComponent<UnityEngine.UI.Image>();
+		mc.interactables = UI(mc.gameObject, "Interactables").AddComponent<InteractablePopupHolder>();
+		mc.interactables.popupPrefabs = new[] { new InteractablePopupHolder.PopupPrefab { type = InteractablePopupHolder.PopupType.Interact, prefab = popup } };
+
+		GameObject arcade = Engine.MakePrefab("Arcade PopUp");
+		arcade.AddComponent<RectTransform>();
+		arcade.AddComponent<EffectTrigger>();
+		arcade.AddComponent<MenuPopUp>();
+		UI(arcade, "Current Time").AddComponent<UnityEngine.UI.Text>();
+		UI(arcade, "Current Score").AddComponent<UnityEngine.UI.Text>();
+		GameObject popups = UI(mc.gameObject, "PopUps");
+		popups.SetActive(false);
+		mc.popups = popups.AddComponent<MenuPopUpHandler>();
+		mc.popups.popUpPositionSmall.AddRange(new[] { new Vector3(500, 0), Vector3.zero });
+		mc.popups.popupPrefabs.AddRange(new GameObject[] { null, null, null, arcade });
+		popups.SetActive(true);
+	}
+
+	// A key pressed for one frame.
+	public static void Press(KeyCode key)
+	{
+		Input.SetKey(key, true);
+		Engine.Step();
+		Input.SetKey(key, false);
+		Engine.Step();
+	}
+
+	public static Vector2 Pos(Component c) { return c.transform.position; }
+	public static Vector2 Pos(GameObject go) { return go.transform.position; }
+}
+
+class Vec2Tolerance : IEqualityComparer<Vector2>
+{
+	readonly float tolerance;
+	public Vec2Tolerance(float tolerance) { this.tolerance = tolerance; }
+	public bool Equals(Vector2 a, Vector2 b) { return Vector2.Distance(a, b) <= tolerance; }
+	public int GetHashCode(Vector2 v) { return 0; }
+}
+
+public class WorldTests : GameTest
+{
+	// A platform running between two waypoints, stopped until a Switch starts it.
+	static MovementSystem Platform(out GameObject platform)
+	{
+		GameObject a = new GameObject("Waypoint A"); a.transform.position = new Vector2(0, 3);
+		GameObject b = new GameObject("Waypoint B"); b.transform.position = new Vector2(4, 3);
+		GameObject sys = new GameObject("Platform System");
+		sys.SetActive(false);
+		platform = WorldScene.Box("Platform", new Vector2(0, 3), new Vector2(2, 0.5f));
+		platform.transform.SetParent(sys.transform);
+		platform.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+		MovementSystem ms = sys.AddComponent<MovementSystem>();
+		ms.moveObjects = new Movable[] { platform.AddComponent<MovingPlatform>() };
+		ms.movements = new[] { new Movement { waypoint = a.transform, time = 1 }, new Movement { waypoint = b.transform, time = 1 } };
+		ms.stopped = true;
+		sys.SetActive(true);
+		return ms;
+	}
+
+	// Job 1: the player entering a Trigger turns its Switch on and the Switch runs the platform; leaving stops it.
+	[Fact]
+	public void TriggerTurnsItsSwitchOnAndTheSwitchRunsThePlatform()
+	{
+		WorldScene.Floor();
+		Player player = WorldScene.Player(new Vector2(-6, 0.8f));
+		MovementSystem ms = Platform(out GameObject platform);
+		GameObject zone = WorldScene.Zone("Pressure Plate", new Vector2(8, 1), new Vector2(2, 2));
+		Trigger trigger = zone.AddComponent<Trigger>();
+		trigger.enabler = Trigger.TriggerEnabler.Player;
+		trigger.type = Trigger.TriggerType.Repeat;
+		Switch sw = zone.AddComponent<Switch>();
+		sw.platforms = new[] { new Switch.PlatformTarget { platform = ms } };
+		zone.SetActive(true);
+
+		Engine.Run(0.5f);
+		Assert.Equal(new Vector2(0, 3), WorldScene.Pos(platform));
+		Assert.False(sw.isActive);
+
+		player.transform.position = new Vector2(8, 0.8f);
+		Step(3);
+		Assert.True(sw.isActive);
+		Assert.True(trigger.IsActive());
+		Engine.Run(0.5f);
+		Assert.InRange(platform.transform.position.x, 1f, 3f);
+
+		player.transform.position = new Vector2(-6, 0.8f);
+		Step(3);
+		Assert.False(sw.isActive);
+		float stoppedAt = platform.transform.position.x;
+		Engine.Run(0.5f);
+		Assert.Equal(stoppedAt, platform.transform.position.x);
+	}
+
+	// A switch sent to a waypoint halts the platform there; switched off it returns to the first one.
+	[Fact]
+	public void SwitchWithWaypointsSendsThePlatformToThemAndBack()
+	{
+		MovementSystem ms = Platform(out GameObject platform);
+		GameObject go = new GameObject("Lever");
+		Switch sw = go.AddComponent<Switch>();
+		sw.platforms = new[] { new Switch.PlatformTarget { platform = ms, onWaypoint = 1, offWaypoint = 0 } };
+		Step();
+
+		sw.FlipCurrentState();
+		Engine.Run(2f);
+		Assert.Equal(new Vector2(4, 3), WorldScene.Pos(platform));
+
+		sw.FlipCurrentState();
+		Engine.Run(2f);
+		Assert.Equal(new Vector2(0, 3), WorldScene.Pos(platform));
+	}
+
+	// A level with a checkpoint, a spawn point room and a tracked crate, as its scene holds them.
+	static Player CheckpointLevel(out Checkpoint checkpoint, out Hurtbox crate)
+	{
+		WorldScene.Floor();
+		new GameObject("LevelManager").AddComponent<LevelManager>();
+		Player player = WorldScene.Player(new Vector2(-8, 0.8f));
+		GameObject cp = WorldScene.Zone("Checkpoint", new Vector2(6, 1), new Vector2(2, 2));
+		checkpoint = cp.AddComponent<Checkpoint>();
+		checkpoint.coloredSprite = cp.AddComponent<SpriteRenderer>();
+		checkpoint.deactivatePoints = new Checkpoint[0];
+		checkpoint.OnSavedCBs = new UnityEvent();
+		cp.SetActive(true);
+		GameObject crateGo = WorldScene.Box("Crate", new Vector2(12, 0.5f), Vector2.one);
+		crateGo.SetActive(false);
+		crate = crateGo.AddComponent<Hurtbox>();
+		crate.health = 3;
+		crateGo.AddComponent<CheckpointTrackable>();
+		crateGo.SetActive(true);
+		return player;
+	}
+
+	// Job 4: touching a checkpoint records it; after the death reload the player stands there and the crate is as it was saved.
+	[Fact]
+	public void CheckpointIsRestoredAfterTheDeathReload()
+	{
+		Checkpoint checkpoint = null;
+		Hurtbox crate = null;
+		Player player = null;
+		UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => player = CheckpointLevel(out checkpoint, out crate);
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Factory 1");
+		Step(3);
+		crate.Damage(1);
+		Step();
+
+		player.transform.position = new Vector3(6, 0.8f, 0);
+		Step(3);
+		Assert.Equal(checkpoint.ID, CheckpointManager.latestCheckpointID);
+		Assert.Equal("Factory 1", CheckpointManager.levelName);
+		Assert.Equal(Color.red, checkpoint.coloredSprite.color);
+
+		crate.Damage(1);
+		crate.transform.position = new Vector3(20, 0.5f, 0);
+		player.transform.position = new Vector3(30, 0.8f, 0);
+		Step(3);
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Factory 1");
+		Step(3);
+
+		Assert.Equal(new Vector2(6, 0.8f), WorldScene.Pos(player), new Vec2Tolerance(0.2f));
+		Assert.Equal(2, crate.GetHealth());
+		Assert.Equal(new Vector2(12, 0.5f), WorldScene.Pos(crate), new Vec2Tolerance(0.05f));
+	}
+
+	// Job 4: a hazard respawn puts the player in the last spawn point reached, and resetOnRespawn plates start over.
+	[Fact]
+	public void HazardRespawnSendsThePlayerToTheLastSpawnPointAndResetsTriggers()
+	{
+		WorldScene.Floor();
+		Player player = WorldScene.Player(new Vector2(-8, 0.8f));
+		MakeRoom("Room", new Vector2(0, 5), new Vector2(60, 20), 5);
+		CameraMovement cm = CameraRig();
+		GameObject spawnGo = WorldScene.Zone("Spawn Point", new Vector2(-2, 2), new Vector2(2, 4));
+		spawnGo.AddComponent<SpawnPoint>();
+		spawnGo.SetActive(true);
+		MovementSystem ms = Platform(out GameObject platform);
+		GameObject zone = WorldScene.Zone("Plate", new Vector2(8, 1), new Vector2(2, 2));
+		Trigger trigger = zone.AddComponent<Trigger>();
+		trigger.enabler = Trigger.TriggerEnabler.Player;
+		trigger.type = Trigger.TriggerType.Once;
+		trigger.resetOnRespawn = true;
+		Switch sw = zone.AddComponent<Switch>();
+		sw.platforms = new[] { new Switch.PlatformTarget { platform = ms } };
+		zone.SetActive(true);
+		Step(2);
+
+		player.transform.position = new Vector3(-2, 0.8f, 0);
+		Step(2);
+		player.transform.position = new Vector3(8, 0.8f, 0);
+		Step(2);
+		player.transform.position = new Vector3(14, 0.8f, 0);
+		Step(2);
+		Assert.True(sw.isActive);
+
+		CheckpointManager.Instance.RespawnPlayer();
+		Step(3);
+		Assert.Equal(new Vector2(-2, 1), WorldScene.Pos(player), new Vec2Tolerance(0.3f));
+		Assert.InRange(cm.transform.position.x, -2 - 8.9f, -2 + 8.9f);
+		Assert.False(sw.isActive);
+		Assert.False(trigger.IsActive());
+		float stoppedAt = platform.transform.position.x;
+		Engine.Run(0.3f);
+		Assert.Equal(stoppedAt, platform.transform.position.x);
+
+		player.transform.position = new Vector3(8, 0.8f, 0);
+		Step(3);
+		Assert.True(sw.isActive);
+	}
+
+	static Switch Lever(GameObject go, out GameObject bridge)
+	{
+		bridge = new GameObject("Bridge");
+		bridge.SetActive(false);
+		Switch sw = go.AddComponent<Switch>();
+		sw.activeWhenOn = new[] { bridge };
+		return sw;
+	}
+
+	// Job 2: in range the prompt turns activatable; the interact button flips the Switch once.
+	[Fact]
+	public void InteractButtonInRangeFlipsTheSwitchAndDrivesThePrompt()
+	{
+		WorldScene.WorldMenus(WorldScene.Menus());
+		WorldScene.Floor();
+		Player player = WorldScene.Player(new Vector2(-6, 0.8f));
+		GameObject leverGo = new GameObject("Lever");
+		leverGo.SetActive(false);
+		leverGo.transform.position = new Vector2(4, 1);
+		Interactable lever = leverGo.AddComponent<Interactable>();
+		lever.prefabType = InteractablePopupHolder.PopupType.Interact;
+		lever.activationDistance = 2;
+		Switch sw = Lever(leverGo, out GameObject bridge);
+		leverGo.SetActive(true);
+		Step(5);
+
+		InteractablePopup popup = lever.GetSpawnedPopup();
+		Assert.Same(leverGo, popup.GetOwner());
+		Assert.Same(MenuController.instance.interactables.transform, popup.transform.parent);
+		Assert.Equal("Steam Y", popup.GetComponentInChildren<UnityEngine.UI.Image>(true).sprite.name);
+		Assert.False(popup.GetAnim().GetBool("Activatable"));
+		WorldScene.Press(KeyCode.J);
+		Assert.False(sw.isActive);
+
+		player.transform.position = new Vector3(3.5f, 0.8f, 0);
+		Step(3);
+		Assert.True(popup.GetAnim().GetBool("Activatable"));
+		Assert.Same(lever, Interactable.currentlyOverridingInput);
+		WorldScene.Press(KeyCode.J);
+		Step(2);
+		Assert.True(sw.isActive);
+		Assert.True(bridge.activeSelf);
+		Assert.False(popup.GetAnim().GetBool("Interactable"));
+		WorldScene.Press(KeyCode.J);
+		Step(2);
+		Assert.True(sw.isActive);
+
+		player.transform.position = new Vector3(-6, 0.8f, 0);
+		Step(3);
+		Assert.False(popup.GetAnim().GetBool("Activatable"));
+		Assert.Null(Interactable.currentlyOverridingInput);
+
+		MenuController.instance.interactables.ClearAllPopups();
+		Step();
+		Assert.True(popup == null);
+	}
+
+	// Job 2: the upgrade station opens the upgrade screen for a levelled player who has seen the tutorial.
+	[Fact]
+	public void UpgradeStationOpensTheUpgradeScreen()
+	{
+		UpgradeScene.ManagerPrefab(new[] { 1 }, 0, UpgradeScene.UpgradePrefab<Upgrade>("Glass Cannon"));
+		SaveManager.Set("UpgradiumTest1", true);
+		SaveManager.Set("tutorial Upgrades", true);
+		MenuObjectUpgrade menu = UpgradeScene.UpgradeMenu();
+		WorldScene.WorldMenus(MenuController.instance);
+		WorldScene.Floor();
+		Player player = WorldScene.Player(new Vector2(-6, 0.8f));
+		GameObject station = new GameObject("Upgrade Station");
+		station.SetActive(false);
+		station.transform.position = new Vector2(4, 1);
+		CheckpointInteractable ci = station.AddComponent<CheckpointInteractable>();
+		ci.prefabType = InteractablePopupHolder.PopupType.Interact;
+		ci.activationDistance = 2;
+		ci.activateOnce = false;
+		station.SetActive(true);
+		Step(5);
+		Assert.Equal(1, UpgradeManager.playerLevel);
+		Assert.False(menu.gameObject.activeSelf);
+
+		player.transform.position = new Vector3(3.5f, 0.8f, 0);
+		Step(3);
+		WorldScene.Press(KeyCode.J);
+		Assert.True(menu.gameObject.activeSelf);
+	}
+
+	// Job 3: a power core in the receiver's zone is drawn in and flips the receiver's Switch once.
+	[Fact]
+	public void PowerCorePulledIntoItsReceiverFlipsTheSwitch()
+	{
+		WorldScene.Floor();
+		WorldScene.Player(new Vector2(-8, 0.8f));
+		GameObject receiverGo = WorldScene.Zone("Receiver", new Vector2(3, 2), new Vector2(3, 3));
+		PowerCoreReceiver receiver = receiverGo.AddComponent<PowerCoreReceiver>();
+		receiver.drawInSpeed = 4f;
+		receiver.activateSwitchOnce = false;
+		Switch sw = receiverGo.AddComponent<Switch>();
+		GameObject door = new GameObject("Door");
+		sw.activeWhenOff = new[] { door };
+		receiverGo.SetActive(true);
+
+		GameObject coreGo = new GameObject("Power Core");
+		coreGo.SetActive(false);
+		coreGo.transform.position = new Vector2(4, 3);
+		coreGo.AddComponent<Rigidbody2D>();
+		coreGo.AddComponent<CircleCollider2D>().radius = 0.4f;
+		PowerCore core = coreGo.AddComponent<PowerCore>();
+		coreGo.SetActive(true);
+
+		Engine.Run(1.5f);
+		Assert.Equal(new Vector2(3, 2), WorldScene.Pos(core));
+		Assert.Equal(PowerCoreReceiver.ReceiverState.Activated, receiver.receiverState);
+		Assert.True(sw.isActive);
+		Assert.False(door.activeSelf);
+		Engine.Run(1f);
+		Assert.True(sw.isActive);
+	}
+
+	// A goo manager with sticky wall, ground and ceiling tiles (GooBorder triggers) and a tilemap wall at x 5..6, y 0..6.
+	static GameObject GooLevel()
+	{
+		GameObject tiles = new GameObject("Level Tilemap");
+		STETilemap map = tiles.AddComponent<STETilemap>();
+		for (int y = 0; y < 6; y++)
+			map.SetTile(5, y, new Tile { collData = new TileColliderData { type = eTileCollider.Full } });
+		GameObject wall = WorldScene.Box("Chunk 0", new Vector2(5.5f, 3), new Vector2(1, 6));
+		wall.transform.SetParent(tiles.transform, true);
+
+		GameObject managerGo = new GameObject("GooManager");
+		managerGo.SetActive(false);
+		GooManager manager = managerGo.AddComponent<GooManager>();
+		manager.gooSettings.Add(new GooManager.GooSettings
+		{
+			name = "Sticky",
+			gooType = Goo.GooType.Sticky,
+			splatPrefabs = new GooManager.SplatPrefabs { ground = TilePrefab("Sticky Ground"), ceiling = TilePrefab("Sticky Ceiling"), leftWall = TilePrefab("Sticky Left Wall"), rightWall = TilePrefab("Sticky Right Wall") },
+		});
+		managerGo.SetActive(true);
+		return wall;
+	}
+
+	static GameObject TilePrefab(string name)
+	{
+		GameObject go = Engine.MakePrefab(name);
+		go.layer = LayerMask.NameToLayer("GooBorder");
+		BoxCollider2D col = go.AddComponent<BoxCollider2D>();
+		col.size = new Vector2(0.9f, 0.9f);
+		col.isTrigger = true;
+		go.AddComponent<GooTile>();
+		return go;
+	}
+
+	static GooChunk Blob(Vector2 pos, Vector2 vel, int spread, float lifeTime = 0)
+	{
+		GameObject go = new GameObject("Sticky Blob");
+		go.SetActive(false);
+		go.layer = LayerMask.NameToLayer("Goo");
+		go.transform.position = pos;
+		Rigidbody2D rb = go.AddComponent<Rigidbody2D>();
+		rb.velocity = vel;
+		rb.gravityScale = 0;
+		go.AddComponent<CircleCollider2D>().radius = 0.3f;
+		go.AddComponent<PhysObject>().maxVel = 20;
+		GooChunk chunk = go.AddComponent<GooChunk>();
+		chunk.gooType = Goo.GooType.Sticky;
+		chunk.gooSpread = spread;
+		chunk.lifeTime = lifeTime;
+		go.SetActive(true);
+		return chunk;
+	}
+
+	static GooTile[] Tiles() { return Object.FindObjectsOfType<GooTile>(); }
+
+	// Job 5: a goo blob hitting a wall spreads right-wall tiles up and down it and is gone; the cleaner removes tiles.
+	[Fact]
+	public void GooBlobHittingAWallSpreadsTilesAlongItAndTheCleanerRemovesThem()
+	{
+		WorldScene.Player(new Vector2(-8, 0.8f));
+		GooLevel();
+		GooChunk blob = Blob(new Vector2(2, 3.2f), new Vector2(12, 0), 2);
+		Engine.Run(0.5f);
+
+		Assert.True(blob == null);
+		GooTile[] tiles = Tiles();
+		Assert.Equal(new[] { 1.5f, 2.5f, 3.5f, 4.5f, 5.5f }, tiles.Select(t => t.transform.position.y).OrderBy(y => y).ToArray());
+		Assert.All(tiles, t => Assert.Equal(5.5f, t.transform.position.x));
+		Assert.All(tiles, t => Assert.Equal(3, t.GetGooID()));
+		GooSplat splat = tiles[0].GetSplatHolder();
+		Assert.All(tiles, t => Assert.Same(splat, t.GetSplatHolder()));
+
+		GameObject cleaner = WorldScene.Zone("Cleaner", new Vector2(5.5f, 5), new Vector2(0.5f, 2));
+		cleaner.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+		cleaner.AddComponent<GooCleaner>();
+		cleaner.SetActive(true);
+		Step(3);
+		Assert.Equal(new[] { 1.5f, 2.5f, 3.5f }, Tiles().Select(t => t.transform.position.y).OrderBy(y => y).ToArray());
+	}
+
+	// Goo with a lifetime goes away with its splat holder; a second blob overwrites the first splat's tiles.
+	[Fact]
+	public void GooExpiresAfterItsLifetimeAndNewGooOverwritesOldGoo()
+	{
+		WorldScene.Player(new Vector2(-8, 0.8f));
+		GooLevel();
+		Blob(new Vector2(2, 3.2f), new Vector2(12, 0), 1);
+		Engine.Run(0.5f);
+		GooSplat first = Tiles()[0].GetSplatHolder();
+
+		Blob(new Vector2(2, 2.2f), new Vector2(12, 0), 1, 1f);
+		Engine.Run(0.5f);
+		GooTile[] tiles = Tiles();
+		Assert.Equal(new[] { 1.5f, 2.5f, 3.5f, 4.5f }, tiles.Select(t => t.transform.position.y).OrderBy(y => y).ToArray());
+		Assert.Equal(new[] { 4.5f }, tiles.Where(t => t.GetSplatHolder() == first).Select(t => t.transform.position.y).ToArray());
+
+		Engine.Run(1f);
+		Assert.Equal(new[] { 4.5f }, Tiles().Select(t => t.transform.position.y).ToArray());
+		Assert.Same(first, Assert.Single(Object.FindObjectsOfType<GooSplat>()));
+	}
+
+	static PhysObject Body(string name, Vector2 pos, Vector2 vel, float gravity)
+	{
+		GameObject go = WorldScene.Box(name, pos, new Vector2(0.5f, 0.5f));
+		go.SetActive(false);
+		Rigidbody2D rb = go.AddComponent<Rigidbody2D>();
+		rb.gravityScale = gravity;
+		rb.velocity = vel;
+		PhysObject body = go.AddComponent<PhysObject>();
+		go.SetActive(true);
+		return body;
+	}
+
+	// Job 5: a kinetic swallowing blob catches a crate, pulls it to its centre and holds it there.
+	[Fact]
+	public void SwallowingGooBlockTrapsWhatEntersIt()
+	{
+		WorldScene.Player(new Vector2(-8, 0.8f));
+		GooLevel();
+		GameObject blob = new GameObject("Swallowing Blob");
+		blob.SetActive(false);
+		blob.transform.position = new Vector2(0, 5);
+		blob.AddComponent<Rigidbody2D>().gravityScale = 0;
+		blob.AddComponent<PhysObject>();
+		GameObject goo = WorldScene.Child(blob, "Goo");
+		BoxCollider2D trap = goo.AddComponent<BoxCollider2D>();
+		trap.size = new Vector2(2, 2);
+		trap.isTrigger = true;
+		GooBlock block = goo.AddComponent<GooBlock>();
+		block.gooType = Goo.GooType.Swallowing;
+		block.blockType = GooBlock.BlockType.Kinetic;
+		block.downForce = 4;
+		blob.SetActive(true);
+		PhysObject crate = Body("Crate", new Vector2(-3, 5), new Vector2(4, 0), 0);
+
+		Engine.Run(1.5f);
+		Assert.Same(goo.transform, crate.transform.parent);
+		Assert.Equal(new Vector2(0, 5), WorldScene.Pos(crate));
+		Engine.Run(0.5f);
+		Assert.Equal(new Vector2(0, 5), WorldScene.Pos(crate));
+	}
+
+	// Job 5: an acid pool (pivot on its surface) sinks and dissolves an acidic goo block that falls into it.
+	[Fact]
+	public void AcidPoolDissolvesAnAcidicBlock()
+	{
+		WorldScene.Player(new Vector2(-8, 0.8f));
+		GooLevel();
+		GameObject pool = WorldScene.Box("Acid Pool", new Vector2(0, 2), new Vector2(4, 2));
+		pool.SetActive(false);
+		pool.GetComponent<BoxCollider2D>().offset = new Vector2(0, -1);
+		pool.GetComponent<BoxCollider2D>().isTrigger = true;
+		GooBlock acid = pool.AddComponent<GooBlock>();
+		acid.gooType = Goo.GooType.Acidic;
+		acid.dissolveSpeed = 0.05f;
+		pool.SetActive(true);
+		PhysObject crate = Body("Acid Crate", new Vector2(0, 4), Vector2.zero, 1);
+		crate.gameObject.SetActive(false);
+		crate.GetComponent<BoxCollider2D>().edgeRadius = 0.1f;
+		GameObject inner = WorldScene.Child(crate.gameObject, "Goo");
+		inner.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+		inner.AddComponent<GooBlock>().gooType = Goo.GooType.Acidic;
+		crate.gameObject.SetActive(true);
+
+		Engine.Run(1f);
+		Assert.False(crate == null);
+		Assert.True(crate.transform.position.y < 1.5f);
+		Engine.Run(2f);
+		Assert.True(crate == null);
+	}
+
+	// A goo platform takes the blob whole: its cover for the goo shows for the blob's lifetime.
+	[Fact]
+	public void GooPlatformTakesTheBlobWhole()
+	{
+		WorldScene.Player(new Vector2(-8, 0.8f));
+		GooLevel();
+		GameObject plat = WorldScene.Box("Goo Platform", new Vector2(2, 0), new Vector2(4, 1));
+		plat.SetActive(false);
+		GameObject cover = WorldScene.Child(plat, "Sticky Cover");
+		cover.SetActive(false);
+		GooPlat gooPlat = plat.AddComponent<GooPlat>();
+		gooPlat.covers = new[] { new GooPlat.GooCover { gooType = Goo.GooType.Sticky, cover = cover } };
+		plat.SetActive(true);
+
+		Blob(new Vector2(2, 2), new Vector2(0, -8), 2, 1f);
+		Engine.Run(0.5f);
+		Assert.True(cover.activeSelf);
+		Assert.Empty(Tiles());
+		Engine.Run(1f);
+		Assert.False(cover.activeSelf);
+	}
+
+	static Room MakeRoom(string name, Vector2 center, Vector2 size, float ortho)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.position = center;
+		Room room = go.AddComponent<Room>();
+		room.roomSize = size;
+		room.roomExtent = size * 0.5f;
+		room.cameraOrthoSize = ortho;
+		return room;
+	}
+
+	static CameraMovement CameraRig()
+	{
+		Camera cam = WorldScene.MainCamera();
+		CameraMovement cm = cam.gameObject.AddComponent<CameraMovement>();
+		cm.cameraHorInsideBound = 0.05f;
+		cm.cameraHorOutsideBound = 0.2f;
+		cm.cameraHorPushbackBound = 0.1f;
+		cm.cameraVerInsideBound = 0.2f;
+		cm.cameraVerOutsideBound = 0.5f;
+		return cm;
+	}
+
+	// Job 6: the camera follows the player inside a room, and a Transition eases it into the next room.
+	[Fact]
+	public void CameraFollowsThePlayerInItsRoomAndEasesIntoTheNext()
+	{
+		WorldScene.Floor(200);
+		Player player = WorldScene.Player(new Vector2(-10, 0.8f));
+		Room first = MakeRoom("Room 1", new Vector2(0, 5), new Vector2(40, 20), 5);
+		Room second = MakeRoom("Room 2", new Vector2(40, 5), new Vector2(40, 20), 7);
+		GameObject door = WorldScene.Zone("Transition", new Vector2(21, 2), new Vector2(1, 4));
+		door.AddComponent<Transition>().roomToBeTransitioned = second;
+		door.SetActive(true);
+		CameraMovement cm = CameraRig();
+		Step(2);
+		Assert.Same(first, cm.GetCurrentRoom());
+		float startX = cm.transform.position.x;
+
+		for (int i = 0; i < 120; i++)
+		{
+			player.transform.position += new Vector3(0.1f, 0, 0);
+			Step();
+		}
+		Assert.True(cm.transform.position.x > startX + 3f);
+		Assert.True(cm.transform.position.x <= 20 - 5 * 16f / 9f + 0.01f);
+
+		player.transform.position = new Vector3(21, 0.8f, 0);
+		Step(2);
+		Assert.True(cm.IsOnATransition());
+		Engine.Run(3f);
+		Assert.False(cm.IsOnATransition());
+		Assert.Same(second, cm.GetCurrentRoom());
+		Assert.InRange(Camera.main.orthographicSize, 6.9f, 7.1f);
+		Assert.True(cm.transform.position.x >= 20 + 7 * 16f / 9f - 0.1f);
+	}
+
+	// Job 6: a shake zone shakes the camera around its rest point while the player is inside, and stops on exit.
+	[Fact]
+	public void ShakeZoneShakesTheCameraWhileThePlayerIsInside()
+	{
+		WorldScene.Floor(200);
+		Player player = WorldScene.Player(new Vector2(0, 0.8f));
+		MakeRoom("Room", new Vector2(0, 5), new Vector2(40, 20), 5);
+		CameraMovement cm = CameraRig();
+		CameraShakeAsset shake = ScriptableObject.CreateInstance<CameraShakeAsset>();
+		shake.calmDurationX = 0.05f; shake.shakeDurationX = 0.5f; shake.frequencyX = 20; shake.amplitudeX = 0.5f;
+		shake.calmDurationY = 0.05f; shake.shakeDurationY = 0.5f; shake.frequencyY = 20; shake.amplitudeY = 0.5f;
+		GameObject zone = WorldScene.Zone("Shake Zone", new Vector2(6, 1), new Vector2(2, 4));
+		zone.AddComponent<TriggerCameraShake>().cameraAsset = shake;
+		zone.SetActive(true);
+		Step(5);
+		Vector3 rest = cm.transform.position;
+
+		player.transform.position = new Vector3(6, 0.8f, 0);
+		Step();
+		Assert.Same(shake, cm.GetLoadedAsset());
+		List<float> offsets = new List<float>();
+		for (int i = 0; i < 20; i++)
+		{
+			Step();
+			offsets.Add(Vector2.Distance(cm.transform.position, rest));
+		}
+		Assert.Contains(offsets, d => d > 0.01f);
+		Assert.All(offsets, d => Assert.True(d < 3f));
+
+		player.transform.position = new Vector3(0, 0.8f, 0);
+		Step(3);
+		Assert.Null(cm.GetLoadedAsset());
+	}
+
+	// Job 6: a rail takes the camera over once its trigger is on, runs its points with their events and hands back.
+	[Fact]
+	public void CameraRailRunsItsPointsAndHandsTheCameraBack()
+	{
+		WorldScene.Floor(200);
+		Player player = WorldScene.Player(new Vector2(-10, 0.8f));
+		Room room = MakeRoom("Room", new Vector2(0, 5), new Vector2(80, 20), 5);
+		CameraMovement cm = CameraRig();
+		GameObject zone = WorldScene.Zone("Rail Start", new Vector2(-4, 1), new Vector2(2, 4));
+		Trigger trigger = zone.AddComponent<Trigger>();
+		trigger.enabler = Trigger.TriggerEnabler.Player;
+		zone.AddComponent<Switch>();
+		zone.SetActive(true);
+
+		List<string> reached = new List<string>();
+		RailControlPoint Point(string name, Vector2 pos, float size)
+		{
+			GameObject p = new GameObject(name);
+			p.transform.position = pos;
+			RailControlPoint rp = p.AddComponent<RailControlPoint>();
+			rp.orthoSize = size;
+			rp.speed = 0.5f;
+			UnityEvent ev = new UnityEvent();
+			ev.AddListener(() => reached.Add(name));
+			rp.onEnterCB = new[] { ev };
+			return rp;
+		}
+		GameObject railGo = new GameObject("Rail");
+		railGo.SetActive(false);
+		CameraRailSystem rail = railGo.AddComponent<CameraRailSystem>();
+		rail.activator = trigger;
+		rail.startingRoom = room;
+		rail.endingRoom = room;
+		rail.controlPoints = new[] { Point("P0", new Vector2(-4, 5), 5), Point("P1", new Vector2(6, 5), 6), Point("P2", new Vector2(16, 5), 5) };
+		rail.startCallbacks = new UnityEvent[0];
+		float endX = float.NaN;
+		UnityEvent end = new UnityEvent();
+		end.AddListener(() => endX = Camera.main.transform.position.x);
+		rail.endCallbacks = new[] { end };
+		railGo.SetActive(true);
+		Step(3);
+
+		player.transform.position = new Vector3(-4, 0.8f, 0);
+		Step(2);
+		Assert.True(CameraMovement.lockUpdate);
+		Engine.Run(2f);
+		Assert.Equal(new[] { "P0", "P1", "P2" }, reached);
+		Assert.False(CameraMovement.lockUpdate);
+		Assert.Equal(16f, endX, 2);
+	}
+
+	// Job 7: a cull zone keeps its contents off until the player is inside its active bounds, and off again after.
+	[Fact]
+	public void CullZoneSwitchesItsContentsAroundThePlayer()
+	{
+		WorldScene.Floor(200);
+		Player player = WorldScene.Player(new Vector2(-30, 0.8f));
+		GameObject turret = new GameObject("Turret");
+		GameObject zoneGo = new GameObject("Cull Zone");
+		zoneGo.SetActive(false);
+		zoneGo.transform.position = new Vector2(10, 0);
+		CullZone zone = zoneGo.AddComponent<CullZone>();
+		zone.activeBounds = new Bounds(Vector3.zero, new Vector3(20, 20, 100));
+		zone.cullBounds = new Bounds(Vector3.zero, new Vector3(10, 10, 100));
+		zone.contents = new List<GameObject> { turret };
+		zoneGo.SetActive(true);
+		Step(2);
+		Assert.False(turret.activeSelf);
+
+		player.transform.position = new Vector3(8, 0.8f, 0);
+		Step(12);
+		Assert.True(turret.activeSelf);
+
+		player.transform.position = new Vector3(-30, 0.8f, 0);
+		Step(12);
+		Assert.False(turret.activeSelf);
+	}
+
+	static EffectTrigger.Effect Effect(string name, GameObject prefab, string sound)
+	{
+		return new EffectTrigger.Effect { name = name, particlePrefab = prefab, soundToPlay = sound, volume = 1, pitch = 1, UI_Effect = true, outerBounds = Vector2.one };
+	}
+
+	static string[] PlayingClips()
+	{
+		return Object.FindObjectsOfType<AudioSource>().Where(s => s.isPlaying).Select(s => s.clip.name).ToArray();
+	}
+
+	// Job 7: EffectTrigger spawns the named effect and plays its sound; inside an override zone the zone's effect plays instead.
+	[Fact]
+	public void EffectTriggerPlaysNamedEffectsAndAnOverrideZoneSwapsThem()
+	{
+		WorldScene.MainCamera();
+		WorldScene.Floor(200);
+		GameObject crate = WorldScene.Box("Crate", new Vector2(-6, 0.5f), Vector2.one);
+		crate.SetActive(false);
+		crate.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+		EffectTrigger effects = crate.AddComponent<EffectTrigger>();
+		effects.effects = new[] { Effect("Land", Engine.MakePrefab("Dust"), "land") };
+		crate.SetActive(true);
+
+		GameObject zone = WorldScene.Zone("Sewer Zone", new Vector2(6, 1), new Vector2(4, 4));
+		OverrideEffectTrigger over = zone.AddComponent<OverrideEffectTrigger>();
+		EffectTrigger.Effect splash = Effect("Land", Engine.MakePrefab("Splash"), "splash");
+		over.overrideEffects = new List<OverrideEffectTrigger.OverwritableTrigger> { new OverrideEffectTrigger.OverwritableTrigger { name = splash.name, particlePrefab = splash.particlePrefab, soundToPlay = splash.soundToPlay, volume = 1, pitch = 1, UI_Effect = true } };
+		zone.SetActive(true);
+		Step(2);
+
+		GameObject dust = effects.PlayEffect("Land");
+		Assert.Equal("Dust(Clone)", dust.name);
+		Assert.Equal(new Vector2(-6, 0.5f), (Vector2)dust.transform.position);
+		Assert.Contains("land", PlayingClips());
+
+		crate.transform.position = new Vector2(6, 0.5f);
+		Step(2);
+		Assert.Equal("Splash(Clone)", effects.PlayEffect("Land").name);
+		Assert.Contains("splash", PlayingClips());
+
+		crate.transform.position = new Vector2(-6, 0.5f);
+		Engine.Run(0.5f);
+		Assert.Equal("Dust(Clone)", effects.PlayEffect("Land").name);
+		Assert.Null(effects.PlayEffect("Unknown"));
+	}
+
+	// An arcade room as its scene holds it: the manager with two games, their switches, and trigger
+	// objects that act when a switch enables them.
+	class Arcade
+	{
+		public ArcadeManager manager;
+		public Switch onBoard, top, allBeaten;
+		public GameObject reset, start, score, save;
+	}
+
+	static Arcade ArcadeRoom()
+	{
+		Arcade a = new Arcade();
+		GameObject go = new GameObject("Arcade");
+		go.SetActive(false);
+		ArcadeGame Game(string name, out Switch onBoard, out Switch top)
+		{
+			GameObject g = WorldScene.Child(go, name);
+			ArcadeGame game = g.AddComponent<ArcadeGame>();
+			game.defaultNames = new[] { "AAA", "BBB", "CCC", "DDD", "EEE" };
+			game.defaultScores = new[] { 50, 40, 30, 20, 10 };
+			game.startTime = 10;
+			onBoard = game.activateOnScoreReached = WorldScene.Child(g, "On Board").AddComponent<Switch>();
+			top = game.activateOnHighscore = WorldScene.Child(g, "Top").AddComponent<Switch>();
+			return game;
+		}
+		a.manager = go.AddComponent<ArcadeManager>();
+		a.manager.games = new[] { Game("Game 0", out a.onBoard, out a.top), Game("Game 1", out _, out _) };
+		a.manager.scoreSwitch = a.allBeaten = WorldScene.Child(go, "All Beaten").AddComponent<Switch>();
+		a.manager.destroyIfBeatenBefore = new GameObject[0];
+		a.manager.enableIfBeatenBefore = new GameObject[0];
+		a.manager.timeUpPrefab = Engine.MakePrefab("Time Up Mask");
+		GameObject Flag(string name, System.Action<ArcadeTrigger> set)
+		{
+			GameObject f = WorldScene.Child(go, name);
+			f.SetActive(false);
+			set(f.AddComponent<ArcadeTrigger>());
+			return f;
+		}
+		a.reset = Flag("Reset", t => t.resetArcade = true);
+		a.start = Flag("Start 0", t => t.startGame = 0);
+		a.score = Flag("Coin", t => t.giveScore = 15);
+		a.save = Flag("Save", t => t.saveArcade = true);
+		go.SetActive(true);
+		return a;
+	}
+
+	// Job 8: a round counts time and score on its popup, time-up kills the player, the best score
+	// survives the death reload and flips the game's switch, and saving writes ArcadeScore<i>.
+	[Fact]
+	public void ArcadeRoundKeepsItsBestScoreAcrossTheReloadAndSavesIt()
+	{
+		GameObject achievements = new GameObject("Achievements");
+		achievements.AddComponent<AchievementsManager>().achievements = new[] { new Achievement { name = "The Wizard" }, new Achievement { name = "Top Notch Agent" } };
+		Object.DontDestroyOnLoad(achievements);
+		MenuController mc = WorldScene.Menus();
+		WorldScene.WorldMenus(mc);
+		Arcade a = null;
+		Player player = null;
+		UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+		{
+			WorldScene.Floor();
+			player = WorldScene.Player(new Vector2(0, 0.8f));
+			a = ArcadeRoom();
+		};
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Arcade");
+		Step(2);
+
+		Switch lever = new GameObject("Lever").AddComponent<Switch>();
+		lever.activeWhenOn = new[] { a.reset, a.start };
+		lever.TurnOn(true);
+		Step(2);
+		Assert.Equal(0, a.manager.activeGame);
+		for (int i = 0; i < 3; i++)
+		{
+			a.score.SetActive(true);
+			a.score.SetActive(false);
+		}
+		Engine.Run(3f);
+		MenuPopUp popup = Object.FindObjectOfType<MenuPopUp>();
+		Assert.Equal("45", popup.GetComponentsInChildren<UnityEngine.UI.Text>().First(t => t.name == "Current Score").text);
+		Assert.Equal("7", popup.GetComponentsInChildren<UnityEngine.UI.Text>().First(t => t.name == "Current Time").text);
+
+		Engine.Run(7.1f);
+		Assert.NotNull(GameObject.Find("Time Up Mask(Clone)"));
+		Assert.True(player.hurtBox.health > 0);
+		Engine.Run(2.1f);
+		Assert.True(player.hurtBox.health <= 0);
+		Assert.Equal(-1, a.manager.activeGame);
+		Assert.False(a.onBoard.isActive);
+
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Arcade");
+		Step(3);
+		Assert.Equal(45, a.manager.games[0].playerScore);
+		Assert.True(a.onBoard.isActive);
+		Assert.False(a.top.isActive);
+		Assert.False(a.allBeaten.isActive);
+
+		a.save.SetActive(true);
+		Assert.Equal(45, SaveManager.GetInt("ArcadeScore0"));
+		Assert.Equal(0, SaveManager.GetInt("ArcadeScore1"));
+	}
+}
