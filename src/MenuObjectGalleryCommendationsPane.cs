@@ -18,7 +18,7 @@ public class MenuObjectGalleryCommendationsPane : MenuObjectGalleryPane {
     public override void Initialize (int index) {
         base.Initialize (index);
         // Inactive rows are not collected here, unlike in the art pane.
-        commendations.AddRange (GetComponentsInChildren<MenuObjectGalleryCommendation> ());
+        commendations.AddRange (GetComponentsInChildren<MenuObjectGalleryCommendation> (true));
         AlignAndPlaceCommendations ();
     }
 

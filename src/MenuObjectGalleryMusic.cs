@@ -25,7 +25,7 @@ public class MenuObjectGalleryMusic : ExtendedButton {
     public void Initialize (Music inMusic, int inIndex, MenuObjectGalleryMusicPane owner, MenuObjectGallery ownerGallery) {
 
         if (!initialized) {
-            name = GetComponentInChildren<Text> ();
+            name = GetComponentInChildren<Text> (true);
 
             foreach (Image i in GetComponentsInChildren<Image> (true)) {
                 if (!i.name.Contains ("Frame")) {

@@ -130,7 +130,7 @@ public class MenuObjectPause : MenuObject
         MenuInput.SetInputStatus(true);
 
         // Selects the first button in the hierarchy for controller navigation.
-        SetActiveObject(GetComponentInChildren<Button>());
+        SetActiveObject(GetComponentInChildren<Button>(true));
         Debug.Log("Selecting a button");
 
         SetActiveMenuObject(this);
@@ -143,18 +143,18 @@ public class MenuObjectPause : MenuObject
         if (levelManager != null)
         {
             if (SaveManager.GetBool("pointOfNoReturn"))
-                quit.GetComponentInChildren<Text>().text = LocalizationDictionary.Translate("Roll Back").ToUpper();
+                quit.GetComponentInChildren<Text>(true).text = LocalizationDictionary.Translate("Roll Back").ToUpper();
             else if (GameManager.instance.GetActiveSceneName() == "HubWorld")
             {
                 if (!SaveManager.GetBool("mainLoop"))
-                    quit.GetComponentInChildren<Text>().text = LocalizationDictionary.Translate("Exit").ToUpper();
+                    quit.GetComponentInChildren<Text>(true).text = LocalizationDictionary.Translate("Exit").ToUpper();
                 else
-                    quit.GetComponentInChildren<Text>().text = LocalizationDictionary.Translate("Save and Quit").ToUpper();
+                    quit.GetComponentInChildren<Text>(true).text = LocalizationDictionary.Translate("Save and Quit").ToUpper();
             }
             else if (!GameManager.instance.demoBuild)
-                quit.GetComponentInChildren<Text>().text = LocalizationDictionary.Translate("Return To Rift").ToUpper();
+                quit.GetComponentInChildren<Text>(true).text = LocalizationDictionary.Translate("Return To Rift").ToUpper();
             else
-                quit.GetComponentInChildren<Text>().text = LocalizationDictionary.Translate("Reset Demo").ToUpper();
+                quit.GetComponentInChildren<Text>(true).text = LocalizationDictionary.Translate("Reset Demo").ToUpper();
 
             levelInfoArea.gameObject.SetActive(true);
             UpdateLevelInfoArea();

@@ -1,0 +1,200 @@
+using System.IO;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.PostProcessing;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// The start, the save, scene changes, text, audio, level control and achievements.
+public class BootTests : GameTest
+{
+	static GameObject MakeGameManagerObject()
+	{
+		return Program.MakeGameManagerObject();
+	}
+
+	static GameManager StartGameManager()
+	{
+		Step();
+		GameObject go = MakeGameManagerObject();
+		go.SetActive(true);
+		return GameManager.instance;
+	}
+
+	[Fact]
+	public void SplashInitializesTheGameAndActivatesTheMainMenu()
+	{
+		Assert.Equal(0, Program.Main());
+
+		Assert.Equal("MenuMain", SceneManager.GetActiveScene().name);
+		Assert.True(GameManager.Initialized());
+		Assert.True(SaveManager.fileLoaded);
+		Assert.Equal(4, GameManager.instance.GetWorldIndexFile().worldInfo.Length);
+		Assert.Equal(Language.English, LocalizationDictionary.language);
+		Assert.Equal((int)Language.English, SaveManager.GetInt("SettingsLanguage"));
+		Assert.True(GameManager.instance.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void SavedValuesSurviveSaveAndLoad()
+	{
+		SaveManager.LoadFile();
+		Assert.True(SaveManager.fileLoaded);
+		Assert.False(SaveManager.GetBool("LevelComplete factory"));
+		Assert.Empty(SaveManager.Search(""));
+
+		SaveManager.Set("LevelComplete factory", true);
+		SaveManager.Set("ArcadeScore0", 70000);
+		SaveManager.Set("TimeSec factory", 12.5f);
+		SaveManager.Set("update:Dash Sterling:6!rb", true);
+		SaveManager.SaveFile(false);
+		SaveManager.Set("ArcadeScore0", 1);
+		SaveManager.LoadFile();
+
+		Assert.True(SaveManager.GetBool("LEVELCOMPLETE FACTORY"));
+		Assert.Equal(70000, SaveManager.GetInt("ArcadeScore0"));
+		Assert.Equal(12.5f, SaveManager.GetFloat("TimeSec factory"));
+		var rollback = SaveManager.Search("!RB");
+		Assert.Equal("UPDATE:DASH STERLING:6!RB", Assert.Single(rollback).Key);
+		System.Collections.Generic.List<SaveManager.SaveValue> complete = SaveManager.Search("levelcomplete");
+		Assert.Single(complete);
+	}
+
+	[Fact]
+	public void TransitionLoadsTheSceneAndSaves()
+	{
+		GameManager gm = StartGameManager();
+		SaveManager.Set("marker", 7);
+		gm.CreateTransition("X");
+		Step();
+		LevelTransition transition = Object.FindObjectOfType<LevelTransition>();
+		Assert.True(LevelTransition.transitionActive);
+		Assert.True(transition.GetComponent<Animator>().GetBool("transition"));
+
+		transition.SetLoadEmpty();
+		for (int i = 0; i < 300 && LevelTransition.transitionActive; i++) Step();
+
+		Assert.Equal("X", SceneManager.GetActiveScene().name);
+		Assert.False(transition.GetComponent<Animator>().GetBool("transition"));
+		Assert.True(transition.GetComponentInChildren<PostProcessingBehaviour>().gameObject.activeSelf);
+		SaveManager.Set("marker", 0);
+		SaveManager.LoadFile();
+		Assert.Equal(7, SaveManager.GetInt("marker"));
+
+		transition.DestroyObjectFromAnim();
+		Step();
+		Assert.True(transition == null);
+	}
+
+	[Fact]
+	public void TextShowsTheSavedLanguageAndFollowsAChange()
+	{
+		SaveManager.Set("SettingsLanguage", (int)Language.French);
+		SaveManager.SaveFile(false);
+		StartGameManager();
+		GameObject label = new GameObject("Label");
+		label.AddComponent<Text>().text = "Exit";
+		label.AddComponent<LocalizedText>();
+		Step();
+
+		Assert.Equal(Language.French, LocalizationDictionary.language);
+		Assert.Equal("QUITTER", label.GetComponent<Text>().text);
+		Assert.Equal("unknown key", LocalizationDictionary.Translate("unknown key"));
+
+		LocalizationDictionary.ChangeLanguage(LocalizationDictionary.ConvertIntToLang(0));
+		Assert.Equal("EXIT", label.GetComponent<Text>().text);
+	}
+
+	[Fact]
+	public void MusicCrossfadesAndSoundsPlayAndStop()
+	{
+		GameManager gm = StartGameManager();
+		MusicManager.Play("SongA");
+		Step();
+		Assert.Equal("SongA", MusicManager.GetActiveSong());
+		MusicPlayer first = MusicManager.ActiveMP();
+
+		MusicManager.Play("SongB", 1f);
+		Step(30);
+		MusicPlayer second = MusicManager.ActiveMP();
+		Assert.NotSame(first, second);
+		Assert.True(first.source.isPlaying && first.source.volume > 0f && first.source.volume < 1f);
+		Step(40);
+		Assert.False(first.source.isPlaying);
+		Assert.Equal("SongB", MusicManager.GetActiveSong());
+		Assert.Equal(1f, second.source.volume);
+		Assert.Equal("Music", second.source.outputAudioMixerGroup.name);
+
+		SoundManager.Play("Zahra/Hook/Hook Charge", 1f, true, 1f, null);
+		AudioSource charge = System.Array.Find(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip.name == "Hook Charge");
+		Assert.NotNull(charge);
+		Assert.Same(gm.audioMixer, charge.outputAudioMixerGroup.audioMixer);
+		SoundManager.Stop("Hook Charge");
+		Assert.False(charge.isPlaying);
+		float pitch = SoundManager.GetPitch(-0.2f);
+		Assert.InRange(pitch, 0.8f, 1.2f);
+
+		// An ambience made with another mixer's group is moved onto the game's mixer and fades in.
+		AudioMixer other = new AudioMixer();
+		GameObject ambienceObject = new GameObject("Ambience");
+		AudioSource loop = ambienceObject.AddComponent<AudioSource>();
+		loop.clip = new AudioClip { name = "Wind" };
+		loop.outputAudioMixerGroup = other.AddGroup("Effects");
+		AmbienceManager ambience = ambienceObject.AddComponent<AmbienceManager>();
+		ambience.loopSource = loop;
+		ambience.audioCues = new[] { new AmbienceManager.AudioCue { clip = new AudioClip { name = "Bird" } } };
+		Step(70);
+		Assert.Same(gm.audioMixer, loop.outputAudioMixerGroup.audioMixer);
+		Assert.True(loop.isPlaying && loop.volume > 0.2f);
+		Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.clip != null && s.clip.name == "Bird");
+	}
+
+	[Fact]
+	public void LevelManagerPausesHitStopsAndTimes()
+	{
+		Step();
+		GameObject menus = new GameObject("Menus");
+		menus.AddComponent<Camera>();
+		GameObject menuController = new GameObject("MenuController");
+		menuController.transform.SetParent(menus.transform);
+		menuController.AddComponent<MenuController>();
+		LevelManager level = new GameObject("LevelManager").AddComponent<LevelManager>();
+		Step();
+
+		level.PauseGame(false);
+		Step(2);
+		Assert.True(level.GetPaused());
+		Assert.Equal(0f, Time.timeScale);
+		level.UnpauseGame();
+		Step(2);
+		Assert.False(level.GetPaused());
+		Assert.Equal(1f, Time.timeScale);
+
+		level.SetGlobalHitstop(0.2f);
+		Step();
+		Assert.True(level.CheckGlobalHitstop());
+		Assert.Equal(0.1f, Time.timeScale, 3);
+		Step(15);
+		Assert.False(level.CheckGlobalHitstop());
+		Assert.Equal(1f, Time.timeScale);
+
+		level.StartTimer();
+		Step(60);
+		Assert.InRange(level.GetCurrentTime(), 0.95f, 1.05f);
+	}
+
+	[Fact]
+	public void UnlockingAnAchievementSavesAndQueuesIt()
+	{
+		AchievementsManager manager = new GameObject("Achievements").AddComponent<AchievementsManager>();
+		manager.achievements = new[] { new Achievement { name = "Maitre" }, new Achievement { name = "Matchmaker" }, new Achievement { name = "Top Notch Agent" } };
+
+		manager.UnlockAchievement("maitre");
+
+		Assert.True(SaveManager.GetBool("Achievement Maitre"));
+		Assert.True(manager.CheckAchievementStatus("Maitre"));
+		Assert.False(manager.CheckAchievementStatus("Matchmaker"));
+		Assert.Equal(1, manager.GetHoldListCount());
+	}
+}
