@@ -906,6 +906,7 @@ public class DialogueBoxHandler : MonoBehaviour
                     MenuPopUpHandler.instance.SpawnPopUp(new MenuPopUpHandler.PopupInformation(PopupType.NotebookNotif));
                 }
 
+                waitingToClose = false;
                 DialogueHandler.instance.DespawnDialogue(this);
 
             }

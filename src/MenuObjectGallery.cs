@@ -36,7 +36,7 @@ public class MenuObjectGallery : MenuObject {
                 panes[i].Initialize (i);
             }
 
-            foreach (Image i in scrollVisual.GetComponentsInChildren<Image>()) {
+            foreach (Image i in scrollVisual.GetComponentsInChildren<Image>(true)) {
                 if (i.name.Contains ("Up")) {
                     scrollUpArrow = i;
                 } else if (i.name.Contains ("Down")) {

@@ -39,10 +39,10 @@ public class MenuObjectGalleryCommendation : MonoBehaviour {
 
                         // Index 1 is taken because GetComponentsInChildren includes the image
                         // itself at index 0. The frame must be the first child image.
-                        iconFrame = i.GetComponentsInChildren<Image>()[1];
+                        iconFrame = i.GetComponentsInChildren<Image>(true)[1];
                     } else if (i.name.Contains ("Info")) {
                         infoBackground = i;
-                        infoFrame = i.GetComponentsInChildren<Image> () [1];
+                        infoFrame = i.GetComponentsInChildren<Image> (true) [1];
                     }
                 }
             }

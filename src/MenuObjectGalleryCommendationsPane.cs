@@ -17,7 +17,7 @@ public class MenuObjectGalleryCommendationsPane : MenuObjectGalleryPane {
 
     public override void Initialize (int index) {
         base.Initialize (index);
-        // Inactive rows are not collected here, unlike in the art pane.
+        // Inactive rows are collected too, as in the art pane, since the gallery opens hidden.
         commendations.AddRange (GetComponentsInChildren<MenuObjectGalleryCommendation> (true));
         AlignAndPlaceCommendations ();
     }

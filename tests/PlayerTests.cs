@@ -1,0 +1,750 @@
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// Builds what a level scene holds for the player tests: floor and walls, the menu input, the level
+// manager and the player as its prefab holds it.
+static class PlayerScene
+{
+	public static GameObject Box(string name, Vector2 center, Vector2 size, string layer = "Default")
+	{
+		GameObject go = new GameObject(name);
+		go.layer = LayerMask.NameToLayer(layer);
+		go.transform.position = center;
+		go.AddComponent<BoxCollider2D>().size = size;
+		return go;
+	}
+
+	public static GameObject Child(GameObject parent, string name)
+	{
+		GameObject c = new GameObject(name);
+		c.transform.SetParent(parent.transform, false);
+		return c;
+	}
+
+	// A floor whose top is at y = 0, the EventSystem with the menu input and the level manager.
+	public static void Level()
+	{
+		Box("Floor", new Vector2(0, -0.5f), new Vector2(60, 1));
+		GameObject es = new GameObject("EventSystem");
+		es.AddComponent<EventSystem>();
+		es.AddComponent<MenuInput>();
+		new GameObject("LevelManager").AddComponent<LevelManager>();
+	}
+
+	static EffectTrigger.Effect Effect(string name)
+	{
+		return new EffectTrigger.Effect { name = name, particlePrefab = Engine.MakePrefab(name) };
+	}
+
+	// The player prefab: body, box collider, animator, effects, hurtbox, input, the hook and the
+	// attack child (a trigger hitbox that the attack switches on), and the aim cursor prefab.
+	public static Player Player(Vector2 pos, int health = 10)
+	{
+		GameObject go = new GameObject("Player");
+		go.SetActive(false);
+		go.tag = "Player";
+		go.layer = LayerMask.NameToLayer("Player");
+		go.transform.position = pos;
+		go.AddComponent<Rigidbody2D>();
+		go.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 1.6f);
+		go.AddComponent<Animator>();
+		go.AddComponent<EffectTrigger>().effects = new[] { Effect("Healing"), Effect("HealingFast") };
+		Hurtbox hurt = go.AddComponent<Hurtbox>();
+		hurt.health = health;
+		hurt.dontDestroyOnDeath = true;
+		go.AddComponent<PlayerInput>();
+		Player p = go.AddComponent<Player>();
+		p.dodgeReady = true;
+
+		GameObject cursor = Engine.MakePrefab("Aim Cursor");
+		cursor.AddComponent<Cursor>();
+		p.aimCursor = cursor;
+
+		SpringHook hook = Child(go, "Hook").AddComponent<SpringHook>();
+		hook.hookCurve = AnimationCurve.Linear(0, 0, 1, 1);
+		hook.extendTime = 0.2f;
+		hook.defaultHighlight = Engine.MakePrefab("Hook Indicator");
+		GameObject arrow = Child(hook.defaultHighlight, "Arrow");
+		arrow.tag = "HookIndicator";
+		arrow.AddComponent<SpriteRenderer>();
+		arrow.AddComponent<ArrowIndicator>();
+
+		GameObject atk = Child(go, "Attacks");
+		atk.tag = "HitBox";
+		atk.layer = LayerMask.NameToLayer("Trigger");
+		BoxCollider2D atkCol = atk.AddComponent<BoxCollider2D>();
+		atkCol.isTrigger = true;
+		atkCol.offset = new Vector2(0.9f, 0);
+		atkCol.size = new Vector2(1.2f, 1.2f);
+		atkCol.enabled = false;
+		atk.AddComponent<Hitbox>().hitsPlayers = false;
+		atk.AddComponent<AttackController>().attacks = new[]
+		{
+			new AttackController.Attack { name = "Uppercut", button = 0, direction = AttackController.Direction.Up, damage = 2, knockback = new Vector2(0, 8), hitStop = 0.1f, useGlobalHitstop = false },
+			new AttackController.Attack { name = "Slash", button = 0, damage = 1, knockback = new Vector2(6, 2), hitStop = 0.1f, useGlobalHitstop = false, lunge = new Vector2(4, 0) },
+			new AttackController.Attack { name = "Burst", anim = "Burst Attack", button = 2, beatCost = 3, damage = 5 },
+		};
+		go.SetActive(true);
+		return p;
+	}
+
+	// A grounded enemy: body, collider, animator, hurtbox and the Enemy script on the Enemy layer.
+	public static Enemy Enemy(Vector2 pos, int health)
+	{
+		GameObject go = new GameObject("Grunt");
+		go.SetActive(false);
+		go.tag = "Enemy";
+		go.layer = LayerMask.NameToLayer("Enemy");
+		go.transform.position = pos;
+		go.AddComponent<Rigidbody2D>();
+		go.AddComponent<BoxCollider2D>().size = Vector2.one;
+		go.AddComponent<Animator>();
+		Hurtbox hurt = go.AddComponent<Hurtbox>();
+		hurt.health = health;
+		Enemy e = go.AddComponent<Enemy>();
+		e.hurtBox = hurt;
+		go.SetActive(true);
+		return e;
+	}
+
+	// An enemy attack's hitbox appearing over the target, as a swing's hitbox would.
+	public static Hitbox Strike(Vector2 pos, int damage)
+	{
+		GameObject go = new GameObject("Enemy Swing");
+		go.SetActive(false);
+		go.tag = "HitBox";
+		go.transform.position = pos;
+		go.AddComponent<Rigidbody2D>().isKinematic = true;
+		BoxCollider2D col = go.AddComponent<BoxCollider2D>();
+		col.isTrigger = true;
+		col.size = Vector2.one * 0.5f;
+		Hitbox hb = go.AddComponent<Hitbox>();
+		hb.damage = damage;
+		hb.hitsEnemies = false;
+		go.SetActive(true);
+		return hb;
+	}
+
+	// A loose body the hook can pull in and the player can hold.
+	public static PhysObject Crate(Vector2 pos)
+	{
+		GameObject go = new GameObject("Crate");
+		go.SetActive(false);
+		go.tag = "PhysObject";
+		go.layer = LayerMask.NameToLayer("PhysObject");
+		go.transform.position = pos;
+		go.AddComponent<Rigidbody2D>();
+		go.AddComponent<BoxCollider2D>().size = Vector2.one * 0.8f;
+		PhysObject phys = go.AddComponent<PhysObject>();
+		phys.hookable = phys.grabbable = phys.launchable = true;
+		go.SetActive(true);
+		return phys;
+	}
+
+	// The beat spawner with its orb prefab: a holder, the orb body that homes in, and its pickup trigger.
+	public static void BeatSpawner(int beatAmount)
+	{
+		GameObject holder = Engine.MakePrefab("Beat");
+		GameObject orb = Child(holder, "Orb");
+		Rigidbody2D rb = orb.AddComponent<Rigidbody2D>();
+		CircleCollider2D col = orb.AddComponent<CircleCollider2D>();
+		col.radius = 0.2f;
+		BeatOrb beat = orb.AddComponent<BeatOrb>();
+		beat.rb = rb;
+		beat.col = col;
+		beat.beatAmount = beatAmount;
+		beat.homingDelay = 0.2f;
+		beat.homingRange = new Vector2(6, 0);
+		beat.homingCurve = AnimationCurve.Linear(0, 1, 1, 1);
+		beat.homingSpeed = 10;
+		beat.deathTimer = 10;
+		Child(orb, "Pickup").AddComponent<CircleCollider2D>().isTrigger = true;
+		new GameObject("Beat Spawner").AddComponent<global::BeatSpawner>().beatPrefab = holder;
+	}
+
+	static Image Bar(GameObject parent, string name)
+	{
+		Image img = Child(parent, name).AddComponent<Image>();
+		img.material = new Material();
+		return img;
+	}
+
+	// The HUD: the health bar's four images and the beat bar's segment images.
+	public static Image[] Hud()
+	{
+		GameObject health = new GameObject("Health Bar");
+		health.SetActive(false);
+		Image current = Bar(health, "Current");
+		Image anim = Bar(health, "Anim");
+		Bar(health, "Background");
+		Bar(health, "Flash");
+		health.AddComponent<PlayerHealthBar>();
+		health.SetActive(true);
+
+		GameObject beat = new GameObject("Beat Bar");
+		Bar(beat, "Frame");
+		Image seg0 = Bar(beat, "Beat_0");
+		Image seg1 = Bar(beat, "Beat_1");
+		Bar(beat, "Beat_2");
+		beat.AddComponent<PlayerBeatBar>();
+		return new[] { current, anim, seg0, seg1 };
+	}
+
+	// The GameManager as the splash scene holds it: mixer and the level transition prefab.
+	public static GameManager Game()
+	{
+		GameObject go = new GameObject("GameManager");
+		go.SetActive(false);
+		GameManager gm = go.AddComponent<GameManager>();
+		gm.audioMixer = new AudioMixer { name = "MainMixer" };
+		gm.audioMixer.outputAudioMixerGroup = gm.audioMixer.AddGroup("Master");
+		gm.audioMixer.AddGroup("Effects");
+		GameObject prefab = Engine.MakePrefab("LevelTransition");
+		prefab.AddComponent<Animator>();
+		prefab.AddComponent<LevelTransition>();
+		GameObject effects = Child(prefab, "PostProcessing");
+		effects.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>();
+		effects.SetActive(false);
+		gm.levelTransition = prefab;
+		go.SetActive(true);
+		return gm;
+	}
+
+	// A zone: a trigger box on the Trigger layer.
+	public static T Zone<T>(string name, Vector2 center, Vector2 size) where T : Component
+	{
+		GameObject go = Box(name, center, size, "Trigger");
+		go.SetActive(false);
+		go.GetComponent<BoxCollider2D>().isTrigger = true;
+		T zone = go.AddComponent<T>();
+		return zone;
+	}
+
+	public static void Press(KeyCode key, int frames = 1)
+	{
+		Input.SetKey(key, true);
+		Engine.Step();
+		for (int i = 1; i < frames; i++) Engine.Step();
+		Input.SetKey(key, false);
+		Engine.Step();
+	}
+}
+
+public class PlayerTests : GameTest
+{
+	// Job 1: held right runs the player right on the floor, a jump leaves the ground and lands, a wall stops it.
+	[Fact]
+	public void RunsJumpsLandsAndStopsAtAWall()
+	{
+		PlayerScene.Level();
+		PlayerScene.Box("Wall", new Vector2(6, 2), new Vector2(1, 6));
+		Player player = PlayerScene.Player(new Vector2(0, 0.81f));
+		Step(10);
+		Assert.True(player.CheckPosState(Player.PositionState.Grounded));
+
+		Input.SetKey(KeyCode.D, true);
+		Step(20);
+		Assert.True(player.transform.position.x > 0.5f);
+		Assert.True(player.CheckActState(Player.ActionState.Moving));
+		Input.SetKey(KeyCode.D, false);
+
+		float x = player.transform.position.x;
+		PlayerScene.Press(KeyCode.Space, 10);
+		Assert.True(player.transform.position.y > 1.3f);
+		Assert.True(player.CheckPosState(Player.PositionState.InAir));
+		Step(90);
+		Assert.True(player.CheckPosState(Player.PositionState.Grounded));
+		Assert.InRange(player.transform.position.y, 0.75f, 0.9f);
+
+		Input.SetKey(KeyCode.D, true);
+		Step(150);
+		Assert.InRange(player.transform.position.x, 4.5f, 5.1f);
+		Assert.True(player.transform.position.x > x);
+	}
+
+	// Job 2: the attack button starts an attack whose hitbox damages the enemy's hurtbox with knockback and
+	// hit-stop; the clip's events end it, and a second attack brings the enemy to zero health and it dies.
+	[Fact]
+	public void AttackDamagesKnocksBackAndKillsAnEnemy()
+	{
+		PlayerScene.Level();
+		Player player = PlayerScene.Player(new Vector2(0, 0.81f));
+		Enemy enemy = PlayerScene.Enemy(new Vector2(1.2f, 0.5f), 2);
+		Step(5);
+
+		Input.SetKey(KeyCode.K, true);
+		Step();
+		Assert.True(player.CheckActState(Player.ActionState.Attacking));
+		Assert.Equal("Slash", player.GetAtkCon().GetActiveAttackInfo().name);
+		Assert.True(player.anim.GetCurrentAnimatorStateInfo(0).IsName("Slash"));
+		Step(2);
+		Assert.Equal(1, enemy.hurtBox.health);
+		Assert.True(enemy.GetHitStop());
+		Assert.True(player.GetHitStop());
+		Assert.Equal(1, player.comboCounter);
+		Step(10);
+		Assert.True(enemy.transform.position.x > 1.3f);
+
+		player.StartRecovery();
+		Assert.True(player.GetAtkCon().CanInterupt());
+		player.EndAttack();
+		Assert.True(player.CheckActState(Player.ActionState.Idle));
+		Input.SetKey(KeyCode.K, false);
+		Step(3);
+
+		enemy.transform.position = new Vector3(1.2f, 0.5f, 0);
+		Input.SetKey(KeyCode.K, true);
+		Step(3);
+		Assert.Equal(0, enemy.hurtBox.health);
+		Assert.True(enemy == null);
+	}
+
+	// Job 3: a hit that lands during a dodge passes through, adds the dodge beat and a global hit-stop.
+	[Fact]
+	public void DodgeLetsAHitPassAndAddsBeat()
+	{
+		PlayerScene.Level();
+		Player player = PlayerScene.Player(new Vector2(0, 0.81f));
+		Step(5);
+
+		PlayerScene.Press(KeyCode.LeftShift);
+		Assert.True(player.GetDodging());
+		PlayerScene.Strike(player.transform.position, 3);
+		Step(2);
+		Assert.Equal(10, player.hurtBox.health);
+		Assert.True(player.GetDodgeActive());
+		Assert.Equal(player.dodgeBeat, player.beatMeter);
+		Assert.True(Time.timeScale < 1f);
+		Step(60);
+		Assert.False(player.GetDodging());
+		Assert.Equal(10, player.hurtBox.health);
+	}
+
+	// Job 4: aiming the hook at a light body locks onto it; the hook pulls it in and the player grabs
+	// it; a second press aims the throw and the clip's Throw event launches it.
+	[Fact]
+	public void HookPullsInAndGrabsABodyAndAThrowLaunchesIt()
+	{
+		PlayerScene.Level();
+		Player player = PlayerScene.Player(new Vector2(0, 0.81f));
+		PhysObject crate = PlayerScene.Crate(new Vector2(5, 0.4f));
+		Step(5);
+
+		Input.SetKey(KeyCode.L, true);
+		Step();
+		Assert.True(player.CheckActState(Player.ActionState.Aiming));
+		Assert.Equal(0.2f, Time.timeScale, 3);
+		Input.SetKey(KeyCode.D, true);
+		Step(16);
+		Input.SetKey(KeyCode.D, false);
+		Assert.Equal(crate, player.GetCursor().GetLockTar());
+		Input.SetKey(KeyCode.L, false);
+		Step();
+		Assert.True(player.GetHook().GetActive());
+		Assert.Equal(1f, Time.timeScale);
+
+		for (int i = 0; i < 120 && !player.GetIsGrabbing(); i++) Step();
+		Assert.True(player.GetIsGrabbing());
+		Assert.Equal(crate, player.GetGrabTar());
+		Assert.False(player.GetHook().GetActive());
+		Assert.True(crate.GetComponent<FixedJoint2D>() != null);
+
+		Input.SetKey(KeyCode.L, true);
+		Step();
+		Assert.True(player.CheckActState(Player.ActionState.Aiming));
+		Assert.True(player.GetCursor().useArrow);
+		Input.SetKey(KeyCode.D, true);
+		Step(40);
+		Input.SetKey(KeyCode.D, false);
+		Input.SetKey(KeyCode.L, false);
+		Step(10);
+		Assert.False(player.CheckActState(Player.ActionState.Aiming));
+		Assert.True(player.anim.GetBool("Throw"));
+		player.Throw();
+		Assert.False(player.GetIsGrabbing());
+		Assert.True(crate.GetRB().velocity.x > 15f);
+		Assert.True(crate.GetCol().enabled);
+		Step(2);
+		Assert.True(crate.GetComponent<FixedJoint2D>() == null);
+	}
+
+	// Job 4: hooking an anchor reels the player to it and launches the player on past it.
+	[Fact]
+	public void HookingAnAnchorLaunchesThePlayer()
+	{
+		PlayerScene.Level();
+		Player player = PlayerScene.Player(new Vector2(0, 0.81f));
+		GameObject go = new GameObject("Anchor");
+		go.SetActive(false);
+		go.tag = "Anchor";
+		go.transform.position = new Vector2(0, 6);
+		go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Static;
+		CircleCollider2D ring = go.AddComponent<CircleCollider2D>();
+		ring.radius = 0.3f;
+		ring.isTrigger = true;
+		go.AddComponent<Anchor>().hookable = true;
+		go.SetActive(true);
+		Step(5);
+
+		Input.SetKey(KeyCode.L, true);
+		Input.SetKey(KeyCode.W, true);
+		Step(20);
+		Input.SetKey(KeyCode.W, false);
+		Input.SetKey(KeyCode.L, false);
+		Step();
+		Assert.Equal(go.GetComponent<Anchor>(), player.GetHookTar());
+
+		float top = 0f;
+		for (int i = 0; i < 90; i++)
+		{
+			Step();
+			top = Mathf.Max(top, player.transform.position.y);
+		}
+		Assert.False(player.GetHook().GetActive());
+		Assert.True(top > 7f);
+	}
+
+	// Job 5: a defeated enemy drops beat orbs that home in and add beat; holding heal spends a beat
+	// segment for health every beatHealTime; the HUD's health and beat bars follow.
+	[Fact]
+	public void BeatOrbsAddBeatAndHoldingHealSpendsItForHealth()
+	{
+		PlayerScene.Level();
+		PlayerScene.BeatSpawner(10);
+		Player player = PlayerScene.Player(new Vector2(0, 0.81f));
+		Image[] hud = PlayerScene.Hud();
+		Enemy enemy = PlayerScene.Enemy(new Vector2(1.2f, 0.5f), 1);
+		enemy.hurtBox.beatOnDestroy = 3;
+		Step(5);
+
+		PlayerScene.Press(KeyCode.K);
+		Step(2);
+		Assert.True(enemy == null);
+		player.EndAttack();
+		Step(60);
+		Assert.Equal(30, player.beatMeter);
+		Assert.Empty(Object.FindObjectsOfType<BeatOrb>());
+		Assert.Equal(1f, hud[2].material.GetFloat("_CutoffPerc"));
+		Assert.Equal(0.5f, hud[3].material.GetFloat("_CutoffPerc"), 3);
+
+		PlayerScene.Strike(player.transform.position, 3);
+		Step(2);
+		Assert.Equal(7, player.hurtBox.health);
+		Assert.Equal(0.7f, hud[0].material.GetFloat("_CutoffPerc"), 3);
+		Step(40);
+		Assert.Equal(0.7f, hud[1].material.GetFloat("_CutoffPerc"), 3);
+		Assert.True(player.CheckActState(Player.ActionState.Idle));
+
+		Input.SetKey(KeyCode.H, true);
+		Step(60);
+		Assert.True(player.anim.GetBool("Healing"));
+		Assert.Equal(7, player.hurtBox.health);
+		Step(65);
+		Assert.Equal(8, player.hurtBox.health);
+		Assert.Equal(10, player.beatMeter);
+		Input.SetKey(KeyCode.H, false);
+		Step(20);
+		Assert.False(player.anim.GetBool("Healing"));
+		Assert.Equal(0.8f, hud[0].material.GetFloat("_CutoffPerc"), 3);
+		Assert.Equal(0.5f, hud[2].material.GetFloat("_CutoffPerc"), 3);
+	}
+
+	// Job 6: hits lower health; at zero the player dies, is held frozen for deathWait and the scene
+	// reloads through GameManager.ResetScene.
+	[Fact]
+	public void PlayerDiesAtZeroHealthAndTheSceneReloads()
+	{
+		SceneManager.LoadScene("Factory");
+		Step();
+		PlayerScene.Game();
+		PlayerScene.Level();
+		Player player = PlayerScene.Player(new Vector2(0, 0.81f), 3);
+		Step(5);
+		Assert.Equal(3, player.hurtBox.GetMaxHealth());
+
+		PlayerScene.Strike(player.transform.position, 1);
+		Step(2);
+		Assert.Equal(2, player.hurtBox.health);
+		Assert.True(player.CheckActState(Player.ActionState.Hurt));
+		Step(100);
+		PlayerScene.Strike(player.transform.position, 2);
+		Step(2);
+		Assert.Equal(0, player.hurtBox.health);
+		Assert.True(player.anim.GetCurrentAnimatorStateInfo(0).IsName("Death"));
+		Assert.True(player.GetRespawning());
+		Assert.True(LevelManager.diedInLevel);
+		Assert.False(LevelTransition.transitionActive);
+
+		Step(100);
+		LevelTransition transition = Object.FindObjectOfType<LevelTransition>();
+		Assert.True(LevelTransition.transitionActive);
+		transition.SetLoadEmpty();
+		for (int i = 0; i < 300 && LevelTransition.transitionActive; i++) Step();
+		Assert.Equal("Factory", SceneManager.GetActiveScene().name);
+		Assert.True(player == null);
+	}
+
+	// Job 7: a conveyor carries a body along, a magnet-mode force zone lifts a magnetic body and holds
+	// it at its face, and a magnet zone pulls one up until it sticks to the magnet.
+	[Fact]
+	public void ForceAndMagnetZonesMoveBodies()
+	{
+		PlayerScene.Level();
+		PlayerScene.Player(new Vector2(-20, 0.81f));
+		ForceZone belt = PlayerScene.Zone<ForceZone>("Belt", new Vector2(0, 0.5f), new Vector2(6, 1));
+		belt.isActive = true;
+		belt.speed = 3;
+		belt.gameObject.SetActive(true);
+		PhysObject carried = PlayerScene.Crate(new Vector2(-2, 0.4f));
+
+		ForceZone lift = PlayerScene.Zone<ForceZone>("Lift", new Vector2(8, 2), new Vector2(2, 4));
+		lift.isActive = true;
+		lift.zoneType = ForceZone.ZoneType.MagnetZone;
+		lift.dir = Vector2.up;
+		lift.speed = 0.5f;
+		lift.strengthFalloff = AnimationCurve.Linear(0, 1, 1, 1);
+		lift.gameObject.SetActive(true);
+		PhysObject lifted = PlayerScene.Crate(new Vector2(8, 0.4f));
+		lifted.magnetic = true;
+
+		MagnetZone magnetZone = PlayerScene.Zone<MagnetZone>("Magnet Zone", new Vector2(14, 2), new Vector2(2, 4));
+		magnetZone.magnet = PlayerScene.Box("Magnet", new Vector2(14, 4.25f), new Vector2(2, 0.5f)).GetComponent<Collider2D>();
+		magnetZone.speed = 600;
+		magnetZone.pullCurve = AnimationCurve.Linear(0, 1, 1, 1);
+		magnetZone.gameObject.SetActive(true);
+		PhysObject stuck = PlayerScene.Crate(new Vector2(14, 0.4f));
+		stuck.magnetic = true;
+
+		Step(30);
+		Assert.InRange(carried.transform.position.x, -1.5f, -0.5f);
+		Step(60);
+		Assert.True(carried.transform.position.x > 1f);
+		Assert.Equal(lift.transform, lifted.transform.parent);
+		Assert.True(lifted.GetHoldVel());
+		float y = lifted.transform.position.y;
+		Assert.True(y > 3f);
+		Assert.Equal(magnetZone.transform, stuck.transform.parent);
+		Assert.True(stuck.GetRB().isKinematic);
+		Step(30);
+		Assert.Equal(y, lifted.transform.position.y, 2);
+		Assert.True(carried.transform.position.x > 3f);
+	}
+
+	// Job 7: a rope builds its chain of segments between its ends, and a spawned body starts with a
+	// random velocity within its spread.
+	[Fact]
+	public void RopeBuildsItsSegmentsAndSpawnVelLaunchesABody()
+	{
+		PlayerScene.Level();
+		PlayerScene.Player(new Vector2(-20, 0.81f));
+		GameObject ropeGo = new GameObject("Rope");
+		ropeGo.SetActive(false);
+		ropeGo.transform.position = new Vector2(0, 5);
+		ropeGo.AddComponent<LineRenderer>();
+		Rope rope = ropeGo.AddComponent<Rope>();
+		rope.startTar = new GameObject("Rope Start");
+		rope.startTar.transform.position = new Vector2(-3, 5);
+		rope.startNodeLocked = true;
+		rope.endTar = new GameObject("Rope End");
+		rope.endTar.transform.position = new Vector2(3, 5);
+		rope.segmentSize = new Vector2(0.2f, 1f);
+		ropeGo.SetActive(true);
+
+		GameObject prefab = Engine.MakePrefab("Debris");
+		prefab.AddComponent<Rigidbody2D>().gravityScale = 0;
+		SpawnVel spawn = prefab.AddComponent<SpawnVel>();
+		spawn.spawnVel = new Vector2(5, 0);
+		spawn.forceRand = 0.2f;
+		spawn.dirRand = 0.1f;
+		Rigidbody2D debris = Object.Instantiate(prefab, new Vector2(10, 5), Quaternion.identity).GetComponent<Rigidbody2D>();
+		Step(2);
+
+		Rigidbody2D[] segs = ropeGo.GetComponentsInChildren<Rigidbody2D>();
+		Assert.Equal(5, segs.Length);
+		Assert.Equal(new Vector2(-3, 5), (Vector2)segs[0].GetComponent<HingeJoint2D>().connectedAnchor);
+		for (int i = 1; i < segs.Length; i++)
+		{
+			Assert.Equal(segs[i - 1], segs[i].GetComponent<HingeJoint2D>().connectedBody);
+			Assert.Equal(LayerMask.NameToLayer("Rope"), segs[i].gameObject.layer);
+		}
+
+		Assert.InRange(debris.velocity.magnitude, 4f, 6f);
+		Assert.InRange(Vector2.Angle(Vector2.right, debris.velocity), 0f, 18.01f);
+		Assert.True(debris.GetComponent<SpawnVel>() == null);
+		Assert.True(prefab.GetComponent<SpawnVel>() != null);
+	}
+
+	// The attack rules: the stick picks the attack, an attack can't be restarted or jumped out of
+	// before its recovery, the air lunge is used once per air time, landing ends an air attack, and
+	// a beat-cost attack needs its segments.
+	[Fact]
+	public void AttackChoiceInterruptLungeAndBeatCostRules()
+	{
+		PlayerScene.Level();
+		Player player = PlayerScene.Player(new Vector2(0, 0.81f));
+		AttackController atk = player.GetAtkCon();
+		Step(5);
+
+		Input.SetKey(KeyCode.W, true);
+		PlayerScene.Press(KeyCode.K);
+		Input.SetKey(KeyCode.W, false);
+		Assert.Equal("Uppercut", atk.GetActiveAttackInfo().name);
+		PlayerScene.Press(KeyCode.K);
+		Assert.Equal("Uppercut", atk.GetActiveAttackInfo().name);
+		PlayerScene.Press(KeyCode.Space);
+		Assert.True(player.CheckActState(Player.ActionState.Attacking));
+		Assert.True(player.CheckPosState(Player.PositionState.Grounded));
+
+		player.StartRecovery();
+		PlayerScene.Press(KeyCode.Space);
+		Assert.False(atk.GetActive());
+		Assert.True(player.CheckActState(Player.ActionState.Jumping));
+
+		player.transform.position = new Vector3(0, 8, 0);
+		Step(3);
+		PlayerScene.Press(KeyCode.K);
+		Assert.Equal("Slash", atk.GetActiveAttackInfo().name);
+		Assert.InRange(player.GetRB().velocity.x, 3.9f, 4f);
+		Assert.InRange(player.GetRB().velocity.y, -0.5f, 0f);
+		player.EndAttack();
+		Assert.True(player.CheckActState(Player.ActionState.Falling));
+		Step(5);
+		PlayerScene.Press(KeyCode.K);
+		Assert.Equal("Slash", atk.GetActiveAttackInfo().name);
+		Assert.True(player.GetRB().velocity.y < -0.6f);
+		for (int i = 0; i < 120 && atk.GetActive(); i++) Step();
+		Assert.False(atk.GetActive());
+		Step(3);
+		Assert.True(player.CheckPosState(Player.PositionState.Grounded));
+		Assert.True(player.CheckActState(Player.ActionState.Idle));
+		player.transform.position = new Vector3(0, 8, 0);
+		Step(8);
+		PlayerScene.Press(KeyCode.K);
+		Assert.InRange(player.GetRB().velocity.y, -0.5f, 0f);
+		for (int i = 0; i < 120 && atk.GetActive(); i++) Step();
+		Step(3);
+
+		player.AddBeat(50);
+		PlayerScene.Press(KeyCode.Q);
+		Assert.False(atk.GetActive());
+		Assert.Equal(50, player.beatMeter);
+		player.AddBeat(20);
+		PlayerScene.Press(KeyCode.Q);
+		Assert.Equal("Burst", atk.GetActiveAttackInfo().name);
+		Assert.True(player.anim.GetCurrentAnimatorStateInfo(0).IsName("Burst Attack"));
+		Assert.Equal(10, player.beatMeter);
+	}
+
+	// The aim cursor moves at its own speed in unscaled time while aiming slows the game, stays
+	// within the hook's reach, and the hook fires on its own once the aim time runs out.
+	[Fact]
+	public void AimCursorMovesInUnscaledTimeWithinRangeAndTheHookFiresWhenAimTimeEnds()
+	{
+		PlayerScene.Level();
+		Player player = PlayerScene.Player(new Vector2(0, 0.81f));
+		player.GetHook().maxDist = 6;
+		Step(5);
+
+		Input.SetKey(KeyCode.L, true);
+		Step();
+		Cursor cursor = player.GetCursor();
+		float x = cursor.transform.position.x;
+		Input.SetKey(KeyCode.D, true);
+		Step(20);
+		Assert.Equal(0.2f, Time.timeScale, 3);
+		Assert.InRange(cursor.transform.position.x - x, 4.9f, 5.1f);
+		Step(40);
+		Assert.Equal(6f, cursor.transform.position.x - player.transform.position.x, 2);
+		Input.SetKey(KeyCode.D, false);
+		Assert.True(cursor.DirTo(player.transform.position).x > 0.99f);
+
+		Step(80);
+		Assert.True(player.GetHook().GetActive());
+		Assert.False(player.CheckActState(Player.ActionState.Aiming));
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(cursor == null);
+	}
+
+	// The dodge rules: a hit lands when the dodge isn't ready or the hitbox can't be dodged, and a
+	// dodged attacker stays harmless only while it still overlaps the player.
+	[Fact]
+	public void DodgeNeedsReadinessAndADodgeableHitAndForgetsAttackersThatLeave()
+	{
+		PlayerScene.Level();
+		Player player = PlayerScene.Player(new Vector2(0, 0.81f));
+		Step(5);
+
+		player.dodgeReady = false;
+		PlayerScene.Press(KeyCode.LeftShift);
+		Assert.True(player.GetDodging());
+		Hitbox first = PlayerScene.Strike(player.transform.position, 1);
+		Step(2);
+		Assert.Equal(9, player.hurtBox.health);
+		Object.Destroy(first.gameObject);
+		Step(120);
+
+		player.dodgeReady = true;
+		PlayerScene.Press(KeyCode.LeftShift);
+		Hitbox heavy = PlayerScene.Strike(player.transform.position, 1);
+		heavy.dodgeable = false;
+		Step(2);
+		Assert.Equal(8, player.hurtBox.health);
+		Object.Destroy(heavy.gameObject);
+		Step(120);
+
+		PlayerScene.Press(KeyCode.LeftShift);
+		Hitbox swing = PlayerScene.Strike(player.transform.position, 1);
+		swing.onlyHitOnce = false;
+		Step(60);
+		Assert.False(player.GetDodging());
+		Assert.Equal(8, player.hurtBox.health);
+		swing.transform.position += Vector3.right * 5;
+		Step(3);
+		swing.transform.position -= Vector3.right * 5;
+		Step(3);
+		Assert.True(player.hurtBox.health < 8);
+	}
+
+	// The heal rules: nothing happens without a full beat segment or at full health, and letting go
+	// before beatHealTime restarts the count.
+	[Fact]
+	public void HealNeedsAFullSegmentAndMissingHealthAndRestartsWhenReleased()
+	{
+		PlayerScene.Level();
+		Player player = PlayerScene.Player(new Vector2(0, 0.81f));
+		Step(5);
+
+		player.AddBeat(40);
+		Input.SetKey(KeyCode.H, true);
+		Step(130);
+		Assert.Equal(10, player.hurtBox.health);
+		Assert.Equal(40, player.beatMeter);
+		Assert.False(player.anim.GetBool("Healing"));
+		Input.SetKey(KeyCode.H, false);
+
+		PlayerScene.Strike(player.transform.position, 2);
+		Step(40);
+		player.beatMeter = 19;
+		Input.SetKey(KeyCode.H, true);
+		Step(130);
+		Assert.Equal(8, player.hurtBox.health);
+		Input.SetKey(KeyCode.H, false);
+
+		player.AddBeat(21);
+		Input.SetKey(KeyCode.H, true);
+		Step(90);
+		Input.SetKey(KeyCode.H, false);
+		Step();
+		Input.SetKey(KeyCode.H, true);
+		Step(90);
+		Assert.Equal(8, player.hurtBox.health);
+		Step(40);
+		Assert.Equal(9, player.hurtBox.health);
+		Assert.Equal(20, player.beatMeter);
+	}
+}
