@@ -21,7 +21,7 @@ public class DialogueBoxHandler : MonoBehaviour
     private bool triggerNotebookNotificationOnClose = false;
     private string unlockedClueName = string.Empty;
     //Text items being written into script
-    private string currentSentence = string.Empty;
+    private string currentSentence = null;
     private Sentence currentSentenceObject;
     private int sentenceLetterIndex = 0;
     private int boxTextLetterIndex = 0;
@@ -1000,6 +1000,7 @@ public class DialogueBoxHandler : MonoBehaviour
         {
             if (box.portrait != null && sentenceInformation.portrait != string.Empty)
             {
+                string portraitName = sentenceInformation.portrait;
                 //Radio Material Handling
                 if (sentenceInformation.portrait.Contains("radio"))
                 {
@@ -1007,14 +1008,14 @@ public class DialogueBoxHandler : MonoBehaviour
 
                     //Shave off the radio token
                     string[] specials = sentenceInformation.portrait.Split(' ');
-                    // The sentence's portrait string is rewritten in place with every token
-                    // containing "radio" taken out.
-                    sentenceInformation.portrait = string.Empty;
+                    // The sprite name is the portrait with every token containing "radio" taken
+                    // out; the sentence keeps its tag for the next time it is shown.
+                    portraitName = string.Empty;
                     for (int i = 0; i < specials.Length; i++)
                     {
                         if (!specials[i].Contains("radio"))
                         {
-                            sentenceInformation.portrait += specials[i] + ((i != specials.Length - 1) ? " " : string.Empty);
+                            portraitName += specials[i] + ((i != specials.Length - 1) ? " " : string.Empty);
                         }
                     }
 
@@ -1025,7 +1026,7 @@ public class DialogueBoxHandler : MonoBehaviour
                 }
 
                 // Boxes that are not full screen use the "_small" version of the sprite.
-                box.portrait.sprite = Tools.LoadSprite(sentenceInformation.portrait + "_small", box.imagePath, DialogueHandler.instance.loadedSprites);
+                box.portrait.sprite = Tools.LoadSprite(portraitName + "_small", box.imagePath, DialogueHandler.instance.loadedSprites);
             }
         }
     }

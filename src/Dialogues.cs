@@ -26,14 +26,15 @@ public class Dialogues
     }
 
     /// <summary>
-    /// The "unlock:" variables the sentences set, and their "update:" variables when includeUpdates.
+    /// The "unlock:" and "update:" variables the sentences set, and every other variable they set
+    /// when allVariables.
     /// </summary>
-    public List<string> GetAllUnlocks(bool includeUpdates)
+    public List<string> GetAllUnlocks(bool allVariables)
     {
         List<string> unlocks = new List<string>();
         foreach (Sentence s in sentences)
         {
-            if (s.onBool != null && (s.onBool.StartsWith("unlock:") || (includeUpdates && s.onBool.StartsWith("update:"))))
+            if (s.onBool != null && (allVariables || s.onBool.StartsWith("unlock:") || s.onBool.StartsWith("update:")))
             {
                 unlocks.Add(s.onBool);
             }

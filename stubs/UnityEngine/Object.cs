@@ -249,7 +249,13 @@ namespace UnityEngine
         {
             for (Type t = type; t != null && t != typeof(Object) && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
                 foreach (FieldInfo f in Fields(t))
-                    f.SetValue(dst, CopyValue(f.GetValue(src), map));
+                {
+                    object value = f.GetValue(src), copy = CopyValue(value, map);
+                    // A plain class Unity doesn't serialize is not copied: the clone keeps its own new value.
+                    if (copy != null && copy == value && !(value is Object) && !(value is string) && !value.GetType().IsValueType)
+                        continue;
+                    f.SetValue(dst, copy);
+                }
         }
 
         // Value types holding references (other than strings) need a field-by-field copy.
