@@ -51,6 +51,8 @@ public static class Program
         gm.audioMixer.AddGroup("Music");
         gm.audioMixer.AddGroup("Effects");
         gm.audioMixer.AddSnapshot("Default");
+        gm.audioMixer.AddSnapshot("In Pause");
+        gm.audioMixer.AddSnapshot("In Dialogue");
         gm.levelTransition = MakeLevelTransition();
         return gmObject;
     }

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// One enemy of a wave: the prefab (by its root Hurtbox), the spawner effect played as it appears,
 /// and whether the wave waits for it to be defeated.

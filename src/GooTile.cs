@@ -10,7 +10,6 @@ public class GooTile : MonoBehaviour
     private SpreadDir spreadDir;
     private GooSplat splatHolder;
     private float lifeTime;
-    private bool endTile;
 
     public void Initialize(int inGooID, SpreadDir inSpreadDir, GooSplat holder, float inLifeTime)
     {
@@ -49,8 +48,8 @@ public class GooTile : MonoBehaviour
         return spreadDir;
     }
 
+    // No tile behaviour reads the end mark.
     public void SetEndTile(bool isEnd)
     {
-        endTile = isEnd;
     }
 }

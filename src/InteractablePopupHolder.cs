@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class InteractablePopupHolder : MonoBehaviour
 {
-    public enum PopupType { Interact, NPC, Checkpoint, Door }
+    public enum PopupType { Interact, NPC }
 
     [System.Serializable]
     public class PopupPrefab

@@ -1,4 +1,4 @@
 /// <summary>
 /// Which way a slider fills or a motion button cycles.
 /// </summary>
-public enum MotionDirection { LeftRight, RightLeft, TopBottom, BottomTop }
+public enum MotionDirection { LeftRight, RightLeft }

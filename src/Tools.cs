@@ -242,11 +242,11 @@ public static class Tools
         Debug.DrawLine(position + new Vector3(-h, h), position + new Vector3(h, -h), color, duration);
     }
 
-    public static void DrawCross(Vector3 position, float size, Color color, float duration = 0f)
+    public static void DrawCross(Vector3 position, float size, Color color)
     {
         float h = size / 2f;
-        Debug.DrawLine(position + Vector3.left * h, position + Vector3.right * h, color, duration);
-        Debug.DrawLine(position + Vector3.down * h, position + Vector3.up * h, color, duration);
+        Debug.DrawLine(position + Vector3.left * h, position + Vector3.right * h, color);
+        Debug.DrawLine(position + Vector3.down * h, position + Vector3.up * h, color);
     }
 
     public static void DrawCircle(Vector3 center, float radius, Color color, float duration = 0f)

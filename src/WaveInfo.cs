@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// One wave of an EventWave: its enemies in spawn order and an optional dialogue XML loaded
 /// before they spawn.

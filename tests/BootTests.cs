@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.PostProcessing;
@@ -9,19 +8,6 @@ using Xunit;
 // The start, the save, scene changes, text, audio, level control and achievements.
 public class BootTests : GameTest
 {
-	static GameObject MakeGameManagerObject()
-	{
-		return Program.MakeGameManagerObject();
-	}
-
-	static GameManager StartGameManager()
-	{
-		Step();
-		GameObject go = MakeGameManagerObject();
-		go.SetActive(true);
-		return GameManager.instance;
-	}
-
 	[Fact]
 	public void SplashInitializesTheGameAndActivatesTheMainMenu()
 	{
@@ -64,7 +50,7 @@ public class BootTests : GameTest
 	[Fact]
 	public void TransitionLoadsTheSceneAndSaves()
 	{
-		GameManager gm = StartGameManager();
+		GameManager gm = Scene.Game();
 		SaveManager.Set("marker", 7);
 		gm.CreateTransition("X");
 		Step();
@@ -92,7 +78,7 @@ public class BootTests : GameTest
 	{
 		SaveManager.Set("SettingsLanguage", (int)Language.French);
 		SaveManager.SaveFile(false);
-		StartGameManager();
+		Scene.Game();
 		GameObject label = new GameObject("Label");
 		label.AddComponent<Text>().text = "Exit";
 		label.AddComponent<LocalizedText>();
@@ -109,7 +95,7 @@ public class BootTests : GameTest
 	[Fact]
 	public void MusicCrossfadesAndSoundsPlayAndStop()
 	{
-		GameManager gm = StartGameManager();
+		GameManager gm = Scene.Game();
 		MusicManager.Play("SongA");
 		Step();
 		Assert.Equal("SongA", MusicManager.GetActiveSong());
@@ -154,11 +140,7 @@ public class BootTests : GameTest
 	public void LevelManagerPausesHitStopsAndTimes()
 	{
 		Step();
-		GameObject menus = new GameObject("Menus");
-		menus.AddComponent<Camera>();
-		GameObject menuController = new GameObject("MenuController");
-		menuController.transform.SetParent(menus.transform);
-		menuController.AddComponent<MenuController>();
+		Scene.Menus();
 		LevelManager level = new GameObject("LevelManager").AddComponent<LevelManager>();
 		Step();
 
@@ -187,8 +169,7 @@ public class BootTests : GameTest
 	[Fact]
 	public void UnlockingAnAchievementSavesAndQueuesIt()
 	{
-		AchievementsManager manager = new GameObject("Achievements").AddComponent<AchievementsManager>();
-		manager.achievements = new[] { new Achievement { name = "Maitre" }, new Achievement { name = "Matchmaker" }, new Achievement { name = "Top Notch Agent" } };
+		AchievementsManager manager = Scene.Achievements("Maitre", "Matchmaker", "Top Notch Agent");
 
 		manager.UnlockAchievement("maitre");
 

@@ -8,11 +8,11 @@ public class BossTests : GameTest
 {
 	public BossTests()
 	{
-		EnemyScene.MainCamera(12);
-		EnemyScene.Floor();
-		EnemyScene.Box("Left Wall", new Vector2(-12.5f, 4), new Vector2(1, 8));
-		EnemyScene.Box("Right Wall", new Vector2(12.5f, 4), new Vector2(1, 8));
-		EnemyScene.HPBars();
+		Scene.MainCamera(12);
+		Scene.Floor();
+		Scene.Box("Left Wall", new Vector2(-12.5f, 4), new Vector2(1, 8));
+		Scene.Box("Right Wall", new Vector2(12.5f, 4), new Vector2(1, 8));
+		Scene.HPBars();
 	}
 
 	static RuntimeAnimatorController Controller(string name)
@@ -24,7 +24,7 @@ public class BossTests : GameTest
 
 	static Hitbox AttackHitbox(Component owner, string name)
 	{
-		GameObject go = EnemyScene.Child(owner.gameObject, name);
+		GameObject go = Scene.Child(owner.gameObject, name);
 		go.layer = owner.gameObject.layer;
 		BoxCollider2D col = go.AddComponent<BoxCollider2D>();
 		col.isTrigger = true;
@@ -39,11 +39,10 @@ public class BossTests : GameTest
 	[Fact]
 	public void TitanusWalksToAWallThrowsChangesStageAndDies()
 	{
-		EnemyScene.Player(new Vector2(-6, 0.8f));
-		GameObject bomb = EnemyScene.ProjectilePrefab("Titanus Bomb");
-		GameObject door = new GameObject("Exit Door");
-		door.SetActive(false);
-		Titanus t = EnemyScene.SceneActor<Titanus>("Titanus", 20, new Vector2(4, 1));
+		Scene.Player(new Vector2(-6, 0.8f));
+		GameObject bomb = Scene.ProjectilePrefab("Titanus Bomb");
+		GameObject door = Scene.Inactive("Exit Door");
+		Titanus t = Scene.Enemy<Titanus>(Scene.Inactive("Titanus", new Vector2(4, 1)), 20);
 		t.GetComponent<BoxCollider2D>().size = new Vector2(2, 2);
 		t.hurtBox.dontDestroyOnDeath = true;
 		t.moveSpeed = 4;
@@ -75,18 +74,18 @@ public class BossTests : GameTest
 
 		t.FacePlayer();
 		t.Throw(0);
-		GameObject thrown = EnemyScene.Named("Titanus Bomb(Clone)").Single();
+		GameObject thrown = Scene.Named("Titanus Bomb(Clone)").Single();
 		Assert.True(thrown.GetComponent<Rigidbody2D>().velocity.x > 0);
 
 		t.SetInvulnerableTitanus();
-		EnemyScene.Hit(t, 5);
+		Scene.Hit(t, 5);
 		Assert.Equal(20, t.hurtBox.GetHealth());
 		t.ChangeTitanusStage();
 		Assert.Same(t.behaviours[1], anim.runtimeAnimatorController);
-		EnemyScene.Hit(t, 5);
+		Scene.Hit(t, 5);
 		Assert.Equal(15, t.hurtBox.GetHealth());
 
-		EnemyScene.Hit(t, 15);
+		Scene.Hit(t, 15);
 		Assert.Same(t.behaviours[2], anim.runtimeAnimatorController);
 		t.ActivateExit();
 		Assert.True(door.activeSelf);
@@ -97,19 +96,19 @@ public class BossTests : GameTest
 
 	static HanchoHand Hand(Hancho hancho, string name, Vector2 localPos, bool bottom)
 	{
-		GameObject go = EnemyScene.Child(hancho.gameObject, name);
+		GameObject go = Scene.Child(hancho.gameObject, name);
 		go.transform.localPosition = localPos;
 		go.layer = LayerMask.NameToLayer("Enemy");
 		go.AddComponent<BoxCollider2D>().isTrigger = true;
 		go.AddComponent<Hurtbox>().health = 6;
 		go.AddComponent<Animator>();
 		HanchoHand hand = go.AddComponent<HanchoHand>();
-		hand.spineCon = EnemyScene.Child(go, "Spine").AddComponent<SpineController>();
+		hand.spineCon = Scene.Child(go, "Spine").AddComponent<SpineController>();
 		hand.isOnRight = localPos.x > 0;
 		if (bottom)
 		{
 			FollowObject grab = go.AddComponent<FollowObject>();
-			grab.target = EnemyScene.Child(go, "Grip");
+			grab.target = Scene.Child(go, "Grip");
 			grab.enabled = false;
 		}
 		return hand;
@@ -118,8 +117,8 @@ public class BossTests : GameTest
 	[Fact]
 	public void HanchoSwapsPhasesAttacksWithItsHandsAndDies()
 	{
-		Player player = EnemyScene.Player(new Vector2(0, 0.8f));
-		Hancho h = EnemyScene.SceneActor<Hancho>("Hancho", 20, new Vector2(0, 6));
+		Player player = Scene.Player(new Vector2(0, 0.8f));
+		Hancho h = Scene.Enemy<Hancho>(Scene.Inactive("Hancho", new Vector2(0, 6)), 20);
 		h.GetComponent<Rigidbody2D>().isKinematic = true;
 		h.stunThreshold = -1;
 		h.projectileSpeed = 6;
@@ -131,7 +130,7 @@ public class BossTests : GameTest
 		h.bottomRightHand = Hand(h, "Bottom Right", new Vector2(4, -3), true);
 		h.topLeftHand.fingerGunProjectile = Engine.MakePrefab("Finger Bullet");
 		h.topLeftHand.fingerGunProjectile.AddComponent<HanchoProjectileBehaviour>();
-		GameObject ball = EnemyScene.ProjectilePrefab("Bouncy Ball");
+		GameObject ball = Scene.ProjectilePrefab("Bouncy Ball");
 		FollowObject follow = ball.AddComponent<FollowObject>();
 		follow.physObject = ball.GetComponent<PhysObject>();
 		h.bottomLeftHand.bouncyBall = ball;
@@ -152,13 +151,13 @@ public class BossTests : GameTest
 		Assert.False(h.topRightHand.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Shoot"));
 
 		h.topLeftHand.Shoot();
-		GameObject bullet = EnemyScene.Named("Finger Bullet(Clone)").Single();
+		GameObject bullet = Scene.Named("Finger Bullet(Clone)").Single();
 		Vector3 start = bullet.transform.position;
 		Step(30);
 		Assert.Equal(3f, Vector3.Distance(start, bullet.transform.position), 1);
 
 		h.bottomLeftHand.SpawnBall();
-		GameObject spawned = EnemyScene.Named("Bouncy Ball(Clone)").Single();
+		GameObject spawned = Scene.Named("Bouncy Ball(Clone)").Single();
 		h.bottomLeftHand.transform.position += Vector3.right;
 		Step(3);
 		Assert.Equal(h.bottomLeftHand.transform.position.x, spawned.transform.position.x, 3);
@@ -180,32 +179,29 @@ public class BossTests : GameTest
 		Assert.True(player.hurtBox.GetHealth() < before);
 
 		Hurtbox handHurt = h.topRightHand.GetComponent<Hurtbox>();
-		EnemyScene.Hit(h.topRightHand, 4);
+		Scene.Hit(h.topRightHand, 4);
 		Assert.Equal(2, handHurt.GetHealth());
 		h.topRightHand.EndStun();
 		Assert.Equal(6, handHurt.GetHealth());
 
-		EnemyScene.Hit(h, 5);
+		Scene.Hit(h, 5);
 		Assert.Equal(15, h.hurtBox.GetHealth());
 		Assert.True(anim.GetBool("stun"));
-		EnemyScene.Hit(h, 15);
+		Scene.Hit(h, 15);
 		Assert.True(h == null);
 	}
 
 	[Fact]
 	public void RogueZahraPicksActionsDodgesHealsAndDies()
 	{
-		GameObject achievements = new GameObject("Achievements");
-		achievements.SetActive(false);
-		achievements.AddComponent<AchievementsManager>().achievements = new[] { new Achievement { name = "Don't Beat Yourself Up" }, new Achievement { name = "Nice Shot!" }, new Achievement { name = "Top Notch Agent" } };
-		achievements.SetActive(true);
-		EnemyScene.Player(new Vector2(-4, 0.8f));
-		RogueZahra z = EnemyScene.SceneActor<RogueZahra>("Rogue Zahra", 20, new Vector2(2, 0.5f));
+		Scene.Achievements("Don't Beat Yourself Up", "Nice Shot!", "Top Notch Agent");
+		Scene.Player(new Vector2(-4, 0.8f));
+		RogueZahra z = Scene.Enemy<RogueZahra>(Scene.Inactive("Rogue Zahra", new Vector2(2, 0.5f)), 20);
 		z.stunThreshold = -1;
 		z.healAmount = 5;
 		z.dialogueSentences = new string[0];
 		z.decisionZones = new[] { new RogueZahra.DecisionZone { range = 3, footsies = 1 }, new RogueZahra.DecisionZone { range = 100, hops = 1, footsies = 1 } };
-		EnemyScene.Child(z.gameObject, "Attacks").AddComponent<RZAttackController>();
+		Scene.Child(z.gameObject, "Attacks").AddComponent<RZAttackController>();
 		z.gameObject.SetActive(true);
 		Animator anim = z.GetComponent<Animator>();
 		Step(10);
@@ -220,12 +216,12 @@ public class BossTests : GameTest
 		}
 
 		z.dodging = true;
-		EnemyScene.Hit(z, 4);
+		Scene.Hit(z, 4);
 		Assert.Equal(20, z.hurtBox.GetHealth());
 		Assert.True(anim.GetBool("dodge"));
 		z.dodging = false;
 		Step(2);
-		EnemyScene.Hit(z, 4);
+		Scene.Hit(z, 4);
 		Assert.Equal(16, z.hurtBox.GetHealth());
 
 		z.decisionZones = new[] { new RogueZahra.DecisionZone { range = 100, heal = 1 } };
@@ -234,7 +230,7 @@ public class BossTests : GameTest
 		z.HealHealth();
 		Assert.Equal(20, z.hurtBox.GetHealth());
 
-		EnemyScene.Hit(z, 20);
+		Scene.Hit(z, 20);
 		Assert.True(z == null);
 		Assert.True(SaveManager.GetBool("Achievement Don't Beat Yourself Up"));
 	}
@@ -242,21 +238,20 @@ public class BossTests : GameTest
 	[Fact]
 	public void FreyaLosesHerStabilizersWithHealthTurnsToFinalForceAndDies()
 	{
-		Player player = EnemyScene.Player(new Vector2(-6, 0.8f));
-		Freya freya = EnemyScene.SceneActor<Freya>("Freya", 30, new Vector2(4, 1));
+		Player player = Scene.Player(new Vector2(-6, 0.8f));
+		Freya freya = Scene.Enemy<Freya>(Scene.Inactive("Freya", new Vector2(4, 1)), 30);
 		freya.stunThreshold = -1;
 		freya.forceRight = false;
 		freya.hurtBox.dontDestroyOnDeath = true;
 		freya.gameObject.SetActive(true);
 
-		GameObject go = new GameObject("Freya Director");
-		go.SetActive(false);
+		GameObject go = Scene.Inactive("Freya Director");
 		go.AddComponent<Animator>();
 		go.AddComponent<EffectTrigger>();
 		FreyaDirector d = go.AddComponent<FreyaDirector>();
 		d.freya = freya;
-		d.gooCore = EnemyScene.Child(go, "Goo Core").AddComponent<SpineController>();
-		d.coreVisual = EnemyScene.Child(go, "Core").AddComponent<SpriteRenderer>();
+		d.gooCore = Scene.Child(go, "Goo Core").AddComponent<SpineController>();
+		d.coreVisual = Scene.Child(go, "Core").AddComponent<SpriteRenderer>();
 		d.coreMaterials = Enumerable.Range(0, 4).Select(i => new Material { name = "Core " + i }).ToArray();
 		d.gooStabilizers = new PhysObject[3];
 		d.stabilizerSockets = new FollowObject[3];
@@ -268,32 +263,32 @@ public class BossTests : GameTest
 			stab.AddComponent<Rigidbody2D>();
 			stab.AddComponent<CircleCollider2D>().isTrigger = true;
 			d.gooStabilizers[i] = stab.AddComponent<PhysObject>();
-			GameObject socket = EnemyScene.Child(go, "Socket " + i);
+			GameObject socket = Scene.Child(go, "Socket " + i);
 			socket.transform.position = new Vector2(-3 + 3 * i, 6);
 			d.stabilizerSockets[i] = socket.AddComponent<FollowObject>();
 			d.stabilizerSockets[i].target = socket;
 			d.stabilizerSockets[i].physObject = d.gooStabilizers[i];
-			d.dragonSockets[i] = EnemyScene.Child(go, "Dragon Socket " + i);
+			d.dragonSockets[i] = Scene.Child(go, "Dragon Socket " + i);
 			d.dragonSockets[i].transform.position = new Vector2(-3 + 3 * i, 9);
 		}
 		d.stickySplats = d.acidSplats = d.bouncySplats = new GameObject[0];
-		d.stickyTile = EnemyScene.Child(go, "Sticky Tile");
-		d.acidTile = EnemyScene.Child(go, "Acid Tile");
-		d.bouncyTile = EnemyScene.Child(go, "Bouncy Tile");
+		d.stickyTile = Scene.Child(go, "Sticky Tile");
+		d.acidTile = Scene.Child(go, "Acid Tile");
+		d.bouncyTile = Scene.Child(go, "Bouncy Tile");
 		d.splatCurve = AnimationCurve.Linear(0, 0, 1, 1);
 		foreach (string side in new[] { "Left", "Right" })
 		{
-			GameObject fist = EnemyScene.Child(go, "Boxer " + side);
+			GameObject fist = Scene.Child(go, "Boxer " + side);
 			fist.AddComponent<Rigidbody2D>().isKinematic = true;
 			if (side == "Left") d.boxerLeft = fist.GetComponent<Rigidbody2D>(); else d.boxerRight = fist.GetComponent<Rigidbody2D>();
 		}
-		d.boxerLeftGuide = EnemyScene.Child(go, "Left Guide");
-		d.boxerRightGuide = EnemyScene.Child(go, "Right Guide");
-		d.boxerTarget = EnemyScene.Child(go, "Boxer Target");
-		d.finalHandFore = EnemyScene.Child(go, "Final Hand");
+		d.boxerLeftGuide = Scene.Child(go, "Left Guide");
+		d.boxerRightGuide = Scene.Child(go, "Right Guide");
+		d.boxerTarget = Scene.Child(go, "Boxer Target");
+		d.finalHandFore = Scene.Child(go, "Final Hand");
 		d.finalHandFore.AddComponent<FollowObject>().enabled = false;
 		d.finalRoom = Engine.MakePrefab("Final Room");
-		d.acidSpit = EnemyScene.ProjectilePrefab("Acid Spit");
+		d.acidSpit = Scene.ProjectilePrefab("Acid Spit");
 		d.dialogueSentences = new string[0];
 		go.SetActive(true);
 		Animator anim = go.GetComponent<Animator>();
@@ -309,64 +304,53 @@ public class BossTests : GameTest
 
 		d.InitHealthBar();
 		d.AcidSpit();
-		Assert.True(EnemyScene.Named("Acid Spit(Clone)").Single().GetComponent<Rigidbody2D>().velocity.x > 0);
+		Assert.True(Scene.Named("Acid Spit(Clone)").Single().GetComponent<Rigidbody2D>().velocity.x > 0);
 
 		freya.Hit(player.hurtBox);
 		Assert.True(freya.GetComponent<Animator>().GetBool("grabbed"));
 
-		EnemyScene.Hit(freya, 11);
+		Scene.Hit(freya, 11);
 		Step(2);
 		Assert.True(d.gooStabilizers[2] == null);
 		Assert.True(anim.GetBool("endVulnerable"));
 		Assert.True(anim.GetBool("stabilizersActive"));
 
-		EnemyScene.Hit(freya, 12);
+		Scene.Hit(freya, 12);
 		d.CheckMaterial();
 		Assert.True(freya.finalForce);
 		Assert.Same(d.coreMaterials[2], d.coreVisual.sharedMaterial);
-		EnemyScene.Hit(freya, 2);
+		Scene.Hit(freya, 2);
 		Assert.True(freya.GetStunned());
 		Assert.True(freya.GetComponent<Animator>().GetBool("stunned"));
 
-		EnemyScene.Hit(freya, 5);
+		Scene.Hit(freya, 5);
 		Step(2);
 		Assert.False(freya.hurtBox.enabled);
 		Assert.False(anim.GetBool("stabilizersActive"));
 		d.ClearHealthBar();
 		d.SpawnFinalRoom();
-		Assert.Equal(-90.5f, EnemyScene.Named("Final Room(Clone)").Single().transform.position.y, 3);
+		Assert.Equal(-90.5f, Scene.Named("Final Room(Clone)").Single().transform.position.y, 3);
 	}
 
 	static Dash DashCopy(GameObject wrapper, string name)
 	{
-		GameObject go = EnemyScene.Child(wrapper, name);
-		go.tag = "Enemy";
-		go.layer = LayerMask.NameToLayer("Enemy");
+		GameObject go = Scene.Child(wrapper, name);
 		go.transform.localPosition = new Vector2(3, 0.5f);
-		go.AddComponent<Rigidbody2D>();
-		go.AddComponent<BoxCollider2D>().size = Vector2.one;
-		Animator anim = go.AddComponent<Animator>();
-		Hurtbox hurt = go.AddComponent<Hurtbox>();
-		hurt.health = 40;
-		hurt.dontDestroyOnDeath = true;
-		Dash dash = go.AddComponent<Dash>();
-		dash.anim = anim;
-		dash.hurtBox = hurt;
-		dash.stunThreshold = -1;
-		return dash;
+		return Scene.Enemy<Dash>(go, 40, dash =>
+		{
+			dash.anim = go.GetComponent<Animator>();
+			dash.hurtBox.dontDestroyOnDeath = true;
+			dash.stunThreshold = -1;
+		});
 	}
 
 	[Fact]
 	public void DashFightsThroughSoloDoubleAndFinalPhases()
 	{
-		GameObject achievements = new GameObject("Achievements");
-		achievements.SetActive(false);
-		achievements.AddComponent<AchievementsManager>().achievements = new[] { new Achievement { name = "Unmasked" }, new Achievement { name = "Ace The Test" }, new Achievement { name = "Top Notch Agent" } };
-		achievements.SetActive(true);
-		EnemyScene.Player(new Vector2(-4, 0.8f));
+		Scene.Achievements("Unmasked", "Ace The Test", "Top Notch Agent");
+		Scene.Player(new Vector2(-4, 0.8f));
 
-		GameObject go = new GameObject("Dash Director");
-		go.SetActive(false);
+		GameObject go = Scene.Inactive("Dash Director");
 		go.AddComponent<Animator>();
 		Hurtbox shared = go.AddComponent<Hurtbox>();
 		shared.health = 40;
@@ -374,25 +358,25 @@ public class BossTests : GameTest
 		DashDirector d = go.AddComponent<DashDirector>();
 		d.phaseChangeWaitTime = 0.2f;
 		d.deathWaitTime = 0.5f;
-		d.rogueWrapper = EnemyScene.Child(go, "Rogue Wrapper");
+		d.rogueWrapper = Scene.Child(go, "Rogue Wrapper");
 		d.rogueDash = DashCopy(d.rogueWrapper, "Rogue Dash");
-		d.riftWrapper = EnemyScene.Child(go, "Rift Wrapper");
+		d.riftWrapper = Scene.Child(go, "Rift Wrapper");
 		d.riftDash = DashCopy(d.riftWrapper, "Rift Dash");
 		d.riftDash.gameObject.SetActive(false);
-		d.backTile = EnemyScene.Child(go, "Back Tile");
-		d.mirrorZahra = EnemyScene.Child(go, "Mirror Zahra");
-		d.mirrorDash = EnemyScene.Child(go, "Mirror Dash");
-		GameObject mirror = EnemyScene.Child(go, "Mirror Camera");
+		d.backTile = Scene.Child(go, "Back Tile");
+		d.mirrorZahra = Scene.Child(go, "Mirror Zahra");
+		d.mirrorDash = Scene.Child(go, "Mirror Dash");
+		GameObject mirror = Scene.Child(go, "Mirror Camera");
 		d.mirrorCam = mirror.AddComponent<Camera>();
 		mirror.SetActive(false);
-		d.floor = EnemyScene.Child(go, "Floor Drop").AddComponent<Animator>();
-		d.laser = EnemyScene.Child(go, "Laser Pillars").AddComponent<Animator>();
-		d.finalExplosion = EnemyScene.Child(go, "Final Explosion").AddComponent<Animator>();
-		d.soloEndDialogue = EnemyScene.Child(go, "Solo End").AddComponent<Switch>();
-		d.doubleStartSwitch = EnemyScene.Child(go, "Double Start").AddComponent<Switch>();
-		d.doubleEndDialogue = EnemyScene.Child(go, "Double End").AddComponent<Switch>();
-		d.finalStartSwitch = EnemyScene.Child(go, "Final Start").AddComponent<Switch>();
-		d.finalEndDialogue = EnemyScene.Child(go, "Final End").AddComponent<Switch>();
+		d.floor = Scene.Child(go, "Floor Drop").AddComponent<Animator>();
+		d.laser = Scene.Child(go, "Laser Pillars").AddComponent<Animator>();
+		d.finalExplosion = Scene.Child(go, "Final Explosion").AddComponent<Animator>();
+		d.soloEndDialogue = Scene.Child(go, "Solo End").AddComponent<Switch>();
+		d.doubleStartSwitch = Scene.Child(go, "Double Start").AddComponent<Switch>();
+		d.doubleEndDialogue = Scene.Child(go, "Double End").AddComponent<Switch>();
+		d.finalStartSwitch = Scene.Child(go, "Final Start").AddComponent<Switch>();
+		d.finalEndDialogue = Scene.Child(go, "Final End").AddComponent<Switch>();
 		d.dialogueSentences = new string[0];
 		go.SetActive(true);
 		Dash rogue = d.rogueDash, rift = d.riftDash;
@@ -402,7 +386,7 @@ public class BossTests : GameTest
 
 		d.SetRogueAction("Charge");
 		Assert.True(rogue.anim.GetCurrentAnimatorStateInfo(0).IsName("Charge"));
-		EnemyScene.Hit(rogue, 25);
+		Scene.Hit(rogue, 25);
 		Assert.Equal(20, rogue.hurtBox.GetHealth());
 		Assert.True(rogue.anim.GetBool("hurt"));
 		rogue.anim.Play("Hurt Dash");
@@ -414,7 +398,7 @@ public class BossTests : GameTest
 		Assert.Equal(40, rogue.hurtBox.GetHealth());
 		Assert.Equal(40, rift.hurtBox.GetHealth());
 
-		EnemyScene.Hit(rift, 25);
+		Scene.Hit(rift, 25);
 		Assert.Equal(20, rogue.hurtBox.GetHealth());
 		rogue.anim.Play("Hurt Dash");
 		rift.anim.Play("Hurt Dash");
@@ -426,7 +410,7 @@ public class BossTests : GameTest
 		Assert.True(d.mirrorDash.activeSelf);
 		Assert.Same(Camera.main.transform, d.mirrorCam.transform.parent);
 
-		EnemyScene.Hit(rift, 40);
+		Scene.Hit(rift, 40);
 		Engine.Run(1f);
 		Assert.True(rift.anim.GetCurrentAnimatorStateInfo(0).IsName("Dying"));
 		Assert.True(SaveManager.GetBool("Achievement Unmasked"));

@@ -5,190 +5,21 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Builds what a level scene holds for the enemy tests: camera, floor, walls, the player, enemy prefabs.
-static class EnemyScene
-{
-	public static Camera MainCamera(float size = 10f)
-	{
-		GameObject go = new GameObject("Main Camera");
-		go.tag = "MainCamera";
-		go.transform.position = new Vector3(0, 0, -10);
-		Camera cam = go.AddComponent<Camera>();
-		cam.orthographicSize = size;
-		return cam;
-	}
-
-	public static GameObject Box(string name, Vector2 center, Vector2 size, string layer = "Default")
-	{
-		GameObject go = new GameObject(name);
-		go.layer = LayerMask.NameToLayer(layer);
-		go.transform.position = center;
-		go.AddComponent<BoxCollider2D>().size = size;
-		return go;
-	}
-
-	// A floor whose top is at y = 0.
-	public static GameObject Floor(float width = 60f) { return Box("Floor", new Vector2(0, -0.5f), new Vector2(width, 1)); }
-
-	// The player as its prefab holds it (body, collider, animator, hurtbox, input, hook and attacks),
-	// with the menus' input object it reads.
-	public static Player Player(Vector2 pos, int health = 10)
-	{
-		GameObject menuInput = new GameObject("EventSystem");
-		menuInput.AddComponent<UnityEngine.EventSystems.EventSystem>();
-		menuInput.AddComponent<MenuInput>();
-
-		GameObject go = new GameObject("Player");
-		go.SetActive(false);
-		go.tag = "Player";
-		go.layer = LayerMask.NameToLayer("Player");
-		go.transform.position = pos;
-		go.AddComponent<Rigidbody2D>();
-		go.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 1.6f);
-		go.AddComponent<Animator>();
-		go.AddComponent<Hurtbox>().health = health;
-		go.AddComponent<EffectTrigger>();
-		go.AddComponent<PlayerInput>();
-		Player p = go.AddComponent<Player>();
-		Child(go, "Hook").AddComponent<SpringHook>();
-		Child(go, "Attacks").AddComponent<AttackController>();
-		go.SetActive(true);
-		return p;
-	}
-
-	public static GameObject Child(GameObject parent, string name)
-	{
-		GameObject c = new GameObject(name);
-		c.transform.SetParent(parent.transform, false);
-		return c;
-	}
-
-	// An enemy prefab: root with body, collider, animator, Hurtbox and the enemy script (Enemy layer).
-	public static GameObject EnemyPrefab<T>(string name, int health, System.Action<T> setup = null) where T : Actor
-	{
-		GameObject go = Engine.MakePrefab(name);
-		go.tag = "Enemy";
-		go.layer = LayerMask.NameToLayer("Enemy");
-		go.AddComponent<Rigidbody2D>();
-		go.AddComponent<BoxCollider2D>().size = Vector2.one;
-		go.AddComponent<Animator>();
-		Hurtbox hurt = go.AddComponent<Hurtbox>();
-		hurt.health = health;
-		T actor = go.AddComponent<T>();
-		actor.hurtBox = hurt;
-		if (setup != null) setup(actor);
-		return go;
-	}
-
-	// A scene object built inactive so the caller can wire its inspector fields before it wakes.
-	public static T SceneActor<T>(string name, int health, Vector2 pos) where T : Actor
-	{
-		GameObject go = new GameObject(name);
-		go.SetActive(false);
-		go.tag = "Enemy";
-		go.layer = LayerMask.NameToLayer("Enemy");
-		go.transform.position = pos;
-		go.AddComponent<Rigidbody2D>();
-		go.AddComponent<BoxCollider2D>().size = Vector2.one;
-		go.AddComponent<Animator>();
-		Hurtbox hurt = go.AddComponent<Hurtbox>();
-		hurt.health = health;
-		T actor = go.AddComponent<T>();
-		actor.hurtBox = hurt;
-		return actor;
-	}
-
-	public static T Spawn<T>(GameObject prefab, Vector2 pos) where T : Component
-	{
-		return Object.Instantiate(prefab, pos, Quaternion.identity).GetComponent<T>();
-	}
-
-	// A projectile prefab: a PhysObject with a trigger circle and a Hitbox that hurts players.
-	public static GameObject ProjectilePrefab(string name)
-	{
-		GameObject go = Engine.MakePrefab(name);
-		go.AddComponent<Rigidbody2D>();
-		go.AddComponent<CircleCollider2D>().radius = 0.2f;
-		go.GetComponent<CircleCollider2D>().isTrigger = true;
-		go.AddComponent<PhysObject>();
-		go.AddComponent<Hitbox>().hitsEnemies = false;
-		return go;
-	}
-
-	// An attack's hitbox (a kinematic trigger) appears over the target for two frames, as a swing's would.
-	public static void Hit(Component target, float damage)
-	{
-		GameObject go = new GameObject("Attack");
-		go.SetActive(false);
-		go.tag = "HitBox";
-		go.transform.position = target.transform.position;
-		go.AddComponent<Rigidbody2D>().isKinematic = true;
-		BoxCollider2D col = go.AddComponent<BoxCollider2D>();
-		col.isTrigger = true;
-		col.size = Vector2.one * 0.5f;
-		Hitbox hb = go.AddComponent<Hitbox>();
-		hb.damage = damage;
-		hb.hitsPlayers = false;
-		go.SetActive(true);
-		Engine.Step();
-		Engine.Step();
-		Object.Destroy(go);
-		Engine.Step();
-	}
-
-	// The in-game UI: the UI camera with the MenuController under it and the HP bar spawner.
-	public static EnemyHPBarSpawner HPBars()
-	{
-		GameObject ui = new GameObject("UI Camera");
-		ui.SetActive(false);
-		Camera cam = ui.AddComponent<Camera>();
-		cam.orthographicSize = 10;
-		// The menus themselves are not built here, so the MenuController's Start is left off.
-		Child(ui, "Menus").AddComponent<MenuController>().enabled = false;
-		GameObject bars = Child(ui, "HP Bars");
-		EnemyHPBarSpawner spawner = bars.AddComponent<EnemyHPBarSpawner>();
-
-		GameObject bar = Engine.MakePrefab("Enemy HP Bar");
-		bar.AddComponent<Slider>();
-		bar.AddComponent<EnemyHPBarHandler>();
-		spawner.enemyHealthBarPrefab = bar;
-
-		GameObject boss = Engine.MakePrefab("Boss HP Bar");
-		boss.AddComponent<Animator>();
-		boss.AddComponent<BossHealthBarHandler>().timeUntilMovement = 0.1f;
-		Child(boss, "Current").AddComponent<Image>().material = new Material();
-		Child(boss, "Anim").AddComponent<Image>().material = new Material();
-		spawner.bossHealthBarPrefab = boss;
-		ui.SetActive(true);
-		return spawner;
-	}
-
-	public static int Count(string name)
-	{
-		return Object.FindObjectsOfType<Transform>().Count(t => t.name == name);
-	}
-
-	public static List<GameObject> Named(string name)
-	{
-		return Object.FindObjectsOfType<Transform>().Where(t => t.name == name).Select(t => t.gameObject).ToList();
-	}
-}
-
 public class EnemyTests : GameTest
 {
 	public EnemyTests()
 	{
-		EnemyScene.MainCamera();
-		EnemyScene.Floor();
+		Scene.MainCamera();
+		Scene.Floor();
 	}
 
 	// Job 1: a walker that sees the player turns to it (the clip's TurnAround event), walks to it and turns at a wall.
 	[Fact]
 	public void WalkerSeesPlayerWalksTowardItAndTurnsAtAWall()
 	{
-		EnemyScene.Player(new Vector2(-8, 0.8f));
-		EnemyScene.Box("Step", new Vector2(-3, 0.15f), new Vector2(0.5f, 0.3f));
-		Enemy walker = EnemyScene.Spawn<Enemy>(EnemyScene.EnemyPrefab<Enemy>("Grunt", 5, e => { e.moveSpeed = 2; }), new Vector2(0, 0.5f));
+		Scene.Player(new Vector2(-8, 0.8f));
+		Scene.Box("Step", new Vector2(-3, 0.15f), new Vector2(0.5f, 0.3f));
+		Enemy walker = Scene.Spawn<Enemy>(Scene.EnemyPrefab<Enemy>("Grunt", 5, e => { e.moveSpeed = 2; }), new Vector2(0, 0.5f));
 		Animator anim = walker.GetComponent<Animator>();
 
 		Step(10);
@@ -212,9 +43,9 @@ public class EnemyTests : GameTest
 	[Fact]
 	public void ChargerChargesIntoAWallAndIsKnockedBack()
 	{
-		EnemyScene.Player(new Vector2(-8, 0.8f));
-		EnemyScene.Box("Wall", new Vector2(4.5f, 2), new Vector2(1, 4));
-		Charger charger = EnemyScene.Spawn<Charger>(EnemyScene.EnemyPrefab<Charger>("Charger", 5, c => { c.moveSpeed = 5; c.wallHitDamage = 2; }), new Vector2(0, 0.5f));
+		Scene.Player(new Vector2(-8, 0.8f));
+		Scene.Box("Wall", new Vector2(4.5f, 2), new Vector2(1, 4));
+		Charger charger = Scene.Spawn<Charger>(Scene.EnemyPrefab<Charger>("Charger", 5, c => { c.moveSpeed = 5; c.wallHitDamage = 2; }), new Vector2(0, 0.5f));
 		Step(5);
 		charger.charging = true;
 
@@ -231,8 +62,8 @@ public class EnemyTests : GameTest
 	[Fact]
 	public void FlyerPatrolsItsBoundsAndTakesNewBoundsFromAZone()
 	{
-		EnemyScene.Player(new Vector2(-8, 0.8f));
-		FlyingRobot flyer = EnemyScene.Spawn<FlyingRobot>(EnemyScene.EnemyPrefab<FlyingRobot>("Flyer", 3, f =>
+		Scene.Player(new Vector2(-8, 0.8f));
+		FlyingRobot flyer = Scene.Spawn<FlyingRobot>(Scene.EnemyPrefab<FlyingRobot>("Flyer", 3, f =>
 		{
 			f.moveSpeed = 3;
 			f.patrolDir = Vector2.right;
@@ -251,7 +82,7 @@ public class EnemyTests : GameTest
 		Assert.InRange(minX, -3.2f, -2f);
 		Assert.InRange(flyer.transform.position.y, 3.5f, 4.5f);
 
-		GameObject zone = EnemyScene.Box("Flyer Zone", new Vector2(10, 4), new Vector2(30, 6));
+		GameObject zone = Scene.Box("Flyer Zone", new Vector2(10, 4), new Vector2(30, 6));
 		zone.GetComponent<BoxCollider2D>().isTrigger = true;
 		zone.AddComponent<FlyerBounds>();
 		maxX = 0;
@@ -265,83 +96,81 @@ public class EnemyTests : GameTest
 	}
 
 	// Job 2: hits lower health, the second passes the stun threshold, EndStun (clip event) ends it,
-	// and the killing hit spawns the remains and beats and removes the enemy.
+	// and the killing hit spawns the remains and beats and removes the enemy; a threshold below 0 never stuns.
 	[Fact]
 	public void HitsStunPastTheThresholdAndDeathLeavesRemainsAndBeats()
 	{
-		EnemyScene.Player(new Vector2(-8, 0.8f));
-		GameObject beatSpawner = new GameObject("Beat Spawner");
-		beatSpawner.AddComponent<BeatSpawner>().beatPrefab = Engine.MakePrefab("Beat");
+		Scene.Player(new Vector2(-8, 0.8f));
+		Scene.BeatSpawner(Vector2.zero);
 		GameObject remains = Engine.MakePrefab("Remains");
-		Enemy enemy = EnemyScene.Spawn<Enemy>(EnemyScene.EnemyPrefab<Enemy>("Grunt", 6, e =>
+		Enemy enemy = Scene.Spawn<Enemy>(Scene.EnemyPrefab<Enemy>("Grunt", 6, e =>
 		{
 			e.stunThreshold = 3;
 			e.stunThreshReset = 1;
 			e.GetComponent<Hurtbox>().spawnOnDeath = remains;
 			e.GetComponent<Hurtbox>().beatOnDestroy = 2;
 		}), new Vector2(0, 0.5f));
+		Enemy steady = Scene.Spawn<Enemy>(Scene.EnemyPrefab<Enemy>("Steady", 6, e => e.stunThreshold = -1), new Vector2(4, 0.5f));
 		Hurtbox hurt = enemy.GetComponent<Hurtbox>();
 		Step(5);
 
-		EnemyScene.Hit(enemy, 2);
+		Scene.Hit(enemy, 2);
 		Assert.Equal(4, hurt.GetHealth());
 		Assert.False(enemy.GetStunned());
 
-		EnemyScene.Hit(enemy, 2);
+		Scene.Hit(enemy, 2);
 		Assert.Equal(2, hurt.GetHealth());
 		Assert.True(enemy.GetStunned());
 		Assert.True(enemy.GetComponent<Animator>().GetBool("Stun"));
 		enemy.EndStun();
 		Assert.False(enemy.GetStunned());
+		Scene.Hit(steady, 2);
+		Scene.Hit(steady, 2);
+		Assert.Equal(2, steady.hurtBox.GetHealth());
+		Assert.False(steady.GetStunned());
 
-		EnemyScene.Hit(enemy, 2);
+		Scene.Hit(enemy, 2);
 		Assert.True(enemy == null);
-		Assert.Equal(1, EnemyScene.Count("Remains(Clone)"));
-		Assert.Equal(2, EnemyScene.Count("Beat(Clone)"));
-	}
-
-	// Job 2 rule: a stun threshold below 0 means the enemy is never stunned.
-	[Fact]
-	public void NegativeStunThresholdNeverStuns()
-	{
-		EnemyScene.Player(new Vector2(-8, 0.8f));
-		Enemy enemy = EnemyScene.Spawn<Enemy>(EnemyScene.EnemyPrefab<Enemy>("Grunt", 6, e => { e.stunThreshold = -1; }), new Vector2(0, 0.5f));
-		Step(5);
-		EnemyScene.Hit(enemy, 1);
-		EnemyScene.Hit(enemy, 1);
-		Assert.Equal(4, enemy.hurtBox.GetHealth());
-		Assert.False(enemy.GetStunned());
+		Assert.Single(Scene.Named("Remains(Clone)"));
+		Assert.Equal(2, Scene.Named("Beat(Clone)").Count);
 	}
 
 	// Job 3: the thrower's clip event throws a ballistic shot that reaches the player.
 	[Fact]
 	public void ThrowerThrowsAShotThatReachesThePlayer()
 	{
-		Player player = EnemyScene.Player(new Vector2(6, 0.8f));
-		GameObject spit = EnemyScene.ProjectilePrefab("Spit");
-		GameObject prefab = EnemyScene.EnemyPrefab<Enemy>("Spitter", 3);
-		EnemyThrower thrower = EnemyScene.Child(prefab, "Mouth").AddComponent<EnemyThrower>();
+		Player player = Scene.Player(new Vector2(6, 0.8f));
+		GameObject spit = Scene.ProjectilePrefab("Spit");
+		GameObject prefab = Scene.EnemyPrefab<Enemy>("Spitter", 3);
+		EnemyThrower thrower = Scene.Child(prefab, "Mouth").AddComponent<EnemyThrower>();
 		thrower.throwObjects = new[] { spit };
 		thrower.throwForce = new Vector2(6, 6);
-		EnemyScene.Spawn<Enemy>(prefab, new Vector2(0, 0.5f));
+		Scene.Spawn<Enemy>(prefab, new Vector2(0, 0.5f));
 		Step(5);
 
 		Object.FindObjectOfType<EnemyThrower>().ThrowAnim();
 		Assert.True(ClosestApproach("Spit(Clone)", player.transform, 120) < 0.6f);
 	}
 
+	// A turret on the floor whose EnemyThrower shoots "Gas" at throwForce.
+	static Turret Turret(bool track, Vector2 throwForce)
+	{
+		GameObject prefab = Scene.EnemyPrefab<Turret>("Turret", 3, t => { t.trackTarget = track; t.viewAngle = 180; });
+		prefab.GetComponent<Rigidbody2D>().isKinematic = true;
+		EnemyThrower thrower = prefab.AddComponent<EnemyThrower>();
+		thrower.throwObjects = new[] { Scene.ProjectilePrefab("Gas") };
+		thrower.aimAtPlayer = track;
+		thrower.throwForce = throwForce;
+		thrower.projectileGravity = 1;
+		return Scene.Spawn<Turret>(prefab, new Vector2(0, 0.5f));
+	}
+
 	// Job 3: a tracking turret sees the player and its Fire event shoots at it.
 	[Fact]
 	public void TurretSeesThePlayerAndFiresAtIt()
 	{
-		Player player = EnemyScene.Player(new Vector2(6, 0.8f));
-		GameObject prefab = EnemyScene.EnemyPrefab<Turret>("Turret", 3, t => { t.trackTarget = true; t.viewAngle = 180; });
-		prefab.GetComponent<Rigidbody2D>().isKinematic = true;
-		EnemyThrower thrower = prefab.AddComponent<EnemyThrower>();
-		thrower.throwObjects = new[] { EnemyScene.ProjectilePrefab("Gas") };
-		thrower.throwForce = new Vector2(6, 6);
-		thrower.projectileGravity = 1;
-		Turret turret = EnemyScene.Spawn<Turret>(prefab, new Vector2(0, 0.5f));
+		Player player = Scene.Player(new Vector2(6, 0.8f));
+		Turret turret = Turret(true, new Vector2(6, 6));
 		Step(5);
 
 		Assert.True(turret.GetComponent<Animator>().GetBool("hasLoS"));
@@ -353,18 +182,12 @@ public class EnemyTests : GameTest
 	[Fact]
 	public void UntrackedTurretFiresAtItsThrowForce()
 	{
-		EnemyScene.Player(new Vector2(6, 0.8f));
-		GameObject prefab = EnemyScene.EnemyPrefab<Turret>("Turret", 3);
-		prefab.GetComponent<Rigidbody2D>().isKinematic = true;
-		EnemyThrower thrower = prefab.AddComponent<EnemyThrower>();
-		thrower.throwObjects = new[] { EnemyScene.ProjectilePrefab("Gas") };
-		thrower.aimAtPlayer = false;
-		thrower.throwForce = new Vector2(8, 0);
-		Turret turret = EnemyScene.Spawn<Turret>(prefab, new Vector2(0, 0.5f));
+		Scene.Player(new Vector2(6, 0.8f));
+		Turret turret = Turret(false, new Vector2(8, 0));
 		Step(5);
 
 		turret.Fire();
-		Assert.Equal(8f, EnemyScene.Named("Gas(Clone)").Single().GetComponent<Rigidbody2D>().velocity.x, 2);
+		Assert.Equal(8f, Scene.Named("Gas(Clone)").Single().GetComponent<Rigidbody2D>().velocity.x, 2);
 	}
 
 	float ClosestApproach(string shot, Transform target, int frames)
@@ -373,7 +196,7 @@ public class EnemyTests : GameTest
 		for (int i = 0; i < frames; i++)
 		{
 			Step();
-			foreach (GameObject go in EnemyScene.Named(shot))
+			foreach (GameObject go in Scene.Named(shot))
 				best = Mathf.Min(best, Vector2.Distance(go.transform.position, target.GetComponent<Collider2D>().bounds.center));
 		}
 		return best;
@@ -383,7 +206,7 @@ public class EnemyTests : GameTest
 	[Fact]
 	public void BombBouncesOffTheFloorAndExplodesOnAHurtbox()
 	{
-		EnemyScene.Player(new Vector2(-8, 0.8f));
+		Scene.Player(new Vector2(-8, 0.8f));
 		GameObject explosion = Engine.MakePrefab("Explosion");
 		GameObject prefab = Engine.MakePrefab("Bomb");
 		prefab.layer = LayerMask.NameToLayer("PhysObject");
@@ -394,11 +217,11 @@ public class EnemyTests : GameTest
 		Bomb bomb = prefab.AddComponent<Bomb>();
 		bomb.bounceCount = 3;
 		bomb.maxVel = 20;
-		GameObject dummy = EnemyScene.Box("Dummy", new Vector2(5, 1), new Vector2(1, 2), "Enemy");
+		GameObject dummy = Scene.Box("Dummy", new Vector2(5, 1), new Vector2(1, 2), "Enemy");
 		Hurtbox target = dummy.AddComponent<Hurtbox>();
 		target.health = 5;
 
-		bomb = EnemyScene.Spawn<Bomb>(prefab, new Vector2(0, 3));
+		bomb = Scene.Spawn<Bomb>(prefab, new Vector2(0, 3));
 		bomb.SetVel(new Vector2(2, 0));
 		bool bounced = false;
 		for (int i = 0; i < 240 && bomb != null; i++)
@@ -410,16 +233,15 @@ public class EnemyTests : GameTest
 		Assert.True(bounced);
 		Assert.True(bomb == null);
 		Assert.Equal(3, target.GetHealth());
-		Assert.True(EnemyScene.Named("Explosion(Clone)").Single().transform.position.x > 3.5f);
+		Assert.True(Scene.Named("Explosion(Clone)").Single().transform.position.x > 3.5f);
 	}
 
 	// Job 3: the laser's raycast sizes its beam and collider; off, it retracts and turns off.
 	[Fact]
 	public void LaserSizesItsBeamByRaycastAndRetracts()
 	{
-		GameObject wall = EnemyScene.Box("Wall", new Vector2(4.5f, 1), new Vector2(1, 4));
-		GameObject go = new GameObject("Laser");
-		go.SetActive(false);
+		GameObject wall = Scene.Box("Wall", new Vector2(4.5f, 1), new Vector2(1, 4));
+		GameObject go = Scene.Inactive("Laser");
 		go.layer = LayerMask.NameToLayer("Enemy");
 		go.transform.position = new Vector2(0, 1);
 		BoxCollider2D col = go.AddComponent<BoxCollider2D>();
@@ -449,7 +271,7 @@ public class EnemyTests : GameTest
 	[Fact]
 	public void SpawnerSpawnsOnItsIntervalUpToItsCap()
 	{
-		EnemyScene.Player(new Vector2(-3, 0.8f));
+		Scene.Player(new Vector2(-3, 0.8f));
 		GameObject go = new GameObject("Spawner");
 		go.transform.position = new Vector2(0, 2);
 		Spawner spawner = go.AddComponent<Spawner>();
@@ -458,31 +280,28 @@ public class EnemyTests : GameTest
 		spawner.maxObjects = 2;
 
 		Engine.Run(0.4f);
-		Assert.Equal(0, EnemyScene.Count("Crate(Clone)"));
+		Assert.Empty(Scene.Named("Crate(Clone)"));
 		Engine.Run(0.2f);
-		Assert.Equal(1, EnemyScene.Count("Crate(Clone)"));
+		Assert.Single(Scene.Named("Crate(Clone)"));
 		Engine.Run(2f);
-		Assert.Equal(2, EnemyScene.Count("Crate(Clone)"));
+		Assert.Equal(2, Scene.Named("Crate(Clone)").Count);
 
-		Object.Destroy(EnemyScene.Named("Crate(Clone)")[0]);
+		Object.Destroy(Scene.Named("Crate(Clone)")[0]);
 		Engine.Run(0.6f);
-		Assert.Equal(2, EnemyScene.Count("Crate(Clone)"));
+		Assert.Equal(2, Scene.Named("Crate(Clone)").Count);
 	}
 
 	// A monster closet: a Trigger zone starts the EventWave (as its activator, or through its Switch's
 	// onTurnOn), and the EventWave feeds its WaveSpawner.
 	EventWave Closet(GameObject grunt, List<int> finished, bool bySwitch = false)
 	{
-		GameObject zone = EnemyScene.Box("Closet Zone", new Vector2(-3, 1), new Vector2(2, 4), "Trigger");
-		zone.GetComponent<BoxCollider2D>().isTrigger = true;
+		GameObject zone = Scene.Zone("Closet Zone", new Vector2(-3, 1), new Vector2(2, 4));
 		Trigger trigger = zone.AddComponent<Trigger>();
 		trigger.enabler = Trigger.TriggerEnabler.Player;
 		trigger.type = Trigger.TriggerType.Once;
 
 		Hurtbox enemy = grunt.GetComponent<Hurtbox>();
-		GameObject go = new GameObject("Monster Closet");
-		go.SetActive(false);
-		go.transform.position = new Vector2(2, 0.5f);
+		GameObject go = Scene.Inactive("Monster Closet", new Vector2(2, 0.5f));
 		WaveSpawner spawner = go.AddComponent<WaveSpawner>();
 		spawner.spawnInterval = 0.2f;
 		spawner.enemyInfoArray = new EnemySpawnInfo[0]; // as the serializer leaves it
@@ -502,28 +321,30 @@ public class EnemyTests : GameTest
 		wave.onFinish = new UnityEngine.Events.UnityEvent();
 		wave.onFinish.AddListener(() => finished.Add(1));
 		go.SetActive(true);
+		zone.SetActive(true);
 		return wave;
 	}
 
-	// Job 4: the closet's waves spawn in turn and the event finishes once the must-defeat enemies are gone.
+	// Job 4: the closet's zone Switch starts it through onTurnOn, its waves spawn in turn and the event
+	// finishes once the must-defeat enemies are gone.
 	[Fact]
 	public void EventWaveSpawnsItsWavesAndFinishesWhenTheyAreDefeated()
 	{
-		Player player = EnemyScene.Player(new Vector2(-8, 0.8f));
+		Player player = Scene.Player(new Vector2(-8, 0.8f));
 		List<int> finished = new List<int>();
-		EventWave wave = Closet(EnemyScene.EnemyPrefab<Enemy>("Grunt", 1), finished);
+		EventWave wave = Closet(Scene.EnemyPrefab<Enemy>("Grunt", 1), finished, true);
 
 		Engine.Run(1f);
-		Assert.Equal(0, EnemyScene.Count("Grunt(Clone)"));
+		Assert.Empty(Scene.Named("Grunt(Clone)"));
 
 		player.transform.position = new Vector2(-3, 0.8f);
 		Engine.Run(1f);
-		List<GameObject> first = EnemyScene.Named("Grunt(Clone)");
+		List<GameObject> first = Scene.Named("Grunt(Clone)");
 		Assert.Single(first);
 
 		first[0].GetComponent<Hurtbox>().Damage(1);
 		Engine.Run(1f);
-		List<GameObject> second = EnemyScene.Named("Grunt(Clone)");
+		List<GameObject> second = Scene.Named("Grunt(Clone)");
 		Assert.Equal(2, second.Count);
 		Assert.False(wave.HasFinished());
 
@@ -531,36 +352,21 @@ public class EnemyTests : GameTest
 		Engine.Run(0.5f);
 		Assert.True(wave.HasFinished());
 		Assert.Single(finished);
-		Assert.Equal(1, EnemyScene.Count("Grunt(Clone)"));
-	}
-
-	// Job 4: a closet whose zone's Switch starts it through onTurnOn spawns its first wave.
-	[Fact]
-	public void EventWaveStartsFromItsZoneSwitch()
-	{
-		Player player = EnemyScene.Player(new Vector2(-8, 0.8f));
-		EventWave wave = Closet(EnemyScene.EnemyPrefab<Enemy>("Grunt", 1), new List<int>(), true);
-		Engine.Run(0.5f);
-		Assert.Equal(0, EnemyScene.Count("Grunt(Clone)"));
-
-		player.transform.position = new Vector2(-3, 0.8f);
-		Engine.Run(1f);
-		Assert.Equal(1, EnemyScene.Count("Grunt(Clone)"));
-		Assert.False(wave.HasFinished());
+		Assert.Single(Scene.Named("Grunt(Clone)"));
 	}
 
 	// Job 4: a closet finished before a checkpoint save is restored finished by the checkpoint load and never spawns again.
 	[Fact]
 	public void EventWaveFinishedAtACheckpointStaysFinishedAfterRespawn()
 	{
-		Player player = EnemyScene.Player(new Vector2(-3, 0.8f));
-		GameObject grunt = EnemyScene.EnemyPrefab<Enemy>("Grunt", 1);
+		Player player = Scene.Player(new Vector2(-3, 0.8f));
+		GameObject grunt = Scene.EnemyPrefab<Enemy>("Grunt", 1);
 		List<int> finished = new List<int>();
 		EventWave wave = Closet(grunt, finished);
 		for (int i = 0; i < 10 && !wave.HasFinished(); i++)
 		{
 			Engine.Run(0.5f);
-			foreach (GameObject g in EnemyScene.Named("Grunt(Clone)")) g.GetComponent<Hurtbox>().Damage(1);
+			foreach (GameObject g in Scene.Named("Grunt(Clone)")) g.GetComponent<Hurtbox>().Damage(1);
 		}
 		Assert.True(wave.HasFinished());
 		CheckpointManager.Instance.Save();
@@ -575,7 +381,7 @@ public class EnemyTests : GameTest
 		player.transform.position = new Vector2(-3, 0.8f);
 		Engine.Run(1.5f);
 		Assert.True(wave.HasFinished());
-		Assert.Equal(0, EnemyScene.Count("Grunt(Clone)"));
+		Assert.Empty(Scene.Named("Grunt(Clone)"));
 		Assert.Single(finished);
 	}
 
@@ -583,13 +389,13 @@ public class EnemyTests : GameTest
 	[Fact]
 	public void DamagedEnemyGetsAnHPBarThatFollowsIt()
 	{
-		EnemyScene.Player(new Vector2(-8, 0.8f));
-		EnemyScene.HPBars();
-		Enemy enemy = EnemyScene.Spawn<Enemy>(EnemyScene.EnemyPrefab<Enemy>("Grunt", 4), new Vector2(0, 0.5f));
+		Scene.Player(new Vector2(-8, 0.8f));
+		Scene.HPBars();
+		Enemy enemy = Scene.Spawn<Enemy>(Scene.EnemyPrefab<Enemy>("Grunt", 4), new Vector2(0, 0.5f));
 		Step(5);
 		Assert.Null(enemy.hurtBox.hpBar);
 
-		EnemyScene.Hit(enemy, 1);
+		Scene.Hit(enemy, 1);
 		EnemyHPBarHandler bar = enemy.hurtBox.hpBar;
 		Assert.NotNull(bar);
 		Assert.Equal(0.75f, bar.GetComponent<Slider>().value, 3);
@@ -605,9 +411,9 @@ public class EnemyTests : GameTest
 	[Fact]
 	public void BossBarShowsTheBossHealthAndLeavesWhenEmpty()
 	{
-		EnemyScene.Player(new Vector2(-8, 0.8f));
-		EnemyHPBarSpawner bars = EnemyScene.HPBars();
-		Enemy boss = EnemyScene.Spawn<Enemy>(EnemyScene.EnemyPrefab<Enemy>("Boss", 10, e => e.GetComponent<Hurtbox>().spawnHealthBarOnHit = false), new Vector2(0, 0.5f));
+		Scene.Player(new Vector2(-8, 0.8f));
+		EnemyHPBarSpawner bars = Scene.HPBars();
+		Enemy boss = Scene.Spawn<Enemy>(Scene.EnemyPrefab<Enemy>("Boss", 10, e => e.GetComponent<Hurtbox>().spawnHealthBarOnHit = false), new Vector2(0, 0.5f));
 		Step(2);
 		bars.SpawnBossHealthBar(boss.hurtBox);
 		BossHealthBarHandler bar = Object.FindObjectOfType<BossHealthBarHandler>();
@@ -616,7 +422,7 @@ public class EnemyTests : GameTest
 		Material trail = bar.transform.Find("Anim").GetComponent<Image>().material;
 		Assert.True(barAnim.GetBool("On Screen"));
 
-		EnemyScene.Hit(boss, 5);
+		Scene.Hit(boss, 5);
 		Assert.Equal(0.5f, current.GetFloat("_CutoffPerc"), 3);
 		Assert.True(trail.GetFloat("_CutoffPerc") > 0.5f);
 		Step(90);

@@ -1,38 +1,15 @@
 using UnityEngine;
-using UnityEngine.Audio;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Builds what a level scene holds for the player tests: floor and walls, the menu input, the level
-// manager and the player as its prefab holds it.
-static class PlayerScene
+public class PlayerTests : GameTest
 {
-	public static GameObject Box(string name, Vector2 center, Vector2 size, string layer = "Default")
+	// A floor whose top is at y = 0 and the level manager.
+	static void Level()
 	{
-		GameObject go = new GameObject(name);
-		go.layer = LayerMask.NameToLayer(layer);
-		go.transform.position = center;
-		go.AddComponent<BoxCollider2D>().size = size;
-		return go;
-	}
-
-	public static GameObject Child(GameObject parent, string name)
-	{
-		GameObject c = new GameObject(name);
-		c.transform.SetParent(parent.transform, false);
-		return c;
-	}
-
-	// A floor whose top is at y = 0, the EventSystem with the menu input and the level manager.
-	public static void Level()
-	{
-		Box("Floor", new Vector2(0, -0.5f), new Vector2(60, 1));
-		GameObject es = new GameObject("EventSystem");
-		es.AddComponent<EventSystem>();
-		es.AddComponent<MenuInput>();
+		Scene.Floor();
 		new GameObject("LevelManager").AddComponent<LevelManager>();
 	}
 
@@ -41,103 +18,60 @@ static class PlayerScene
 		return new EffectTrigger.Effect { name = name, particlePrefab = Engine.MakePrefab(name) };
 	}
 
-	// The player prefab: body, box collider, animator, effects, hurtbox, input, the hook and the
-	// attack child (a trigger hitbox that the attack switches on), and the aim cursor prefab.
-	public static Player Player(Vector2 pos, int health = 10)
+	// The player prefab's effects, hook and attack child (a trigger hitbox that the attack switches
+	// on), and its aim cursor prefab.
+	static Player Agent(Vector2 pos, int health = 10)
 	{
-		GameObject go = new GameObject("Player");
-		go.SetActive(false);
-		go.tag = "Player";
-		go.layer = LayerMask.NameToLayer("Player");
-		go.transform.position = pos;
-		go.AddComponent<Rigidbody2D>();
-		go.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 1.6f);
-		go.AddComponent<Animator>();
-		go.AddComponent<EffectTrigger>().effects = new[] { Effect("Healing"), Effect("HealingFast") };
-		Hurtbox hurt = go.AddComponent<Hurtbox>();
-		hurt.health = health;
-		hurt.dontDestroyOnDeath = true;
-		go.AddComponent<PlayerInput>();
-		Player p = go.AddComponent<Player>();
-		p.dodgeReady = true;
-
-		GameObject cursor = Engine.MakePrefab("Aim Cursor");
-		cursor.AddComponent<Cursor>();
-		p.aimCursor = cursor;
-
-		SpringHook hook = Child(go, "Hook").AddComponent<SpringHook>();
-		hook.hookCurve = AnimationCurve.Linear(0, 0, 1, 1);
-		hook.extendTime = 0.2f;
-		hook.defaultHighlight = Engine.MakePrefab("Hook Indicator");
-		GameObject arrow = Child(hook.defaultHighlight, "Arrow");
-		arrow.tag = "HookIndicator";
-		arrow.AddComponent<SpriteRenderer>();
-		arrow.AddComponent<ArrowIndicator>();
-
-		GameObject atk = Child(go, "Attacks");
-		atk.tag = "HitBox";
-		atk.layer = LayerMask.NameToLayer("Trigger");
-		BoxCollider2D atkCol = atk.AddComponent<BoxCollider2D>();
-		atkCol.isTrigger = true;
-		atkCol.offset = new Vector2(0.9f, 0);
-		atkCol.size = new Vector2(1.2f, 1.2f);
-		atkCol.enabled = false;
-		atk.AddComponent<Hitbox>().hitsPlayers = false;
-		atk.AddComponent<AttackController>().attacks = new[]
+		return Scene.Player(pos, health, p =>
 		{
-			new AttackController.Attack { name = "Uppercut", button = 0, direction = AttackController.Direction.Up, damage = 2, knockback = new Vector2(0, 8), hitStop = 0.1f, useGlobalHitstop = false },
-			new AttackController.Attack { name = "Slash", button = 0, damage = 1, knockback = new Vector2(6, 2), hitStop = 0.1f, useGlobalHitstop = false, lunge = new Vector2(4, 0) },
-			new AttackController.Attack { name = "Burst", anim = "Burst Attack", button = 2, beatCost = 3, damage = 5 },
-		};
-		go.SetActive(true);
-		return p;
+			p.GetComponent<EffectTrigger>().effects = new[] { Effect("Healing"), Effect("HealingFast") };
+			p.GetComponent<Hurtbox>().dontDestroyOnDeath = true;
+			p.dodgeReady = true;
+			p.aimCursor = Engine.MakePrefab("Aim Cursor");
+			p.aimCursor.AddComponent<Cursor>();
+
+			SpringHook hook = p.transform.Find("Hook").GetComponent<SpringHook>();
+			hook.hookCurve = AnimationCurve.Linear(0, 0, 1, 1);
+			hook.extendTime = 0.2f;
+			hook.defaultHighlight = Engine.MakePrefab("Hook Indicator");
+			GameObject arrow = Scene.Child(hook.defaultHighlight, "Arrow");
+			arrow.tag = "HookIndicator";
+			arrow.AddComponent<SpriteRenderer>();
+			arrow.AddComponent<ArrowIndicator>();
+
+			GameObject atk = p.transform.Find("Attacks").gameObject;
+			atk.tag = "HitBox";
+			atk.layer = LayerMask.NameToLayer("Trigger");
+			BoxCollider2D atkCol = atk.AddComponent<BoxCollider2D>();
+			atkCol.isTrigger = true;
+			atkCol.offset = new Vector2(0.9f, 0);
+			atkCol.size = new Vector2(1.2f, 1.2f);
+			atkCol.enabled = false;
+			atk.AddComponent<Hitbox>().hitsPlayers = false;
+			atk.GetComponent<AttackController>().attacks = new[]
+			{
+				new AttackController.Attack { name = "Uppercut", button = 0, direction = AttackController.Direction.Up, damage = 2, knockback = new Vector2(0, 8), hitStop = 0.1f, useGlobalHitstop = false },
+				new AttackController.Attack { name = "Slash", button = 0, damage = 1, knockback = new Vector2(6, 2), hitStop = 0.1f, useGlobalHitstop = false, lunge = new Vector2(4, 0) },
+				new AttackController.Attack { name = "Burst", anim = "Burst Attack", button = 2, beatCost = 3, damage = 5 },
+			};
+		});
 	}
 
-	// A grounded enemy: body, collider, animator, hurtbox and the Enemy script on the Enemy layer.
-	public static Enemy Enemy(Vector2 pos, int health)
+	static Enemy Grunt(int health)
 	{
-		GameObject go = new GameObject("Grunt");
-		go.SetActive(false);
-		go.tag = "Enemy";
-		go.layer = LayerMask.NameToLayer("Enemy");
-		go.transform.position = pos;
-		go.AddComponent<Rigidbody2D>();
-		go.AddComponent<BoxCollider2D>().size = Vector2.one;
-		go.AddComponent<Animator>();
-		Hurtbox hurt = go.AddComponent<Hurtbox>();
-		hurt.health = health;
-		Enemy e = go.AddComponent<Enemy>();
-		e.hurtBox = hurt;
-		go.SetActive(true);
+		Enemy e = Scene.Enemy<Enemy>(Scene.Inactive("Grunt", new Vector2(1.2f, 0.5f)), health);
+		e.gameObject.SetActive(true);
 		return e;
 	}
 
-	// An enemy attack's hitbox appearing over the target, as a swing's hitbox would.
-	public static Hitbox Strike(Vector2 pos, int damage)
-	{
-		GameObject go = new GameObject("Enemy Swing");
-		go.SetActive(false);
-		go.tag = "HitBox";
-		go.transform.position = pos;
-		go.AddComponent<Rigidbody2D>().isKinematic = true;
-		BoxCollider2D col = go.AddComponent<BoxCollider2D>();
-		col.isTrigger = true;
-		col.size = Vector2.one * 0.5f;
-		Hitbox hb = go.AddComponent<Hitbox>();
-		hb.damage = damage;
-		hb.hitsEnemies = false;
-		go.SetActive(true);
-		return hb;
-	}
+	static Hitbox Strike(Vector2 pos, int damage) { return Scene.Swing(pos, damage, true); }
 
 	// A loose body the hook can pull in and the player can hold.
-	public static PhysObject Crate(Vector2 pos)
+	static PhysObject Crate(Vector2 pos)
 	{
-		GameObject go = new GameObject("Crate");
-		go.SetActive(false);
+		GameObject go = Scene.Inactive("Crate", pos);
 		go.tag = "PhysObject";
 		go.layer = LayerMask.NameToLayer("PhysObject");
-		go.transform.position = pos;
 		go.AddComponent<Rigidbody2D>();
 		go.AddComponent<BoxCollider2D>().size = Vector2.one * 0.8f;
 		PhysObject phys = go.AddComponent<PhysObject>();
@@ -146,39 +80,17 @@ static class PlayerScene
 		return phys;
 	}
 
-	// The beat spawner with its orb prefab: a holder, the orb body that homes in, and its pickup trigger.
-	public static void BeatSpawner(int beatAmount)
-	{
-		GameObject holder = Engine.MakePrefab("Beat");
-		GameObject orb = Child(holder, "Orb");
-		Rigidbody2D rb = orb.AddComponent<Rigidbody2D>();
-		CircleCollider2D col = orb.AddComponent<CircleCollider2D>();
-		col.radius = 0.2f;
-		BeatOrb beat = orb.AddComponent<BeatOrb>();
-		beat.rb = rb;
-		beat.col = col;
-		beat.beatAmount = beatAmount;
-		beat.homingDelay = 0.2f;
-		beat.homingRange = new Vector2(6, 0);
-		beat.homingCurve = AnimationCurve.Linear(0, 1, 1, 1);
-		beat.homingSpeed = 10;
-		beat.deathTimer = 10;
-		Child(orb, "Pickup").AddComponent<CircleCollider2D>().isTrigger = true;
-		new GameObject("Beat Spawner").AddComponent<global::BeatSpawner>().beatPrefab = holder;
-	}
-
 	static Image Bar(GameObject parent, string name)
 	{
-		Image img = Child(parent, name).AddComponent<Image>();
+		Image img = Scene.Add<Image>(parent, name);
 		img.material = new Material();
 		return img;
 	}
 
 	// The HUD: the health bar's four images and the beat bar's segment images.
-	public static Image[] Hud()
+	static Image[] Hud()
 	{
-		GameObject health = new GameObject("Health Bar");
-		health.SetActive(false);
+		GameObject health = Scene.Inactive("Health Bar");
 		Image current = Bar(health, "Current");
 		Image anim = Bar(health, "Anim");
 		Bar(health, "Background");
@@ -195,55 +107,13 @@ static class PlayerScene
 		return new[] { current, anim, seg0, seg1 };
 	}
 
-	// The GameManager as the splash scene holds it: mixer and the level transition prefab.
-	public static GameManager Game()
-	{
-		GameObject go = new GameObject("GameManager");
-		go.SetActive(false);
-		GameManager gm = go.AddComponent<GameManager>();
-		gm.audioMixer = new AudioMixer { name = "MainMixer" };
-		gm.audioMixer.outputAudioMixerGroup = gm.audioMixer.AddGroup("Master");
-		gm.audioMixer.AddGroup("Effects");
-		GameObject prefab = Engine.MakePrefab("LevelTransition");
-		prefab.AddComponent<Animator>();
-		prefab.AddComponent<LevelTransition>();
-		GameObject effects = Child(prefab, "PostProcessing");
-		effects.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>();
-		effects.SetActive(false);
-		gm.levelTransition = prefab;
-		go.SetActive(true);
-		return gm;
-	}
-
-	// A zone: a trigger box on the Trigger layer.
-	public static T Zone<T>(string name, Vector2 center, Vector2 size) where T : Component
-	{
-		GameObject go = Box(name, center, size, "Trigger");
-		go.SetActive(false);
-		go.GetComponent<BoxCollider2D>().isTrigger = true;
-		T zone = go.AddComponent<T>();
-		return zone;
-	}
-
-	public static void Press(KeyCode key, int frames = 1)
-	{
-		Input.SetKey(key, true);
-		Engine.Step();
-		for (int i = 1; i < frames; i++) Engine.Step();
-		Input.SetKey(key, false);
-		Engine.Step();
-	}
-}
-
-public class PlayerTests : GameTest
-{
 	// Job 1: held right runs the player right on the floor, a jump leaves the ground and lands, a wall stops it.
 	[Fact]
 	public void RunsJumpsLandsAndStopsAtAWall()
 	{
-		PlayerScene.Level();
-		PlayerScene.Box("Wall", new Vector2(6, 2), new Vector2(1, 6));
-		Player player = PlayerScene.Player(new Vector2(0, 0.81f));
+		Level();
+		Scene.Box("Wall", new Vector2(6, 2), new Vector2(1, 6));
+		Player player = Agent(new Vector2(0, 0.81f));
 		Step(10);
 		Assert.True(player.CheckPosState(Player.PositionState.Grounded));
 
@@ -254,7 +124,7 @@ public class PlayerTests : GameTest
 		Input.SetKey(KeyCode.D, false);
 
 		float x = player.transform.position.x;
-		PlayerScene.Press(KeyCode.Space, 10);
+		Scene.Press(KeyCode.Space, 10);
 		Assert.True(player.transform.position.y > 1.3f);
 		Assert.True(player.CheckPosState(Player.PositionState.InAir));
 		Step(90);
@@ -272,9 +142,9 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void AttackDamagesKnocksBackAndKillsAnEnemy()
 	{
-		PlayerScene.Level();
-		Player player = PlayerScene.Player(new Vector2(0, 0.81f));
-		Enemy enemy = PlayerScene.Enemy(new Vector2(1.2f, 0.5f), 2);
+		Level();
+		Player player = Agent(new Vector2(0, 0.81f));
+		Enemy enemy = Grunt(2);
 		Step(5);
 
 		Input.SetKey(KeyCode.K, true);
@@ -308,13 +178,13 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void DodgeLetsAHitPassAndAddsBeat()
 	{
-		PlayerScene.Level();
-		Player player = PlayerScene.Player(new Vector2(0, 0.81f));
+		Level();
+		Player player = Agent(new Vector2(0, 0.81f));
 		Step(5);
 
-		PlayerScene.Press(KeyCode.LeftShift);
+		Scene.Press(KeyCode.LeftShift);
 		Assert.True(player.GetDodging());
-		PlayerScene.Strike(player.transform.position, 3);
+		Strike(player.transform.position, 3);
 		Step(2);
 		Assert.Equal(10, player.hurtBox.health);
 		Assert.True(player.GetDodgeActive());
@@ -330,9 +200,9 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void HookPullsInAndGrabsABodyAndAThrowLaunchesIt()
 	{
-		PlayerScene.Level();
-		Player player = PlayerScene.Player(new Vector2(0, 0.81f));
-		PhysObject crate = PlayerScene.Crate(new Vector2(5, 0.4f));
+		Level();
+		Player player = Agent(new Vector2(0, 0.81f));
+		PhysObject crate = Crate(new Vector2(5, 0.4f));
 		Step(5);
 
 		Input.SetKey(KeyCode.L, true);
@@ -377,10 +247,9 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void HookingAnAnchorLaunchesThePlayer()
 	{
-		PlayerScene.Level();
-		Player player = PlayerScene.Player(new Vector2(0, 0.81f));
-		GameObject go = new GameObject("Anchor");
-		go.SetActive(false);
+		Level();
+		Player player = Agent(new Vector2(0, 0.81f));
+		GameObject go = Scene.Inactive("Anchor");
 		go.tag = "Anchor";
 		go.transform.position = new Vector2(0, 6);
 		go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Static;
@@ -414,15 +283,15 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void BeatOrbsAddBeatAndHoldingHealSpendsItForHealth()
 	{
-		PlayerScene.Level();
-		PlayerScene.BeatSpawner(10);
-		Player player = PlayerScene.Player(new Vector2(0, 0.81f));
-		Image[] hud = PlayerScene.Hud();
-		Enemy enemy = PlayerScene.Enemy(new Vector2(1.2f, 0.5f), 1);
+		Level();
+		Scene.BeatSpawner(new Vector2(6, 0), 10);
+		Player player = Agent(new Vector2(0, 0.81f));
+		Image[] hud = Hud();
+		Enemy enemy = Grunt(1);
 		enemy.hurtBox.beatOnDestroy = 3;
 		Step(5);
 
-		PlayerScene.Press(KeyCode.K);
+		Scene.Press(KeyCode.K);
 		Step(2);
 		Assert.True(enemy == null);
 		player.EndAttack();
@@ -432,7 +301,7 @@ public class PlayerTests : GameTest
 		Assert.Equal(1f, hud[2].material.GetFloat("_CutoffPerc"));
 		Assert.Equal(0.5f, hud[3].material.GetFloat("_CutoffPerc"), 3);
 
-		PlayerScene.Strike(player.transform.position, 3);
+		Strike(player.transform.position, 3);
 		Step(2);
 		Assert.Equal(7, player.hurtBox.health);
 		Assert.Equal(0.7f, hud[0].material.GetFloat("_CutoffPerc"), 3);
@@ -459,20 +328,18 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void PlayerDiesAtZeroHealthAndTheSceneReloads()
 	{
-		SceneManager.LoadScene("Factory");
-		Step();
-		PlayerScene.Game();
-		PlayerScene.Level();
-		Player player = PlayerScene.Player(new Vector2(0, 0.81f), 3);
+		Scene.Game("Factory");
+		Level();
+		Player player = Agent(new Vector2(0, 0.81f), 3);
 		Step(5);
 		Assert.Equal(3, player.hurtBox.GetMaxHealth());
 
-		PlayerScene.Strike(player.transform.position, 1);
+		Strike(player.transform.position, 1);
 		Step(2);
 		Assert.Equal(2, player.hurtBox.health);
 		Assert.True(player.CheckActState(Player.ActionState.Hurt));
 		Step(100);
-		PlayerScene.Strike(player.transform.position, 2);
+		Strike(player.transform.position, 2);
 		Step(2);
 		Assert.Equal(0, player.hurtBox.health);
 		Assert.True(player.anim.GetCurrentAnimatorStateInfo(0).IsName("Death"));
@@ -494,30 +361,30 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void ForceAndMagnetZonesMoveBodies()
 	{
-		PlayerScene.Level();
-		PlayerScene.Player(new Vector2(-20, 0.81f));
-		ForceZone belt = PlayerScene.Zone<ForceZone>("Belt", new Vector2(0, 0.5f), new Vector2(6, 1));
+		Level();
+		Agent(new Vector2(-20, 0.81f));
+		ForceZone belt = Scene.Zone("Belt", new Vector2(0, 0.5f), new Vector2(6, 1)).AddComponent<ForceZone>();
 		belt.isActive = true;
 		belt.speed = 3;
 		belt.gameObject.SetActive(true);
-		PhysObject carried = PlayerScene.Crate(new Vector2(-2, 0.4f));
+		PhysObject carried = Crate(new Vector2(-2, 0.4f));
 
-		ForceZone lift = PlayerScene.Zone<ForceZone>("Lift", new Vector2(8, 2), new Vector2(2, 4));
+		ForceZone lift = Scene.Zone("Lift", new Vector2(8, 2), new Vector2(2, 4)).AddComponent<ForceZone>();
 		lift.isActive = true;
 		lift.zoneType = ForceZone.ZoneType.MagnetZone;
 		lift.dir = Vector2.up;
 		lift.speed = 0.5f;
 		lift.strengthFalloff = AnimationCurve.Linear(0, 1, 1, 1);
 		lift.gameObject.SetActive(true);
-		PhysObject lifted = PlayerScene.Crate(new Vector2(8, 0.4f));
+		PhysObject lifted = Crate(new Vector2(8, 0.4f));
 		lifted.magnetic = true;
 
-		MagnetZone magnetZone = PlayerScene.Zone<MagnetZone>("Magnet Zone", new Vector2(14, 2), new Vector2(2, 4));
-		magnetZone.magnet = PlayerScene.Box("Magnet", new Vector2(14, 4.25f), new Vector2(2, 0.5f)).GetComponent<Collider2D>();
+		MagnetZone magnetZone = Scene.Zone("Magnet Zone", new Vector2(14, 2), new Vector2(2, 4)).AddComponent<MagnetZone>();
+		magnetZone.magnet = Scene.Box("Magnet", new Vector2(14, 4.25f), new Vector2(2, 0.5f)).GetComponent<Collider2D>();
 		magnetZone.speed = 600;
 		magnetZone.pullCurve = AnimationCurve.Linear(0, 1, 1, 1);
 		magnetZone.gameObject.SetActive(true);
-		PhysObject stuck = PlayerScene.Crate(new Vector2(14, 0.4f));
+		PhysObject stuck = Crate(new Vector2(14, 0.4f));
 		stuck.magnetic = true;
 
 		Step(30);
@@ -540,11 +407,9 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void RopeBuildsItsSegmentsAndSpawnVelLaunchesABody()
 	{
-		PlayerScene.Level();
-		PlayerScene.Player(new Vector2(-20, 0.81f));
-		GameObject ropeGo = new GameObject("Rope");
-		ropeGo.SetActive(false);
-		ropeGo.transform.position = new Vector2(0, 5);
+		Level();
+		Agent(new Vector2(-20, 0.81f));
+		GameObject ropeGo = Scene.Inactive("Rope", new Vector2(0, 5));
 		ropeGo.AddComponent<LineRenderer>();
 		Rope rope = ropeGo.AddComponent<Rope>();
 		rope.startTar = new GameObject("Rope Start");
@@ -585,36 +450,36 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void AttackChoiceInterruptLungeAndBeatCostRules()
 	{
-		PlayerScene.Level();
-		Player player = PlayerScene.Player(new Vector2(0, 0.81f));
+		Level();
+		Player player = Agent(new Vector2(0, 0.81f));
 		AttackController atk = player.GetAtkCon();
 		Step(5);
 
 		Input.SetKey(KeyCode.W, true);
-		PlayerScene.Press(KeyCode.K);
+		Scene.Press(KeyCode.K);
 		Input.SetKey(KeyCode.W, false);
 		Assert.Equal("Uppercut", atk.GetActiveAttackInfo().name);
-		PlayerScene.Press(KeyCode.K);
+		Scene.Press(KeyCode.K);
 		Assert.Equal("Uppercut", atk.GetActiveAttackInfo().name);
-		PlayerScene.Press(KeyCode.Space);
+		Scene.Press(KeyCode.Space);
 		Assert.True(player.CheckActState(Player.ActionState.Attacking));
 		Assert.True(player.CheckPosState(Player.PositionState.Grounded));
 
 		player.StartRecovery();
-		PlayerScene.Press(KeyCode.Space);
+		Scene.Press(KeyCode.Space);
 		Assert.False(atk.GetActive());
 		Assert.True(player.CheckActState(Player.ActionState.Jumping));
 
 		player.transform.position = new Vector3(0, 8, 0);
 		Step(3);
-		PlayerScene.Press(KeyCode.K);
+		Scene.Press(KeyCode.K);
 		Assert.Equal("Slash", atk.GetActiveAttackInfo().name);
 		Assert.InRange(player.GetRB().velocity.x, 3.9f, 4f);
 		Assert.InRange(player.GetRB().velocity.y, -0.5f, 0f);
 		player.EndAttack();
 		Assert.True(player.CheckActState(Player.ActionState.Falling));
 		Step(5);
-		PlayerScene.Press(KeyCode.K);
+		Scene.Press(KeyCode.K);
 		Assert.Equal("Slash", atk.GetActiveAttackInfo().name);
 		Assert.True(player.GetRB().velocity.y < -0.6f);
 		for (int i = 0; i < 120 && atk.GetActive(); i++) Step();
@@ -624,17 +489,17 @@ public class PlayerTests : GameTest
 		Assert.True(player.CheckActState(Player.ActionState.Idle));
 		player.transform.position = new Vector3(0, 8, 0);
 		Step(8);
-		PlayerScene.Press(KeyCode.K);
+		Scene.Press(KeyCode.K);
 		Assert.InRange(player.GetRB().velocity.y, -0.5f, 0f);
 		for (int i = 0; i < 120 && atk.GetActive(); i++) Step();
 		Step(3);
 
 		player.AddBeat(50);
-		PlayerScene.Press(KeyCode.Q);
+		Scene.Press(KeyCode.Q);
 		Assert.False(atk.GetActive());
 		Assert.Equal(50, player.beatMeter);
 		player.AddBeat(20);
-		PlayerScene.Press(KeyCode.Q);
+		Scene.Press(KeyCode.Q);
 		Assert.Equal("Burst", atk.GetActiveAttackInfo().name);
 		Assert.True(player.anim.GetCurrentAnimatorStateInfo(0).IsName("Burst Attack"));
 		Assert.Equal(10, player.beatMeter);
@@ -645,8 +510,8 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void AimCursorMovesInUnscaledTimeWithinRangeAndTheHookFiresWhenAimTimeEnds()
 	{
-		PlayerScene.Level();
-		Player player = PlayerScene.Player(new Vector2(0, 0.81f));
+		Level();
+		Player player = Agent(new Vector2(0, 0.81f));
 		player.GetHook().maxDist = 6;
 		Step(5);
 
@@ -675,30 +540,30 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void DodgeNeedsReadinessAndADodgeableHitAndForgetsAttackersThatLeave()
 	{
-		PlayerScene.Level();
-		Player player = PlayerScene.Player(new Vector2(0, 0.81f));
+		Level();
+		Player player = Agent(new Vector2(0, 0.81f));
 		Step(5);
 
 		player.dodgeReady = false;
-		PlayerScene.Press(KeyCode.LeftShift);
+		Scene.Press(KeyCode.LeftShift);
 		Assert.True(player.GetDodging());
-		Hitbox first = PlayerScene.Strike(player.transform.position, 1);
+		Hitbox first = Strike(player.transform.position, 1);
 		Step(2);
 		Assert.Equal(9, player.hurtBox.health);
 		Object.Destroy(first.gameObject);
 		Step(120);
 
 		player.dodgeReady = true;
-		PlayerScene.Press(KeyCode.LeftShift);
-		Hitbox heavy = PlayerScene.Strike(player.transform.position, 1);
+		Scene.Press(KeyCode.LeftShift);
+		Hitbox heavy = Strike(player.transform.position, 1);
 		heavy.dodgeable = false;
 		Step(2);
 		Assert.Equal(8, player.hurtBox.health);
 		Object.Destroy(heavy.gameObject);
 		Step(120);
 
-		PlayerScene.Press(KeyCode.LeftShift);
-		Hitbox swing = PlayerScene.Strike(player.transform.position, 1);
+		Scene.Press(KeyCode.LeftShift);
+		Hitbox swing = Strike(player.transform.position, 1);
 		swing.onlyHitOnce = false;
 		Step(60);
 		Assert.False(player.GetDodging());
@@ -715,8 +580,8 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void HealNeedsAFullSegmentAndMissingHealthAndRestartsWhenReleased()
 	{
-		PlayerScene.Level();
-		Player player = PlayerScene.Player(new Vector2(0, 0.81f));
+		Level();
+		Player player = Agent(new Vector2(0, 0.81f));
 		Step(5);
 
 		player.AddBeat(40);
@@ -727,7 +592,7 @@ public class PlayerTests : GameTest
 		Assert.False(player.anim.GetBool("Healing"));
 		Input.SetKey(KeyCode.H, false);
 
-		PlayerScene.Strike(player.transform.position, 2);
+		Strike(player.transform.position, 2);
 		Step(40);
 		player.beatMeter = 19;
 		Input.SetKey(KeyCode.H, true);

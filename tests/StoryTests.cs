@@ -1,9 +1,5 @@
-using System;
-using System.IO;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Audio;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -11,134 +7,37 @@ using Object = UnityEngine.Object;
 // Builds what the hub scene and the menu prefab hold for the story tests.
 static class StoryScene
 {
-	public static GameObject UI(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.AddComponent<RectTransform>();
-		if (parent != null) go.transform.SetParent(parent.transform, false);
-		return go;
-	}
-
-	public static T UI<T>(GameObject parent, string name) where T : Component { return UI(parent, name).AddComponent<T>(); }
-
 	public static Text Label(GameObject parent, string name)
 	{
-		Text t = UI<Text>(parent, name);
+		Text t = Scene.UI<Text>(parent, name);
 		t.gameObject.AddComponent<LocalizedText>();
 		return t;
-	}
-
-	// Inspector wiring of a serialized field that is not public.
-	public static void Wire(object target, string field, object value)
-	{
-		for (Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) { f.SetValue(target, value); return; }
-		}
-		throw new ArgumentException(field);
-	}
-
-	public static GameManager GameManager()
-	{
-		GameObject go = new GameObject("GameManager");
-		go.SetActive(false);
-		GameManager gm = go.AddComponent<GameManager>();
-		gm.audioMixer = new AudioMixer { name = "Main" };
-		gm.audioMixer.AddGroup("Music");
-		gm.audioMixer.AddSnapshot("Default");
-		gm.audioMixer.AddSnapshot("In Dialogue");
-		gm.levelTransition = Engine.MakePrefab("LevelTransition");
-		gm.levelTransition.AddComponent<Animator>();
-		gm.levelTransition.AddComponent<LevelTransition>();
-		UI<Slider>(gm.levelTransition, "LoadingBar");
-		GameObject effects = UI(gm.levelTransition, "PostProcessing");
-		effects.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>();
-		effects.SetActive(false);
-		go.SetActive(true);
-		return gm;
-	}
-
-	static MenuColors[] Colors()
-	{
-		var colors = new System.Collections.Generic.List<MenuColors>();
-		foreach (MenuColors.ColorIdentifier id in Enum.GetValues(typeof(MenuColors.ColorIdentifier)))
-			colors.Add(new MenuColors { id = id, useColor = true, outlineColor = Color.white, backgroundColor = Color.black });
-		foreach (World w in Enum.GetValues(typeof(World)))
-			colors.Add(new MenuColors { worldId = w, outlineColor = Color.white, backgroundColor = Color.black });
-		return colors.ToArray();
 	}
 
 	// The menu prefab: UI camera, MenuController with menu input, popups, dialogue, notebook and the
 	// investigation data.
 	public static MenuController Menus()
 	{
-		GameObject root = new GameObject("Menu Camera");
-		root.SetActive(false);
-		root.AddComponent<Camera>();
-		root.AddComponent<InvestigationXMLReader>();
-		root.AddComponent<InvestigationManager>();
-		root.AddComponent<AchievementsManager>().achievements = new[] { new Achievement { name = "Gotcha!" }, new Achievement { name = "Maitre" }, new Achievement { name = "Top Notch Agent" } };
-		GameObject mcGo = UI(root, "MenuController");
-		mcGo.AddComponent<Canvas>();
-		MenuController mc = mcGo.AddComponent<MenuController>();
-		mc.menuColors = Colors();
-
-		GameObject input = UI(mcGo, "EventSystem");
-		input.AddComponent<EventSystem>();
-		input.AddComponent<EffectTrigger>();
-		input.AddComponent<MenuInput>();
-
-		mc.selector = UI<Image>(mcGo, "Selector").gameObject.AddComponent<MenuSelector>();
-		UI<Image>(mc.selector.gameObject, "Selector Frame");
-		mc.pauseMenu = Hidden<MenuObjectPause>(mcGo, "Pause");
-		mc.startLevel = Hidden<MenuObjectStartLevel>(mcGo, "Level Start");
-		mc.endLevel = Hidden<MenuObjectLevelEnd>(mcGo, "Level End");
-		mc.interactables = UI<InteractablePopupHolder>(mcGo, "Interactables");
-		mc.popups = PopUps(mcGo);
-		mc.dialogue = Dialogue(mcGo);
-		mc.objectives = Objectives(mcGo);
-		mc.notebook = Notebook(mcGo);
-		mc.notebookInteract = Interaction(mcGo);
-		root.SetActive(true);
-		return mc;
-	}
-
-	static T Hidden<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject go = UI(parent, name);
-		go.SetActive(false);
-		return go.AddComponent<T>();
-	}
-
-	static MenuPopUpHandler PopUps(GameObject mcGo)
-	{
-		MenuPopUpHandler handler = UI<MenuPopUpHandler>(mcGo, "PopUps");
-		handler.overlayParent = UI(mcGo, "Overlay");
-		handler.popUpPositionFullScreen.AddRange(new[] { new Vector3(0, -500), Vector3.zero, new Vector3(0, 500) });
-		handler.popUpPositionSmall.AddRange(new[] { new Vector3(500, 0), Vector3.zero });
-		foreach (string name in new[] { "Clue", "Notebook Notice", "Upgradium", "Arcade", "Monster Closet", "Achievement" })
-			handler.popupPrefabs.Add(PopUp(name));
-		return handler;
-	}
-
-	static GameObject PopUp(string name)
-	{
-		GameObject pop = Engine.MakePrefab(name);
-		pop.AddComponent<RectTransform>();
-		pop.AddComponent<MenuPopUp>();
-		Label(pop, "Name");
-		Label(pop, "Description");
-		UI<Image>(pop, "Main Image");
-		UI<Image>(pop, "Icon");
-		GameObject dismiss = UI(pop, "Dismiss");
-		dismiss.AddComponent<Button>().image = dismiss.AddComponent<Image>();
-		return pop;
+		return Scene.Menus((root, mc) =>
+		{
+			root.AddComponent<InvestigationXMLReader>();
+			root.AddComponent<InvestigationManager>();
+			root.AddComponent<AchievementsManager>().achievements = new[] { new Achievement { name = "Gotcha!" }, new Achievement { name = "Maitre" }, new Achievement { name = "Top Notch Agent" } };
+			GameObject mcGo = mc.gameObject;
+			mcGo.AddComponent<Canvas>();
+			mc.endLevel = Scene.Child(mcGo, "Level End", false).AddComponent<MenuObjectLevelEnd>();
+			mc.interactables = Scene.UI<InteractablePopupHolder>(mcGo, "Interactables");
+			mc.popups = Scene.Popups(mcGo);
+			mc.dialogue = Dialogue(mcGo);
+			mc.objectives = Objectives(mcGo);
+			mc.notebook = Notebook(mcGo);
+			mc.notebookInteract = Interaction(mcGo);
+		});
 	}
 
 	static DialogueHandler Dialogue(GameObject mcGo)
 	{
-		DialogueHandler dh = UI<DialogueHandler>(mcGo, "Dialogue");
+		DialogueHandler dh = Scene.UI<DialogueHandler>(mcGo, "Dialogue");
 		dh.radioMaterial = new Material { name = "Radio" };
 		dh.dFont = new Font();
 		dh.dBoldFont = new Font();
@@ -147,58 +46,44 @@ static class StoryScene
 		dh.skipSprites = new[] { new Sprite(), new Sprite(), new Sprite() };
 		dh.dialogueOptions = new[]
 		{
-			new DialogueHandler.DialoguePrefabs { name = "In Level", type = DialogueHandler.BoxType.InLevel, prefab = InLevelBox() },
-			new DialogueHandler.DialoguePrefabs { name = "Full Screen", type = DialogueHandler.BoxType.FullScreen, prefab = FullScreenBox() },
+			new DialogueHandler.DialoguePrefabs { name = "In Level", type = DialogueHandler.BoxType.InLevel, prefab = DialogueBox("In Level Box", false) },
+			new DialogueHandler.DialoguePrefabs { name = "Full Screen", type = DialogueHandler.BoxType.FullScreen, prefab = DialogueBox("Full Screen Box", true) },
 		};
 		return dh;
 	}
 
-	// The in-level box prefab: box and text areas, the small portrait and the forward arrow.
-	static GameObject InLevelBox()
+	// A dialogue box prefab: box, text, name and forward arrow, with the small portrait or (full
+	// screen) the title and the four portrait slots.
+	static GameObject DialogueBox(string name, bool fullScreen)
 	{
-		GameObject box = Engine.MakePrefab("In Level Box");
+		GameObject box = Engine.MakePrefab(name);
 		box.AddComponent<RectTransform>();
 		box.AddComponent<Animator>();
 		box.AddComponent<DialogueBoxHandler>();
-		Image back = UI<Image>(box, "Box");
-		UI<Image>(back.gameObject, "Outline");
-		UI<Text>(box, "Text").rectTransform.sizeDelta = new Vector2(600, 100);
-		UI<Text>(box, "Name");
-		UI<Image>(UI(box, "Portrait Holder"), "Portrait");
-		UI<Image>(box, "Forward");
-		return box;
-	}
-
-	// The full-screen box prefab: box, name, title and text, and the four portrait slots.
-	static GameObject FullScreenBox()
-	{
-		GameObject box = Engine.MakePrefab("Full Screen Box");
-		box.AddComponent<RectTransform>();
-		box.AddComponent<Animator>();
-		box.AddComponent<DialogueBoxHandler>();
-		for (int i = 1; i <= 4; i++)
+		for (int i = 1; fullScreen && i <= 4; i++)
 		{
-			GameObject slot = UI(box, "Character " + i);
+			GameObject slot = Scene.UI(box, "Character " + i);
 			slot.AddComponent<Image>();
 			slot.AddComponent<Animator>();
 			slot.AddComponent<DialoguePortraitHandler>().portraitID = i;
 		}
-		Image back = UI<Image>(box, "Box");
-		UI<Image>(back.gameObject, "Outline");
-		UI<Text>(box, "Text").rectTransform.sizeDelta = new Vector2(600, 100);
-		UI<Text>(box, "Name");
-		UI<Text>(box, "Title");
-		UI<Image>(box, "Forward");
+		Image back = Scene.UI<Image>(box, "Box");
+		Scene.UI<Image>(back.gameObject, "Outline");
+		Scene.UI<Text>(box, "Text").rectTransform.sizeDelta = new Vector2(600, 100);
+		Scene.UI<Text>(box, "Name");
+		if (fullScreen) Scene.UI<Text>(box, "Title");
+		else Scene.UI<Image>(Scene.UI(box, "Portrait Holder"), "Portrait");
+		Scene.UI<Image>(box, "Forward");
 		return box;
 	}
 
 	static MenuObjectObjectives Objectives(GameObject mcGo)
 	{
-		MenuObjectObjectives panel = UI<MenuObjectObjectives>(mcGo, "Objectives");
+		MenuObjectObjectives panel = Scene.UI<MenuObjectObjectives>(mcGo, "Objectives");
 		panel.objectiveTextPrefab = Engine.MakePrefab("Objective Line");
 		panel.objectiveTextPrefab.AddComponent<RectTransform>();
 		panel.objectiveTextPrefab.AddComponent<MenuObjectObjectivesText>();
-		UI<Text>(panel.objectiveTextPrefab, "Text");
+		Scene.UI<Text>(panel.objectiveTextPrefab, "Text");
 		return panel;
 	}
 
@@ -209,8 +94,8 @@ static class StoryScene
 		go.AddComponent<RectTransform>();
 		go.AddComponent<Animator>();
 		NPCSpeechBubble bubble = go.AddComponent<NPCSpeechBubble>();
-		UI<Image>(go, "Prompt");
-		bubble.bubbleImage = UI<Image>(go, "Bubble");
+		Scene.UI<Image>(go, "Prompt");
+		bubble.bubbleImage = Scene.UI<Image>(go, "Bubble");
 		bubble.speechSprite = new Sprite { name = "speech" };
 		bubble.alertSprite = new Sprite { name = "alert" };
 
@@ -220,119 +105,108 @@ static class StoryScene
 		bubble.speechOptionsPrefab.nameOfInterest = Label(options, "Name").GetComponent<LocalizedText>();
 		foreach (string b in new[] { "Talk", "Connect", "Case", "Exit" })
 		{
-			GameObject button = UI(options, b);
+			GameObject button = Scene.UI(options, b);
 			button.AddComponent<Button>();
 			Label(button, "Label");
 		}
 		return bubble;
 	}
 
-	static MenuObject.ControlsDisplay Controls(GameObject parent, string name)
-	{
-		GameObject go = UI(parent, name);
-		return new MenuObject.ControlsDisplay
-		{
-			name = name, gameObject = go,
-			icons = new[] { UI<Image>(go, "Icon") }, sprites = new[] { new Sprite(), new Sprite() },
-			labels = new[] { UI<Text>(go, "Label A"), UI<Text>(go, "Label B") }
-		};
-	}
-
 	// A notebook entry button named as the prefab names it ("A_B_<slot>").
 	public static T NoteButton<T>(GameObject parent, string name) where T : ExtendedButton
 	{
-		GameObject b = UI(parent, name);
+		GameObject b = Scene.UI(parent, name);
 		Image image = b.AddComponent<Image>();
 		b.AddComponent<MenuButton>().targetGraphic = image;
 		T button = b.AddComponent<T>();
-		UI<Image>(b, "Frame");
-		Image icon = UI<Image>(b, "Icon");
-		UI<Image>(icon.gameObject, "Icon Frame");
+		Scene.UI<Image>(b, "Frame");
+		Image icon = Scene.UI<Image>(b, "Icon");
+		Scene.UI<Image>(icon.gameObject, "Icon Frame");
 		return button;
 	}
 
 	static MenuObjectNotebookPane Pane(GameObject nb, string name, InvestigationType type)
 	{
-		GameObject p = UI(nb, name);
+		GameObject p = Scene.UI(nb, name);
 		MenuObjectNotebookPane pane = p.AddComponent<MenuObjectNotebookPane>();
 		pane.investigationType = type;
-		UI<Text>(p, "Pane Name");
-		UI<Image>(p, "Attention");
-		UI<Image>(p, "Frame BG");
+		Scene.UI<Text>(p, "Pane Name");
+		Scene.UI<Image>(p, "Attention");
+		Scene.UI<Image>(p, "Frame BG");
 		for (int i = 1; i <= 3; i++) NoteButton<MenuObjectNotebookObject>(p, "A_B_" + i);
 		return pane;
 	}
 
 	static MenuObjectNotebook Notebook(GameObject mcGo)
 	{
-		GameObject nbGo = UI(mcGo, "Notebook");
+		GameObject nbGo = Scene.UI(mcGo, "Notebook");
 		nbGo.SetActive(false);
 		MenuObjectNotebook nb = nbGo.AddComponent<MenuObjectNotebook>();
 		nb.menuColors = new[] { MenuColors.ColorIdentifier.Magenta, MenuColors.ColorIdentifier.Orange };
 		nb.panes = new[] { Pane(nbGo, "Profiles", InvestigationType.profile), Pane(nbGo, "Clues", InvestigationType.clue) };
 
-		GameObject h = UI(nbGo, "Highlight");
+		GameObject h = Scene.UI(nbGo, "Highlight");
 		h.AddComponent<Image>();
 		nb.highlightObject = h.AddComponent<MenuObjectNotebookHighlighted>();
 		Label(h, "Name");
 		Label(h, "Description");
-		UI<Image>(UI<Image>(h, "Portrait").gameObject, "Portrait Frame");
-		UI<Image>(h, "Frame");
-		Image handIn = UI<Image>(h, "HandIn");
+		Scene.UI<Image>(Scene.UI<Image>(h, "Portrait").gameObject, "Portrait Frame");
+		Scene.UI<Image>(h, "Frame");
+		Image handIn = Scene.UI<Image>(h, "HandIn");
 		handIn.gameObject.AddComponent<Animator>();
-		UI<Image>(handIn.gameObject, "HandIn Frame");
-		UI<Text>(handIn.gameObject, "HandIn Text");
+		Scene.UI<Image>(handIn.gameObject, "HandIn Frame");
+		Scene.UI<Text>(handIn.gameObject, "HandIn Text");
 
-		nb.bioArea = UI<MenuObjectNotebookBio>(nbGo, "Bio");
-		Wire(nb, "controls", new[] { Controls(nbGo, "Select"), Controls(nbGo, "Change Pane") });
+		nb.bioArea = Scene.UI<MenuObjectNotebookBio>(nbGo, "Bio");
+		Scene.Controls(nb, "Select", "Change Pane");
 		return nb;
 	}
 
 	// One interaction page: its 12 item slots, the person of interest and the highlight texts.
 	static GameObject InteractionPage(GameObject parent, string name)
 	{
-		GameObject page = UI(parent, name);
-		GameObject items = UI(page, "Items");
+		GameObject page = Scene.UI(parent, name);
+		GameObject items = Scene.UI(page, "Items");
 		for (int i = 1; i <= 12; i++) NoteButton<MenuObjectNotebookInterObject>(items, "Item_" + i);
-		GameObject poi = UI(page, "PoI");
+		GameObject poi = Scene.UI(page, "PoI");
 		poi.AddComponent<Image>();
-		UI<Text>(poi, "PoI Name");
-		UI<Image>(poi, "PoI Frame");
-		GameObject highlight = UI(page, "Highlight");
-		UI<Text>(highlight, "Name");
-		UI<Text>(highlight, "Description");
+		Scene.UI<Text>(poi, "PoI Name");
+		Scene.UI<Image>(poi, "PoI Frame");
+		GameObject highlight = Scene.UI(page, "Highlight");
+		Scene.UI<Text>(highlight, "Name");
+		Scene.UI<Text>(highlight, "Description");
 		return page;
 	}
 
 	static MenuObjectNotebookInteraction Interaction(GameObject mcGo)
 	{
-		GameObject go = UI(mcGo, "Notebook Interaction");
+		GameObject go = Scene.UI(mcGo, "Notebook Interaction");
 		MenuObjectNotebookInteraction inter = go.AddComponent<MenuObjectNotebookInteraction>();
 		inter.interactionWindows = new[] { InteractionPage(go, "Clue Page"), InteractionPage(go, "Case Page") };
 
-		GameObject confirm = UI(go, "Confirm");
+		GameObject confirm = Scene.UI(go, "Confirm");
 		confirm.SetActive(false);
 		inter.confirmWindow = confirm.AddComponent<MenuObjectNotebookConfirm>();
-		UI<Image>(UI<Image>(confirm, "Objective").gameObject, "Objective Frame");
-		UI<Image>(UI<Image>(confirm, "Profile").gameObject, "Profile Frame");
-		UI<Button>(confirm, "Button");
-		UI<Button>(confirm, "Return");
+		Scene.UI<Image>(Scene.UI<Image>(confirm, "Objective").gameObject, "Objective Frame");
+		Scene.UI<Image>(Scene.UI<Image>(confirm, "Profile").gameObject, "Profile Frame");
+		Scene.UI<Button>(confirm, "Button");
+		Scene.UI<Button>(confirm, "Return");
 
-		GameObject fail = UI(go, "Fail");
+		GameObject fail = Scene.UI(go, "Fail");
 		fail.SetActive(false);
 		inter.failedWindow = fail.AddComponent<MenuObjectNotebookFail>();
-		UI<Image>(fail, "Profile");
-		Text sentence = UI<Text>(fail, "Sentence");
+		Scene.UI<Image>(fail, "Profile");
+		Text sentence = Scene.UI<Text>(fail, "Sentence");
 		sentence.font = new Font();
 		sentence.rectTransform.sizeDelta = new Vector2(600, 100);
-		UI<Text>(fail, "Name");
-		GameObject dismiss = UI(fail, "Dismiss");
+		Scene.UI<Text>(fail, "Name");
+		GameObject dismiss = Scene.UI(fail, "Dismiss");
 		dismiss.AddComponent<Button>().image = dismiss.AddComponent<Image>();
 
-		GameObject noReturn = UI(go, "No Return");
+		GameObject noReturn = Scene.UI(go, "No Return");
 		noReturn.SetActive(false);
 		inter.noReturnWindow = noReturn.AddComponent<MenuObjectNotebookNoReturn>();
-		Wire(inter, "controls", new[] { Controls(go, "Submit"), Controls(go, "Return") });
+		Scene.Controls(inter, "Submit", "Return");
 		return inter;
 	}
 }
@@ -343,9 +217,9 @@ public class StoryTests : GameTest
 
 	public StoryTests()
 	{
-		EnemyScene.MainCamera();
-		EnemyScene.Floor();
-		StoryScene.GameManager();
+		Scene.MainCamera();
+		Scene.Floor();
+		Scene.Game();
 		menus = StoryScene.Menus();
 		Step();
 	}
@@ -355,21 +229,13 @@ public class StoryTests : GameTest
 		return new DialogueSpawner { boxType = DialogueHandler.BoxType.InLevel, XMLName = "StoryTalk", conversationID = conversation, proceedAfterSeconds = -1 };
 	}
 
-	// The player as its prefab holds it, with the effect trigger its landing plays on.
-	static Player Player()
-	{
-		Player p = EnemyScene.Player(new Vector2(0, 1));
-		p.effectTrigger = p.gameObject.AddComponent<EffectTrigger>();
-		return p;
-	}
+	static Player Player() { return Scene.Player(new Vector2(0, 1)); }
 
 	// An NPC as the hub holds it: the NPC and its condition, talking about the letter once it is found.
 	NPC Npc(string name, Vector2 pos)
 	{
 		menus.interactables.popupPrefabs = new[] { new InteractablePopupHolder.PopupPrefab { type = InteractablePopupHolder.PopupType.NPC, prefab = StoryScene.NpcBubble() } };
-		GameObject go = new GameObject(name);
-		go.SetActive(false);
-		go.transform.position = pos;
+		GameObject go = Scene.Inactive(name, pos);
 		NPC npc = go.AddComponent<NPC>();
 		npc.NPCName = name;
 		npc.prefabType = InteractablePopupHolder.PopupType.NPC;
@@ -386,14 +252,6 @@ public class StoryTests : GameTest
 		};
 		go.SetActive(true);
 		return npc;
-	}
-
-	static void Press(KeyCode key)
-	{
-		Input.SetKey(key, true);
-		Engine.Step();
-		Input.SetKey(key, false);
-		Engine.Step();
 	}
 
 	[Fact]
@@ -417,20 +275,20 @@ public class StoryTests : GameTest
 		Assert.Equal("Hi <b>agent</b>", parts.currentText.text);
 		Assert.True(parts.forwardArrow.gameObject.activeSelf);
 
-		Press(KeyCode.LeftControl);
+		Scene.Press(KeyCode.LeftControl);
 		Step(60);
 		Assert.Equal("Have we met?", parts.currentText.text);
 
-		Press(KeyCode.LeftControl);
+		Scene.Press(KeyCode.LeftControl);
 		Step(60);
 		Assert.Equal("Welcome back.", parts.currentText.text);
 
-		Press(KeyCode.LeftControl);
+		Scene.Press(KeyCode.LeftControl);
 		Step(60);
 		Assert.Equal("Off you go.", parts.currentText.text);
 		Assert.Equal("Boss", parts.nameText.text);
 
-		Press(KeyCode.LeftControl);
+		Scene.Press(KeyCode.LeftControl);
 		Step(30);
 		Assert.False(DialogueHandler.dialogueInProgress);
 		Assert.True(box == null);
@@ -451,7 +309,7 @@ public class StoryTests : GameTest
 		Assert.Equal(InvestigationState.justFound, InvestigationManager.instance.GetState("Love letter"));
 		Assert.Equal(1, SaveManager.GetInt("unlock:Love letter"));
 		Step(60);
-		Press(KeyCode.LeftControl);
+		Scene.Press(KeyCode.LeftControl);
 		MenuPopUp clue = MenuPopUpHandler.instance.GetActivePopupByType(PopupType.Clue);
 		Assert.NotNull(clue);
 		Step(60);
@@ -460,7 +318,7 @@ public class StoryTests : GameTest
 		clue.DismissPopupFromButton();
 		Step(60);
 		Assert.Equal(InvestigationState.updated, InvestigationManager.instance.GetState("Boss"));
-		Press(KeyCode.LeftControl);
+		Scene.Press(KeyCode.LeftControl);
 		Step(30);
 		Assert.False(DialogueHandler.dialogueInProgress);
 
@@ -481,7 +339,7 @@ public class StoryTests : GameTest
 		Step(30);
 		Assert.Null(boss.GetSpawnOptions());
 
-		Press(KeyCode.J);
+		Scene.Press(KeyCode.J);
 		NPCSpeechOptions options = boss.GetSpawnOptions();
 		Assert.NotNull(options);
 		Assert.Equal("BOSS", options.nameOfInterest.text);
@@ -545,8 +403,7 @@ public class StoryTests : GameTest
 
 	static ObjectiveManager Objectives(params ObjectiveManager.Objective[] list)
 	{
-		GameObject go = new GameObject("Objectives");
-		go.SetActive(false);
+		GameObject go = Scene.Inactive("Objectives");
 		ObjectiveManager objectives = go.AddComponent<ObjectiveManager>();
 		objectives.objectives.AddRange(list);
 		go.SetActive(true);
@@ -640,21 +497,15 @@ public class StoryTests : GameTest
 	public void ACutsceneMovesTheCameraThroughItsPointsFiresTheirEventsAndReturnsControl()
 	{
 		Player p = Player();
-		GameObject roomGo = new GameObject("Room");
-		roomGo.transform.position = new Vector3(0, 5);
-		Room room = roomGo.AddComponent<Room>();
-		room.roomSize = new Vector2(80, 30);
-		room.roomExtent = room.roomSize * 0.5f;
-		room.cameraOrthoSize = 5;
+		Room room = Scene.Room("Room", new Vector2(0, 5), new Vector2(80, 30), 5);
 		Camera.main.gameObject.AddComponent<CameraMovement>();
-		GameObject bars = StoryScene.UI(null, "Letterbox");
+		GameObject bars = Scene.UI(null, "Letterbox");
 		bars.AddComponent<CanvasScaler>();
 		bars.AddComponent<Letterbox>();
-		StoryScene.UI<Image>(bars, "Up");
-		StoryScene.UI<Image>(bars, "Down");
+		Scene.UI<Image>(bars, "Up");
+		Scene.UI<Image>(bars, "Down");
 
-		GameObject cutGo = new GameObject("Cutscene");
-		cutGo.SetActive(false);
+		GameObject cutGo = Scene.Inactive("Cutscene");
 		CutsceneEvent cutscene = cutGo.AddComponent<CutsceneEvent>();
 		System.Collections.Generic.List<string> fired = new System.Collections.Generic.List<string>();
 		cutscene.controlPoints = new CutsceneControlPoint[2];
@@ -673,7 +524,7 @@ public class StoryTests : GameTest
 			cutscene.controlPoints[i] = point;
 		}
 		cutscene.endTranslationSpeed = 0.5f;
-		GameObject zone = EnemyScene.Box("Cutscene Zone", new Vector2(4, 1), new Vector2(1, 4));
+		GameObject zone = Scene.Box("Cutscene Zone", new Vector2(4, 1), new Vector2(1, 4));
 		zone.GetComponent<BoxCollider2D>().isTrigger = true;
 		zone.AddComponent<Switch>();
 		cutscene.activator = zone.AddComponent<Trigger>();
@@ -712,10 +563,10 @@ public class StoryTests : GameTest
 		DialogueBoxHandler.DialogueBox parts = DialogueHandler.activeHandler.GetDialogueBox();
 		Step(40);
 		Assert.Equal("Have we met?", parts.currentText.text);
-		Press(KeyCode.LeftControl);
+		Scene.Press(KeyCode.LeftControl);
 		Step(40);
 		Assert.Equal("Nice to meet you.", parts.currentText.text);
-		Press(KeyCode.LeftControl);
+		Scene.Press(KeyCode.LeftControl);
 		Step(5);
 		Assert.False(DialogueHandler.dialogueInProgress);
 		Assert.False(SaveManager.GetBool("met Skip"));
@@ -770,7 +621,7 @@ public class StoryTests : GameTest
 		Step(40);
 		Assert.Equal("Agent, listen.", parts.currentText.text);
 
-		Press(KeyCode.LeftControl);
+		Scene.Press(KeyCode.LeftControl);
 		slots[0].TriggerTransitionFinished();
 		slots[1].TriggerTransitionFinished();
 		Step(40);
@@ -779,14 +630,14 @@ public class StoryTests : GameTest
 		Assert.Equal(DialoguePortraitHandler.PortraitState.OnScreenInFocus, slots[1].GetState());
 		Assert.Equal("Boss", slots[1].GetCharacterName());
 
-		Press(KeyCode.LeftControl);
+		Scene.Press(KeyCode.LeftControl);
 		slots[0].TriggerTransitionFinished();
 		slots[1].TriggerTransitionFinished();
 		Step(40);
 		Assert.Equal("Fine.", parts.currentText.text);
 		Assert.Equal(DialoguePortraitHandler.PortraitState.OnScreenInFocus, slots[0].GetState());
 
-		Press(KeyCode.LeftControl);
+		Scene.Press(KeyCode.LeftControl);
 		Step(20);
 		Assert.All(slots, s => Assert.Equal(DialoguePortraitHandler.PortraitState.OffScreen, s.GetState()));
 		Assert.False(DialogueHandler.dialogueInProgress);
@@ -815,7 +666,7 @@ public class StoryTests : GameTest
 		Step(2);
 		slot.TriggerTransitionFinished();
 		Step(40);
-		Press(KeyCode.LeftControl);
+		Scene.Press(KeyCode.LeftControl);
 		slot.TriggerTransitionFinished();
 		Step(10);
 
@@ -842,9 +693,9 @@ public class StoryTests : GameTest
 		box.GetDialogueBox().portraits[0].TriggerTransitionFinished();
 		Step(5);
 
-		Press(KeyCode.Escape);
+		Scene.Press(KeyCode.Escape);
 		Assert.True(DialogueHandler.dialogueInProgress);
-		Press(KeyCode.Escape);
+		Scene.Press(KeyCode.Escape);
 		box.GetDialogueBox().portraits[0].TriggerTransitionFinished();
 		Step(5);
 		Assert.False(DialogueHandler.dialogueInProgress);
@@ -868,7 +719,7 @@ public class StoryTests : GameTest
 			Step(40);
 			Assert.Equal(line, parts.currentText.text);
 			Assert.Equal(line == "Agent, come in.", parts.portrait.material == radio);
-			Press(KeyCode.LeftControl);
+			Scene.Press(KeyCode.LeftControl);
 		}
 		Step(5);
 		Assert.False(DialogueHandler.dialogueInProgress);

@@ -6,132 +6,6 @@ using UnityEngine.Events;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Builds what a level scene holds for the world-object tests.
-static class WorldScene
-{
-	public static Camera MainCamera(float size = 5f)
-	{
-		GameObject go = new GameObject("Main Camera");
-		go.tag = "MainCamera";
-		go.transform.position = new Vector3(0, 0, -10);
-		Camera cam = go.AddComponent<Camera>();
-		cam.orthographicSize = size;
-		return cam;
-	}
-
-	public static GameObject Box(string name, Vector2 center, Vector2 size, string layer = "Default")
-	{
-		GameObject go = new GameObject(name);
-		go.layer = LayerMask.NameToLayer(layer);
-		go.transform.position = center;
-		go.AddComponent<BoxCollider2D>().size = size;
-		return go;
-	}
-
-	// A trigger zone on the Trigger layer, left inactive so its components can be wired first.
-	public static GameObject Zone(string name, Vector2 center, Vector2 size)
-	{
-		GameObject go = Box(name, center, size, "Trigger");
-		go.SetActive(false);
-		go.GetComponent<BoxCollider2D>().isTrigger = true;
-		return go;
-	}
-
-	public static GameObject Floor(float width = 80f) { return Box("Floor", new Vector2(0, -0.5f), new Vector2(width, 1)); }
-
-	// The player as its prefab holds it, with the menu input a level always has.
-	public static Player Player(Vector2 pos)
-	{
-		if (MenuInput.instance == null)
-			new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>().gameObject.AddComponent<MenuInput>();
-		GameObject go = new GameObject("Player");
-		go.SetActive(false);
-		go.tag = "Player";
-		go.layer = LayerMask.NameToLayer("Player");
-		go.transform.position = pos;
-		go.AddComponent<Rigidbody2D>();
-		go.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 1.6f);
-		go.AddComponent<Animator>();
-		go.AddComponent<Hurtbox>().health = 10;
-		go.AddComponent<PlayerInput>();
-		go.AddComponent<EffectTrigger>();
-		Player p = go.AddComponent<Player>();
-		Child(go, "Hook").AddComponent<SpringHook>();
-		Child(go, "Attacks").AddComponent<AttackController>();
-		go.SetActive(true);
-		return p;
-	}
-
-	public static GameObject Child(GameObject parent, string name)
-	{
-		GameObject c = new GameObject(name);
-		c.transform.SetParent(parent.transform, false);
-		return c;
-	}
-
-	static GameObject UI(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.AddComponent<RectTransform>();
-		go.transform.SetParent(parent.transform, false);
-		return go;
-	}
-
-	// The menu prefab's root under its UI camera, with the MenuController.
-	public static MenuController Menus()
-	{
-		GameObject root = new GameObject("Menu Camera");
-		root.SetActive(false);
-		root.AddComponent<Camera>();
-		MenuController mc = UI(root, "MenuController").AddComponent<MenuController>();
-		root.SetActive(true);
-		return mc;
-	}
-
-	// What the menu prefab holds for world objects: the hidden level start, the interactable prompts
-	// (one "Interact" prompt prefab) and the popups with the arcade score popup.
-	public static void WorldMenus(MenuController mc)
-	{
-		GameObject start = UI(mc.gameObject, "Level Start");
-		start.SetActive(false);
-		mc.startLevel = start.AddComponent<MenuObjectStartLevel>();
-
-		GameObject prompt = Engine.MakePrefab("Interact Popup");
-		prompt.AddComponent<RectTransform>();
-		prompt.AddComponent<Animator>();
-		InteractablePopup popup = prompt.AddComponent<InteractablePopup>();
-		popup.steamSprite = new Sprite { name = "Steam Y" };
-		UI(prompt, "Prompt").AddComponent<UnityEngine.UI.Image>();
-		mc.interactables = UI(mc.gameObject, "Interactables").AddComponent<InteractablePopupHolder>();
-		mc.interactables.popupPrefabs = new[] { new InteractablePopupHolder.PopupPrefab { type = InteractablePopupHolder.PopupType.Interact, prefab = popup } };
-
-		GameObject arcade = Engine.MakePrefab("Arcade PopUp");
-		arcade.AddComponent<RectTransform>();
-		arcade.AddComponent<EffectTrigger>();
-		arcade.AddComponent<MenuPopUp>();
-		UI(arcade, "Current Time").AddComponent<UnityEngine.UI.Text>();
-		UI(arcade, "Current Score").AddComponent<UnityEngine.UI.Text>();
-		GameObject popups = UI(mc.gameObject, "PopUps");
-		popups.SetActive(false);
-		mc.popups = popups.AddComponent<MenuPopUpHandler>();
-		mc.popups.popUpPositionSmall.AddRange(new[] { new Vector3(500, 0), Vector3.zero });
-		mc.popups.popupPrefabs.AddRange(new GameObject[] { null, null, null, arcade });
-		popups.SetActive(true);
-	}
-
-	// A key pressed for one frame.
-	public static void Press(KeyCode key)
-	{
-		Input.SetKey(key, true);
-		Engine.Step();
-		Input.SetKey(key, false);
-		Engine.Step();
-	}
-
-	public static Vector2 Pos(Component c) { return c.transform.position; }
-	public static Vector2 Pos(GameObject go) { return go.transform.position; }
-}
-
 class Vec2Tolerance : IEqualityComparer<Vector2>
 {
 	readonly float tolerance;
@@ -142,14 +16,39 @@ class Vec2Tolerance : IEqualityComparer<Vector2>
 
 public class WorldTests : GameTest
 {
+	static Vector2 Pos(Component c) { return c.transform.position; }
+	static Vector2 Pos(GameObject go) { return go.transform.position; }
+
+	// What the menu prefab holds for world objects: the interactable prompts (one "Interact" prompt
+	// prefab) and the popups with the arcade score popup.
+	static void WorldMenus(GameObject root, MenuController mc)
+	{
+		GameObject prompt = Engine.MakePrefab("Interact Popup");
+		prompt.AddComponent<RectTransform>();
+		prompt.AddComponent<Animator>();
+		InteractablePopup popup = prompt.AddComponent<InteractablePopup>();
+		popup.steamSprite = new Sprite { name = "Steam Y" };
+		Scene.UI<UnityEngine.UI.Image>(prompt, "Prompt");
+		mc.interactables = Scene.UI<InteractablePopupHolder>(mc.gameObject, "Interactables");
+		mc.interactables.popupPrefabs = new[] { new InteractablePopupHolder.PopupPrefab { type = InteractablePopupHolder.PopupType.Interact, prefab = popup } };
+
+		GameObject arcade = Engine.MakePrefab("Arcade PopUp");
+		arcade.AddComponent<RectTransform>();
+		arcade.AddComponent<EffectTrigger>();
+		arcade.AddComponent<MenuPopUp>();
+		Scene.UI<UnityEngine.UI.Text>(arcade, "Current Time");
+		Scene.UI<UnityEngine.UI.Text>(arcade, "Current Score");
+		mc.popups = Scene.Popups(root);
+		mc.popups.popupPrefabs[3] = arcade;
+	}
+
 	// A platform running between two waypoints, stopped until a Switch starts it.
 	static MovementSystem Platform(out GameObject platform)
 	{
 		GameObject a = new GameObject("Waypoint A"); a.transform.position = new Vector2(0, 3);
 		GameObject b = new GameObject("Waypoint B"); b.transform.position = new Vector2(4, 3);
-		GameObject sys = new GameObject("Platform System");
-		sys.SetActive(false);
-		platform = WorldScene.Box("Platform", new Vector2(0, 3), new Vector2(2, 0.5f));
+		GameObject sys = Scene.Inactive("Platform System");
+		platform = Scene.Box("Platform", new Vector2(0, 3), new Vector2(2, 0.5f));
 		platform.transform.SetParent(sys.transform);
 		platform.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
 		MovementSystem ms = sys.AddComponent<MovementSystem>();
@@ -164,10 +63,10 @@ public class WorldTests : GameTest
 	[Fact]
 	public void TriggerTurnsItsSwitchOnAndTheSwitchRunsThePlatform()
 	{
-		WorldScene.Floor();
-		Player player = WorldScene.Player(new Vector2(-6, 0.8f));
+		Scene.Floor();
+		Player player = Scene.Player(new Vector2(-6, 0.8f));
 		MovementSystem ms = Platform(out GameObject platform);
-		GameObject zone = WorldScene.Zone("Pressure Plate", new Vector2(8, 1), new Vector2(2, 2));
+		GameObject zone = Scene.Zone("Pressure Plate", new Vector2(8, 1), new Vector2(2, 2));
 		Trigger trigger = zone.AddComponent<Trigger>();
 		trigger.enabler = Trigger.TriggerEnabler.Player;
 		trigger.type = Trigger.TriggerType.Repeat;
@@ -176,7 +75,7 @@ public class WorldTests : GameTest
 		zone.SetActive(true);
 
 		Engine.Run(0.5f);
-		Assert.Equal(new Vector2(0, 3), WorldScene.Pos(platform));
+		Assert.Equal(new Vector2(0, 3), Pos(platform));
 		Assert.False(sw.isActive);
 
 		player.transform.position = new Vector2(8, 0.8f);
@@ -206,26 +105,26 @@ public class WorldTests : GameTest
 
 		sw.FlipCurrentState();
 		Engine.Run(2f);
-		Assert.Equal(new Vector2(4, 3), WorldScene.Pos(platform));
+		Assert.Equal(new Vector2(4, 3), Pos(platform));
 
 		sw.FlipCurrentState();
 		Engine.Run(2f);
-		Assert.Equal(new Vector2(0, 3), WorldScene.Pos(platform));
+		Assert.Equal(new Vector2(0, 3), Pos(platform));
 	}
 
 	// A level with a checkpoint, a spawn point room and a tracked crate, as its scene holds them.
 	static Player CheckpointLevel(out Checkpoint checkpoint, out Hurtbox crate)
 	{
-		WorldScene.Floor();
+		Scene.Floor();
 		new GameObject("LevelManager").AddComponent<LevelManager>();
-		Player player = WorldScene.Player(new Vector2(-8, 0.8f));
-		GameObject cp = WorldScene.Zone("Checkpoint", new Vector2(6, 1), new Vector2(2, 2));
+		Player player = Scene.Player(new Vector2(-8, 0.8f));
+		GameObject cp = Scene.Zone("Checkpoint", new Vector2(6, 1), new Vector2(2, 2));
 		checkpoint = cp.AddComponent<Checkpoint>();
 		checkpoint.coloredSprite = cp.AddComponent<SpriteRenderer>();
 		checkpoint.deactivatePoints = new Checkpoint[0];
 		checkpoint.OnSavedCBs = new UnityEvent();
 		cp.SetActive(true);
-		GameObject crateGo = WorldScene.Box("Crate", new Vector2(12, 0.5f), Vector2.one);
+		GameObject crateGo = Scene.Box("Crate", new Vector2(12, 0.5f), Vector2.one);
 		crateGo.SetActive(false);
 		crate = crateGo.AddComponent<Hurtbox>();
 		crate.health = 3;
@@ -260,24 +159,24 @@ public class WorldTests : GameTest
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Factory 1");
 		Step(3);
 
-		Assert.Equal(new Vector2(6, 0.8f), WorldScene.Pos(player), new Vec2Tolerance(0.2f));
+		Assert.Equal(new Vector2(6, 0.8f), Pos(player), new Vec2Tolerance(0.2f));
 		Assert.Equal(2, crate.GetHealth());
-		Assert.Equal(new Vector2(12, 0.5f), WorldScene.Pos(crate), new Vec2Tolerance(0.05f));
+		Assert.Equal(new Vector2(12, 0.5f), Pos(crate), new Vec2Tolerance(0.05f));
 	}
 
 	// Job 4: a hazard respawn puts the player in the last spawn point reached, and resetOnRespawn plates start over.
 	[Fact]
 	public void HazardRespawnSendsThePlayerToTheLastSpawnPointAndResetsTriggers()
 	{
-		WorldScene.Floor();
-		Player player = WorldScene.Player(new Vector2(-8, 0.8f));
-		MakeRoom("Room", new Vector2(0, 5), new Vector2(60, 20), 5);
+		Scene.Floor();
+		Player player = Scene.Player(new Vector2(-8, 0.8f));
+		Scene.Room("Room", new Vector2(0, 5), new Vector2(60, 20), 5);
 		CameraMovement cm = CameraRig();
-		GameObject spawnGo = WorldScene.Zone("Spawn Point", new Vector2(-2, 2), new Vector2(2, 4));
+		GameObject spawnGo = Scene.Zone("Spawn Point", new Vector2(-2, 2), new Vector2(2, 4));
 		spawnGo.AddComponent<SpawnPoint>();
 		spawnGo.SetActive(true);
 		MovementSystem ms = Platform(out GameObject platform);
-		GameObject zone = WorldScene.Zone("Plate", new Vector2(8, 1), new Vector2(2, 2));
+		GameObject zone = Scene.Zone("Plate", new Vector2(8, 1), new Vector2(2, 2));
 		Trigger trigger = zone.AddComponent<Trigger>();
 		trigger.enabler = Trigger.TriggerEnabler.Player;
 		trigger.type = Trigger.TriggerType.Once;
@@ -297,7 +196,7 @@ public class WorldTests : GameTest
 
 		CheckpointManager.Instance.RespawnPlayer();
 		Step(3);
-		Assert.Equal(new Vector2(-2, 1), WorldScene.Pos(player), new Vec2Tolerance(0.3f));
+		Assert.Equal(new Vector2(-2, 1), Pos(player), new Vec2Tolerance(0.3f));
 		Assert.InRange(cm.transform.position.x, -2 - 8.9f, -2 + 8.9f);
 		Assert.False(sw.isActive);
 		Assert.False(trigger.IsActive());
@@ -312,8 +211,7 @@ public class WorldTests : GameTest
 
 	static Switch Lever(GameObject go, out GameObject bridge)
 	{
-		bridge = new GameObject("Bridge");
-		bridge.SetActive(false);
+		bridge = Scene.Inactive("Bridge");
 		Switch sw = go.AddComponent<Switch>();
 		sw.activeWhenOn = new[] { bridge };
 		return sw;
@@ -323,12 +221,10 @@ public class WorldTests : GameTest
 	[Fact]
 	public void InteractButtonInRangeFlipsTheSwitchAndDrivesThePrompt()
 	{
-		WorldScene.WorldMenus(WorldScene.Menus());
-		WorldScene.Floor();
-		Player player = WorldScene.Player(new Vector2(-6, 0.8f));
-		GameObject leverGo = new GameObject("Lever");
-		leverGo.SetActive(false);
-		leverGo.transform.position = new Vector2(4, 1);
+		Scene.Menus(WorldMenus);
+		Scene.Floor();
+		Player player = Scene.Player(new Vector2(-6, 0.8f));
+		GameObject leverGo = Scene.Inactive("Lever", new Vector2(4, 1));
 		Interactable lever = leverGo.AddComponent<Interactable>();
 		lever.prefabType = InteractablePopupHolder.PopupType.Interact;
 		lever.activationDistance = 2;
@@ -341,19 +237,19 @@ public class WorldTests : GameTest
 		Assert.Same(MenuController.instance.interactables.transform, popup.transform.parent);
 		Assert.Equal("Steam Y", popup.GetComponentInChildren<UnityEngine.UI.Image>(true).sprite.name);
 		Assert.False(popup.GetAnim().GetBool("Activatable"));
-		WorldScene.Press(KeyCode.J);
+		Scene.Press(KeyCode.J);
 		Assert.False(sw.isActive);
 
 		player.transform.position = new Vector3(3.5f, 0.8f, 0);
 		Step(3);
 		Assert.True(popup.GetAnim().GetBool("Activatable"));
 		Assert.Same(lever, Interactable.currentlyOverridingInput);
-		WorldScene.Press(KeyCode.J);
+		Scene.Press(KeyCode.J);
 		Step(2);
 		Assert.True(sw.isActive);
 		Assert.True(bridge.activeSelf);
 		Assert.False(popup.GetAnim().GetBool("Interactable"));
-		WorldScene.Press(KeyCode.J);
+		Scene.Press(KeyCode.J);
 		Step(2);
 		Assert.True(sw.isActive);
 
@@ -371,16 +267,14 @@ public class WorldTests : GameTest
 	[Fact]
 	public void UpgradeStationOpensTheUpgradeScreen()
 	{
-		UpgradeScene.ManagerPrefab(new[] { 1 }, 0, UpgradeScene.UpgradePrefab<Upgrade>("Glass Cannon"));
+		Scene.UpgradeManager(new[] { 1 }, 0, Scene.Upgrade<Upgrade>("Glass Cannon"));
 		SaveManager.Set("UpgradiumTest1", true);
 		SaveManager.Set("tutorial Upgrades", true);
-		MenuObjectUpgrade menu = UpgradeScene.UpgradeMenu();
-		WorldScene.WorldMenus(MenuController.instance);
-		WorldScene.Floor();
-		Player player = WorldScene.Player(new Vector2(-6, 0.8f));
-		GameObject station = new GameObject("Upgrade Station");
-		station.SetActive(false);
-		station.transform.position = new Vector2(4, 1);
+		MenuObjectUpgrade menu = null;
+		Scene.Menus((root, mc) => { menu = Scene.UpgradeScreen(root, mc); WorldMenus(root, mc); });
+		Scene.Floor();
+		Player player = Scene.Player(new Vector2(-6, 0.8f));
+		GameObject station = Scene.Inactive("Upgrade Station", new Vector2(4, 1));
 		CheckpointInteractable ci = station.AddComponent<CheckpointInteractable>();
 		ci.prefabType = InteractablePopupHolder.PopupType.Interact;
 		ci.activationDistance = 2;
@@ -392,7 +286,7 @@ public class WorldTests : GameTest
 
 		player.transform.position = new Vector3(3.5f, 0.8f, 0);
 		Step(3);
-		WorldScene.Press(KeyCode.J);
+		Scene.Press(KeyCode.J);
 		Assert.True(menu.gameObject.activeSelf);
 	}
 
@@ -400,9 +294,9 @@ public class WorldTests : GameTest
 	[Fact]
 	public void PowerCorePulledIntoItsReceiverFlipsTheSwitch()
 	{
-		WorldScene.Floor();
-		WorldScene.Player(new Vector2(-8, 0.8f));
-		GameObject receiverGo = WorldScene.Zone("Receiver", new Vector2(3, 2), new Vector2(3, 3));
+		Scene.Floor();
+		Scene.Player(new Vector2(-8, 0.8f));
+		GameObject receiverGo = Scene.Zone("Receiver", new Vector2(3, 2), new Vector2(3, 3));
 		PowerCoreReceiver receiver = receiverGo.AddComponent<PowerCoreReceiver>();
 		receiver.drawInSpeed = 4f;
 		receiver.activateSwitchOnce = false;
@@ -411,16 +305,14 @@ public class WorldTests : GameTest
 		sw.activeWhenOff = new[] { door };
 		receiverGo.SetActive(true);
 
-		GameObject coreGo = new GameObject("Power Core");
-		coreGo.SetActive(false);
-		coreGo.transform.position = new Vector2(4, 3);
+		GameObject coreGo = Scene.Inactive("Power Core", new Vector2(4, 3));
 		coreGo.AddComponent<Rigidbody2D>();
 		coreGo.AddComponent<CircleCollider2D>().radius = 0.4f;
 		PowerCore core = coreGo.AddComponent<PowerCore>();
 		coreGo.SetActive(true);
 
 		Engine.Run(1.5f);
-		Assert.Equal(new Vector2(3, 2), WorldScene.Pos(core));
+		Assert.Equal(new Vector2(3, 2), Pos(core));
 		Assert.Equal(PowerCoreReceiver.ReceiverState.Activated, receiver.receiverState);
 		Assert.True(sw.isActive);
 		Assert.False(door.activeSelf);
@@ -435,11 +327,10 @@ public class WorldTests : GameTest
 		STETilemap map = tiles.AddComponent<STETilemap>();
 		for (int y = 0; y < 6; y++)
 			map.SetTile(5, y, new Tile { collData = new TileColliderData { type = eTileCollider.Full } });
-		GameObject wall = WorldScene.Box("Chunk 0", new Vector2(5.5f, 3), new Vector2(1, 6));
+		GameObject wall = Scene.Box("Chunk 0", new Vector2(5.5f, 3), new Vector2(1, 6));
 		wall.transform.SetParent(tiles.transform, true);
 
-		GameObject managerGo = new GameObject("GooManager");
-		managerGo.SetActive(false);
+		GameObject managerGo = Scene.Inactive("GooManager");
 		GooManager manager = managerGo.AddComponent<GooManager>();
 		manager.gooSettings.Add(new GooManager.GooSettings
 		{
@@ -464,8 +355,7 @@ public class WorldTests : GameTest
 
 	static GooChunk Blob(Vector2 pos, Vector2 vel, int spread, float lifeTime = 0)
 	{
-		GameObject go = new GameObject("Sticky Blob");
-		go.SetActive(false);
+		GameObject go = Scene.Inactive("Sticky Blob");
 		go.layer = LayerMask.NameToLayer("Goo");
 		go.transform.position = pos;
 		Rigidbody2D rb = go.AddComponent<Rigidbody2D>();
@@ -487,7 +377,7 @@ public class WorldTests : GameTest
 	[Fact]
 	public void GooBlobHittingAWallSpreadsTilesAlongItAndTheCleanerRemovesThem()
 	{
-		WorldScene.Player(new Vector2(-8, 0.8f));
+		Scene.Player(new Vector2(-8, 0.8f));
 		GooLevel();
 		GooChunk blob = Blob(new Vector2(2, 3.2f), new Vector2(12, 0), 2);
 		Engine.Run(0.5f);
@@ -500,7 +390,7 @@ public class WorldTests : GameTest
 		GooSplat splat = tiles[0].GetSplatHolder();
 		Assert.All(tiles, t => Assert.Same(splat, t.GetSplatHolder()));
 
-		GameObject cleaner = WorldScene.Zone("Cleaner", new Vector2(5.5f, 5), new Vector2(0.5f, 2));
+		GameObject cleaner = Scene.Zone("Cleaner", new Vector2(5.5f, 5), new Vector2(0.5f, 2));
 		cleaner.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
 		cleaner.AddComponent<GooCleaner>();
 		cleaner.SetActive(true);
@@ -512,7 +402,7 @@ public class WorldTests : GameTest
 	[Fact]
 	public void GooExpiresAfterItsLifetimeAndNewGooOverwritesOldGoo()
 	{
-		WorldScene.Player(new Vector2(-8, 0.8f));
+		Scene.Player(new Vector2(-8, 0.8f));
 		GooLevel();
 		Blob(new Vector2(2, 3.2f), new Vector2(12, 0), 1);
 		Engine.Run(0.5f);
@@ -531,7 +421,7 @@ public class WorldTests : GameTest
 
 	static PhysObject Body(string name, Vector2 pos, Vector2 vel, float gravity)
 	{
-		GameObject go = WorldScene.Box(name, pos, new Vector2(0.5f, 0.5f));
+		GameObject go = Scene.Box(name, pos, new Vector2(0.5f, 0.5f));
 		go.SetActive(false);
 		Rigidbody2D rb = go.AddComponent<Rigidbody2D>();
 		rb.gravityScale = gravity;
@@ -545,14 +435,12 @@ public class WorldTests : GameTest
 	[Fact]
 	public void SwallowingGooBlockTrapsWhatEntersIt()
 	{
-		WorldScene.Player(new Vector2(-8, 0.8f));
+		Scene.Player(new Vector2(-8, 0.8f));
 		GooLevel();
-		GameObject blob = new GameObject("Swallowing Blob");
-		blob.SetActive(false);
-		blob.transform.position = new Vector2(0, 5);
+		GameObject blob = Scene.Inactive("Swallowing Blob", new Vector2(0, 5));
 		blob.AddComponent<Rigidbody2D>().gravityScale = 0;
 		blob.AddComponent<PhysObject>();
-		GameObject goo = WorldScene.Child(blob, "Goo");
+		GameObject goo = Scene.Child(blob, "Goo");
 		BoxCollider2D trap = goo.AddComponent<BoxCollider2D>();
 		trap.size = new Vector2(2, 2);
 		trap.isTrigger = true;
@@ -565,18 +453,18 @@ public class WorldTests : GameTest
 
 		Engine.Run(1.5f);
 		Assert.Same(goo.transform, crate.transform.parent);
-		Assert.Equal(new Vector2(0, 5), WorldScene.Pos(crate));
+		Assert.Equal(new Vector2(0, 5), Pos(crate));
 		Engine.Run(0.5f);
-		Assert.Equal(new Vector2(0, 5), WorldScene.Pos(crate));
+		Assert.Equal(new Vector2(0, 5), Pos(crate));
 	}
 
 	// Job 5: an acid pool (pivot on its surface) sinks and dissolves an acidic goo block that falls into it.
 	[Fact]
 	public void AcidPoolDissolvesAnAcidicBlock()
 	{
-		WorldScene.Player(new Vector2(-8, 0.8f));
+		Scene.Player(new Vector2(-8, 0.8f));
 		GooLevel();
-		GameObject pool = WorldScene.Box("Acid Pool", new Vector2(0, 2), new Vector2(4, 2));
+		GameObject pool = Scene.Box("Acid Pool", new Vector2(0, 2), new Vector2(4, 2));
 		pool.SetActive(false);
 		pool.GetComponent<BoxCollider2D>().offset = new Vector2(0, -1);
 		pool.GetComponent<BoxCollider2D>().isTrigger = true;
@@ -587,7 +475,7 @@ public class WorldTests : GameTest
 		PhysObject crate = Body("Acid Crate", new Vector2(0, 4), Vector2.zero, 1);
 		crate.gameObject.SetActive(false);
 		crate.GetComponent<BoxCollider2D>().edgeRadius = 0.1f;
-		GameObject inner = WorldScene.Child(crate.gameObject, "Goo");
+		GameObject inner = Scene.Child(crate.gameObject, "Goo");
 		inner.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
 		inner.AddComponent<GooBlock>().gooType = Goo.GooType.Acidic;
 		crate.gameObject.SetActive(true);
@@ -603,11 +491,11 @@ public class WorldTests : GameTest
 	[Fact]
 	public void GooPlatformTakesTheBlobWhole()
 	{
-		WorldScene.Player(new Vector2(-8, 0.8f));
+		Scene.Player(new Vector2(-8, 0.8f));
 		GooLevel();
-		GameObject plat = WorldScene.Box("Goo Platform", new Vector2(2, 0), new Vector2(4, 1));
+		GameObject plat = Scene.Box("Goo Platform", new Vector2(2, 0), new Vector2(4, 1));
 		plat.SetActive(false);
-		GameObject cover = WorldScene.Child(plat, "Sticky Cover");
+		GameObject cover = Scene.Child(plat, "Sticky Cover");
 		cover.SetActive(false);
 		GooPlat gooPlat = plat.AddComponent<GooPlat>();
 		gooPlat.covers = new[] { new GooPlat.GooCover { gooType = Goo.GooType.Sticky, cover = cover } };
@@ -621,20 +509,9 @@ public class WorldTests : GameTest
 		Assert.False(cover.activeSelf);
 	}
 
-	static Room MakeRoom(string name, Vector2 center, Vector2 size, float ortho)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.position = center;
-		Room room = go.AddComponent<Room>();
-		room.roomSize = size;
-		room.roomExtent = size * 0.5f;
-		room.cameraOrthoSize = ortho;
-		return room;
-	}
-
 	static CameraMovement CameraRig()
 	{
-		Camera cam = WorldScene.MainCamera();
+		Camera cam = Scene.MainCamera(5);
 		CameraMovement cm = cam.gameObject.AddComponent<CameraMovement>();
 		cm.cameraHorInsideBound = 0.05f;
 		cm.cameraHorOutsideBound = 0.2f;
@@ -648,11 +525,11 @@ public class WorldTests : GameTest
 	[Fact]
 	public void CameraFollowsThePlayerInItsRoomAndEasesIntoTheNext()
 	{
-		WorldScene.Floor(200);
-		Player player = WorldScene.Player(new Vector2(-10, 0.8f));
-		Room first = MakeRoom("Room 1", new Vector2(0, 5), new Vector2(40, 20), 5);
-		Room second = MakeRoom("Room 2", new Vector2(40, 5), new Vector2(40, 20), 7);
-		GameObject door = WorldScene.Zone("Transition", new Vector2(21, 2), new Vector2(1, 4));
+		Scene.Floor(200);
+		Player player = Scene.Player(new Vector2(-10, 0.8f));
+		Room first = Scene.Room("Room 1", new Vector2(0, 5), new Vector2(40, 20), 5);
+		Room second = Scene.Room("Room 2", new Vector2(40, 5), new Vector2(40, 20), 7);
+		GameObject door = Scene.Zone("Transition", new Vector2(21, 2), new Vector2(1, 4));
 		door.AddComponent<Transition>().roomToBeTransitioned = second;
 		door.SetActive(true);
 		CameraMovement cm = CameraRig();
@@ -682,14 +559,14 @@ public class WorldTests : GameTest
 	[Fact]
 	public void ShakeZoneShakesTheCameraWhileThePlayerIsInside()
 	{
-		WorldScene.Floor(200);
-		Player player = WorldScene.Player(new Vector2(0, 0.8f));
-		MakeRoom("Room", new Vector2(0, 5), new Vector2(40, 20), 5);
+		Scene.Floor(200);
+		Player player = Scene.Player(new Vector2(0, 0.8f));
+		Scene.Room("Room", new Vector2(0, 5), new Vector2(40, 20), 5);
 		CameraMovement cm = CameraRig();
 		CameraShakeAsset shake = ScriptableObject.CreateInstance<CameraShakeAsset>();
 		shake.calmDurationX = 0.05f; shake.shakeDurationX = 0.5f; shake.frequencyX = 20; shake.amplitudeX = 0.5f;
 		shake.calmDurationY = 0.05f; shake.shakeDurationY = 0.5f; shake.frequencyY = 20; shake.amplitudeY = 0.5f;
-		GameObject zone = WorldScene.Zone("Shake Zone", new Vector2(6, 1), new Vector2(2, 4));
+		GameObject zone = Scene.Zone("Shake Zone", new Vector2(6, 1), new Vector2(2, 4));
 		zone.AddComponent<TriggerCameraShake>().cameraAsset = shake;
 		zone.SetActive(true);
 		Step(5);
@@ -716,11 +593,11 @@ public class WorldTests : GameTest
 	[Fact]
 	public void CameraRailRunsItsPointsAndHandsTheCameraBack()
 	{
-		WorldScene.Floor(200);
-		Player player = WorldScene.Player(new Vector2(-10, 0.8f));
-		Room room = MakeRoom("Room", new Vector2(0, 5), new Vector2(80, 20), 5);
+		Scene.Floor(200);
+		Player player = Scene.Player(new Vector2(-10, 0.8f));
+		Room room = Scene.Room("Room", new Vector2(0, 5), new Vector2(80, 20), 5);
 		CameraMovement cm = CameraRig();
-		GameObject zone = WorldScene.Zone("Rail Start", new Vector2(-4, 1), new Vector2(2, 4));
+		GameObject zone = Scene.Zone("Rail Start", new Vector2(-4, 1), new Vector2(2, 4));
 		Trigger trigger = zone.AddComponent<Trigger>();
 		trigger.enabler = Trigger.TriggerEnabler.Player;
 		zone.AddComponent<Switch>();
@@ -739,8 +616,7 @@ public class WorldTests : GameTest
 			rp.onEnterCB = new[] { ev };
 			return rp;
 		}
-		GameObject railGo = new GameObject("Rail");
-		railGo.SetActive(false);
+		GameObject railGo = Scene.Inactive("Rail");
 		CameraRailSystem rail = railGo.AddComponent<CameraRailSystem>();
 		rail.activator = trigger;
 		rail.startingRoom = room;
@@ -767,12 +643,10 @@ public class WorldTests : GameTest
 	[Fact]
 	public void CullZoneSwitchesItsContentsAroundThePlayer()
 	{
-		WorldScene.Floor(200);
-		Player player = WorldScene.Player(new Vector2(-30, 0.8f));
+		Scene.Floor(200);
+		Player player = Scene.Player(new Vector2(-30, 0.8f));
 		GameObject turret = new GameObject("Turret");
-		GameObject zoneGo = new GameObject("Cull Zone");
-		zoneGo.SetActive(false);
-		zoneGo.transform.position = new Vector2(10, 0);
+		GameObject zoneGo = Scene.Inactive("Cull Zone", new Vector2(10, 0));
 		CullZone zone = zoneGo.AddComponent<CullZone>();
 		zone.activeBounds = new Bounds(Vector3.zero, new Vector3(20, 20, 100));
 		zone.cullBounds = new Bounds(Vector3.zero, new Vector3(10, 10, 100));
@@ -804,16 +678,16 @@ public class WorldTests : GameTest
 	[Fact]
 	public void EffectTriggerPlaysNamedEffectsAndAnOverrideZoneSwapsThem()
 	{
-		WorldScene.MainCamera();
-		WorldScene.Floor(200);
-		GameObject crate = WorldScene.Box("Crate", new Vector2(-6, 0.5f), Vector2.one);
+		Scene.MainCamera(5);
+		Scene.Floor(200);
+		GameObject crate = Scene.Box("Crate", new Vector2(-6, 0.5f), Vector2.one);
 		crate.SetActive(false);
 		crate.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
 		EffectTrigger effects = crate.AddComponent<EffectTrigger>();
 		effects.effects = new[] { Effect("Land", Engine.MakePrefab("Dust"), "land") };
 		crate.SetActive(true);
 
-		GameObject zone = WorldScene.Zone("Sewer Zone", new Vector2(6, 1), new Vector2(4, 4));
+		GameObject zone = Scene.Zone("Sewer Zone", new Vector2(6, 1), new Vector2(4, 4));
 		OverrideEffectTrigger over = zone.AddComponent<OverrideEffectTrigger>();
 		EffectTrigger.Effect splash = Effect("Land", Engine.MakePrefab("Splash"), "splash");
 		over.overrideEffects = new List<OverrideEffectTrigger.OverwritableTrigger> { new OverrideEffectTrigger.OverwritableTrigger { name = splash.name, particlePrefab = splash.particlePrefab, soundToPlay = splash.soundToPlay, volume = 1, pitch = 1, UI_Effect = true } };
@@ -848,28 +722,27 @@ public class WorldTests : GameTest
 	static Arcade ArcadeRoom()
 	{
 		Arcade a = new Arcade();
-		GameObject go = new GameObject("Arcade");
-		go.SetActive(false);
+		GameObject go = Scene.Inactive("Arcade");
 		ArcadeGame Game(string name, out Switch onBoard, out Switch top)
 		{
-			GameObject g = WorldScene.Child(go, name);
+			GameObject g = Scene.Child(go, name);
 			ArcadeGame game = g.AddComponent<ArcadeGame>();
 			game.defaultNames = new[] { "AAA", "BBB", "CCC", "DDD", "EEE" };
 			game.defaultScores = new[] { 50, 40, 30, 20, 10 };
 			game.startTime = 10;
-			onBoard = game.activateOnScoreReached = WorldScene.Child(g, "On Board").AddComponent<Switch>();
-			top = game.activateOnHighscore = WorldScene.Child(g, "Top").AddComponent<Switch>();
+			onBoard = game.activateOnScoreReached = Scene.Child(g, "On Board").AddComponent<Switch>();
+			top = game.activateOnHighscore = Scene.Child(g, "Top").AddComponent<Switch>();
 			return game;
 		}
 		a.manager = go.AddComponent<ArcadeManager>();
 		a.manager.games = new[] { Game("Game 0", out a.onBoard, out a.top), Game("Game 1", out _, out _) };
-		a.manager.scoreSwitch = a.allBeaten = WorldScene.Child(go, "All Beaten").AddComponent<Switch>();
+		a.manager.scoreSwitch = a.allBeaten = Scene.Child(go, "All Beaten").AddComponent<Switch>();
 		a.manager.destroyIfBeatenBefore = new GameObject[0];
 		a.manager.enableIfBeatenBefore = new GameObject[0];
 		a.manager.timeUpPrefab = Engine.MakePrefab("Time Up Mask");
 		GameObject Flag(string name, System.Action<ArcadeTrigger> set)
 		{
-			GameObject f = WorldScene.Child(go, name);
+			GameObject f = Scene.Child(go, name);
 			f.SetActive(false);
 			set(f.AddComponent<ArcadeTrigger>());
 			return f;
@@ -887,17 +760,14 @@ public class WorldTests : GameTest
 	[Fact]
 	public void ArcadeRoundKeepsItsBestScoreAcrossTheReloadAndSavesIt()
 	{
-		GameObject achievements = new GameObject("Achievements");
-		achievements.AddComponent<AchievementsManager>().achievements = new[] { new Achievement { name = "The Wizard" }, new Achievement { name = "Top Notch Agent" } };
-		Object.DontDestroyOnLoad(achievements);
-		MenuController mc = WorldScene.Menus();
-		WorldScene.WorldMenus(mc);
+		Object.DontDestroyOnLoad(Scene.Achievements("The Wizard", "Top Notch Agent").gameObject);
+		Scene.Menus(WorldMenus);
 		Arcade a = null;
 		Player player = null;
 		UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
 		{
-			WorldScene.Floor();
-			player = WorldScene.Player(new Vector2(0, 0.8f));
+			Scene.Floor();
+			player = Scene.Player(new Vector2(0, 0.8f));
 			a = ArcadeRoom();
 		};
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Arcade");

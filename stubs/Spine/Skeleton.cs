@@ -1,21 +1,14 @@
-// Stand-in for Spine.Skeleton and Spine.Skin (tint and the skin chosen by name; no bones or attachments).
+// Stand-in for Spine.Skeleton (tint only; no skins, bones or attachments).
 namespace Spine
 {
-    public class Skin
-    {
-        public string Name { get; }
-        public Skin(string name) { Name = name; }
-    }
-
     public class Skeleton
     {
         public float R { get; set; } = 1f;
         public float G { get; set; } = 1f;
         public float B { get; set; } = 1f;
         public float A { get; set; } = 1f;
-        public Skin Skin { get; private set; }
-
-        public void SetSkin(string skinName) { Skin = new Skin(skinName); }
+        // Skins hold no state here.
+        public void SetSkin(string skinName) { }
 
         // Slots hold no state here, so the setup pose is already in place.
         public void SetSlotsToSetupPose() { }

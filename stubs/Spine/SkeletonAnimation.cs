@@ -8,33 +8,16 @@ namespace Spine.Unity
     {
         [NonSerialized] public Spine.AnimationState state;
         [NonSerialized] public Skeleton skeleton;
-        public bool loop;
         public float timeScale = 1f;
-        string _animationName;
 
         public Spine.AnimationState AnimationState { get { Initialize(); return state; } }
         public Skeleton Skeleton { get { Initialize(); return skeleton; } }
-
-        public string AnimationName
-        {
-            get
-            {
-                TrackEntry entry = state == null ? null : state.GetCurrent(0);
-                return entry == null ? _animationName : entry.ToString();
-            }
-            set
-            {
-                _animationName = value;
-                if (state != null && !string.IsNullOrEmpty(value)) state.SetAnimation(0, value, loop);
-            }
-        }
 
         void Initialize()
         {
             if (state != null) return;
             skeleton = new Skeleton();
             state = new Spine.AnimationState();
-            if (!string.IsNullOrEmpty(_animationName)) state.SetAnimation(0, _animationName, loop);
         }
 
         void Awake() { Initialize(); }

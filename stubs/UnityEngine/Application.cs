@@ -35,9 +35,6 @@ namespace UnityEngine
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static int targetFrameRate { get; set; } = -1;
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.LinuxEditor; } }
-        public static string version { get { return "1.0"; } }
-        public static bool quitRequested { get; private set; }
 
         // GAME_DATA_DIR, else a folder under the temp dir.
         public static string persistentDataPath
@@ -52,17 +49,11 @@ namespace UnityEngine
             }
         }
 
-        public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
-        public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
-
-        public static void Quit() { quitRequested = true; }
-
         internal static void ResetState()
         {
             platform = DefaultPlatform;
             systemLanguage = SystemLanguage.English;
             targetFrameRate = -1;
-            quitRequested = false;
         }
     }
 }

@@ -15,58 +15,21 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public class WaitForSecondsRealtime : YieldInstruction
-    {
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction
     {
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
-    // Resumed each frame after Update while keepWaiting is true (runs as a nested coroutine).
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public virtual void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
-        internal enum Wait { Frame, FixedUpdate, EndOfFrame, Child }
+        internal enum Wait { Frame, EndOfFrame, Child }
 
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator routine;
-        internal string methodName;
         internal bool done;
         internal Wait wait;
         int frame;
         float until = float.NegativeInfinity;
-        bool realtime;
-        float fixedMark;
         AsyncOperation operation;
-        Coroutine child;
         readonly List<Coroutine> waiters = new List<Coroutine>();
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
@@ -84,21 +47,12 @@ namespace UnityEngine
                         return false;
                     if (operation != null)
                         return operation.isDone;
-                    return (realtime ? Time.realtimeSinceStartup : Time.time) >= until - 1e-5f;
-                case Wait.FixedUpdate:
-                    return Time.fixedTime > fixedMark;
+                    return Time.time >= until - 1e-5f;
                 case Wait.EndOfFrame:
                     return Time.frameCount > frame;
                 default:
                     return false;
             }
-        }
-
-        internal void Stop()
-        {
-            done = true;
-            if (child != null)
-                child.Stop();
         }
 
         internal void Advance()
@@ -120,10 +74,7 @@ namespace UnityEngine
                 done = true;
                 foreach (Coroutine w in waiters.ToArray())
                     if (!w.done && w.wait == Wait.Child)
-                    {
-                        w.child = null;
                         w.Advance();
-                    }
                 waiters.Clear();
                 return;
             }
@@ -135,25 +86,14 @@ namespace UnityEngine
             wait = Wait.Frame;
             frame = Time.frameCount;
             until = float.NegativeInfinity;
-            realtime = false;
             operation = null;
             if (y is WaitForSeconds ws)
                 until = Time.time + ws.seconds;
-            else if (y is WaitForSecondsRealtime wr)
-            {
-                realtime = true;
-                until = Time.realtimeSinceStartup + wr.waitTime;
-            }
             else if (y is WaitForEndOfFrame)
             {
                 wait = Wait.EndOfFrame;
                 if (Engine.inFrame && !Engine.inEndOfFrame)
                     frame--;
-            }
-            else if (y is WaitForFixedUpdate)
-            {
-                wait = Wait.FixedUpdate;
-                fixedMark = Time.fixedTime;
             }
             else if (y is AsyncOperation op)
                 operation = op;
@@ -165,7 +105,6 @@ namespace UnityEngine
             else if (y is IEnumerator nested)
             {
                 Coroutine sub = new Coroutine(owner, nested);
-                child = sub;
                 wait = Wait.Child;
                 sub.waiters.Add(this);
                 Engine.coroutines.Add(sub);

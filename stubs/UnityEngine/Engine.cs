@@ -21,7 +21,7 @@ namespace UnityEngine
         internal static bool inEndOfFrame;
         internal static bool inFrame;
 
-        // Scene names in build order (buildIndex): a host may fill it; unknown names are added when first loaded.
+        // Scene names in build order (the index OnLevelWasLoaded gets): a host may fill it; unknown names are added when first loaded.
         public static List<string> SceneBuildOrder { get { return SceneManager.buildOrder; } }
 
         static partial void PhysicsStep(float dt);
@@ -60,11 +60,9 @@ namespace UnityEngine
                 while (Time.fixedDeltaTime > 0f && fixedAccumulator >= Time.fixedDeltaTime - 1e-6f)
                 {
                     fixedAccumulator -= Time.fixedDeltaTime;
-                    Time.fixedTime += Time.fixedDeltaTime;
                     Time.deltaTime = Time.fixedDeltaTime;
                     Broadcast("FixedUpdate");
                     PhysicsStep(Time.fixedDeltaTime);
-                    RunCoroutines(Coroutine.Wait.FixedUpdate);
                     Time.deltaTime = frameDelta;
                 }
                 Broadcast("Update");

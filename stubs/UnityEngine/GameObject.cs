@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.GameObject (active state, components with their messages, tags, layers, SendMessage, Find).
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -95,7 +94,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                foreach (Type r in new[] { req.m_Type0, req.m_Type1 })
                     if (r != null && !r.IsAbstract && GetComponent(r) == null)
                         AddComponent(r);
             if (typeof(Transform).IsAssignableFrom(type))
@@ -198,11 +197,6 @@ namespace UnityEngine
                     received |= Engine.Send(c, methodName, value);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessage(methodName, null, options);
         }
 
         public static GameObject Find(string name)

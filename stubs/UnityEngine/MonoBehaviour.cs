@@ -32,40 +32,12 @@ namespace UnityEngine
                 return null;
             }
             IEnumerator routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
-            Coroutine co = StartCoroutine(routine);
-            if (co != null)
-                co.methodName = methodName;
-            return co;
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-                routine.Stop();
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in Engine.coroutines)
-                if (co.owner == this && co.routine == routine)
-                    co.Stop();
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine co in Engine.coroutines)
-                if (co.owner == this && co.methodName == methodName)
-                    co.Stop();
+            return StartCoroutine(routine);
         }
 
         public static void print(object message)
         {
             Debug.Log(message);
-        }
-
-        public void StopAllCoroutines()
-        {
-            Engine.StopCoroutines(this);
         }
     }
 }

@@ -12,8 +12,6 @@ namespace UnityEngine
         public bool Equals(Resolution other) { return width == other.width && height == other.height && refreshRate == other.refreshRate; }
         public override bool Equals(object obj) { return obj is Resolution r && Equals(r); }
         public override int GetHashCode() { return (width * 397 ^ height) * 397 ^ refreshRate; }
-        public static bool operator ==(Resolution a, Resolution b) { return a.Equals(b); }
-        public static bool operator !=(Resolution a, Resolution b) { return !a.Equals(b); }
         public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
     }
 

@@ -7,9 +7,7 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup { get; private set; }
         public static float timeSinceLevelLoad { get; internal set; }
-        public static float fixedTime { get; internal set; }
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -25,14 +23,13 @@ namespace UnityEngine
             unscaledDeltaTime = unscaled;
             deltaTime = unscaled * timeScale;
             unscaledTime += unscaled;
-            realtimeSinceStartup += unscaled;
             time += deltaTime;
             timeSinceLevelLoad += deltaTime;
         }
 
         internal static void ResetState()
         {
-            deltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = timeSinceLevelLoad = fixedTime = 0f;
+            deltaTime = unscaledDeltaTime = time = unscaledTime = timeSinceLevelLoad = 0f;
             frameCount = 0;
             timeScale = 1f;
             fixedDeltaTime = 0.02f;

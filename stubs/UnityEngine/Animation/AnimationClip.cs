@@ -1,8 +1,7 @@
-// Stand-in for UnityEngine.AnimationClip (a name and a length; nothing is animated).
+// Stand-in for UnityEngine.AnimationClip (a name only; nothing is animated).
 namespace UnityEngine
 {
     public class AnimationClip : Object
     {
-        public float length = 1f;
     }
 }

@@ -12,13 +12,11 @@ namespace UnityEngine
         [NonSerialized] Dictionary<string, double> parameters;
         [NonSerialized] string state;
         [NonSerialized] AnimationClip stateClip;
-        [NonSerialized] float stateTime;
-        [NonSerialized] float mark;
 
         public float speed
         {
             get { return speedValue; }
-            set { Advance(); speedValue = value; }
+            set { speedValue = value; }
         }
 
         Dictionary<string, double> Parameters
@@ -42,16 +40,8 @@ namespace UnityEngine
         public void SetTrigger(string name) { Parameters[name] = 1; }
         public void ResetTrigger(string name) { Parameters[name] = 0; }
 
-        // State time runs on scaled time at this Animator's speed.
-        void Advance()
-        {
-            stateTime += (Time.time - mark) * speedValue;
-            mark = Time.time;
-        }
-
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
-            Advance();
             if (stateName == state && float.IsNegativeInfinity(normalizedTime))
                 return;
             state = stateName;
@@ -60,7 +50,6 @@ namespace UnityEngine
                 stateClip = Array.Find(runtimeAnimatorController.animationClips, c => c != null && c.name == stateName);
             if (stateClip == null)
                 stateClip = new AnimationClip { name = stateName };
-            stateTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * stateClip.length;
         }
 
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity)
@@ -74,10 +63,7 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            Advance();
-            if (stateClip == null)
-                return new AnimatorStateInfo(null, 0f, 0f);
-            return new AnimatorStateInfo(state, stateClip.length, stateClip.length > 0f ? stateTime / stateClip.length : 0f);
+            return new AnimatorStateInfo(state);
         }
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)

@@ -1,19 +1,11 @@
-// Stand-in for UnityEngine.AnimatorStateInfo (the Animator stand-in's current state: name, length, normalized time).
+// Stand-in for UnityEngine.AnimatorStateInfo (the Animator stand-in's current state name).
 namespace UnityEngine
 {
     public struct AnimatorStateInfo
     {
         readonly string stateName;
 
-        public AnimatorStateInfo(string stateName, float length, float normalizedTime)
-        {
-            this.stateName = stateName;
-            this.length = length;
-            this.normalizedTime = normalizedTime;
-        }
-
-        public float length { get; }
-        public float normalizedTime { get; }
+        public AnimatorStateInfo(string stateName) { this.stateName = stateName; }
 
         public bool IsName(string name)
         {

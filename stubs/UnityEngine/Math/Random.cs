@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.Random (Unity's ranges over a seeded System.Random that Engine.Reset reseeds).
-using System;
-
 namespace UnityEngine
 {
 	public static class Random

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Shader (named shaders, property ids and global values kept in tables).
+// Stand-in for UnityEngine.Shader (named shaders and property ids kept in tables; nothing reads global values back).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
         static readonly Dictionary<string, Shader> found = new Dictionary<string, Shader>();
-        static readonly Dictionary<int, float> globalFloats = new Dictionary<int, float>();
 
         public static Shader Find(string name)
         {
@@ -26,19 +25,11 @@ namespace UnityEngine
             return id;
         }
 
-        public static void SetGlobalFloat(string name, float value) { globalFloats[PropertyToID(name)] = value; }
-
-        public static float GetGlobalFloat(string name)
-        {
-            float v;
-            globalFloats.TryGetValue(PropertyToID(name), out v);
-            return v;
-        }
+        public static void SetGlobalFloat(string name, float value) { }
 
         internal static void ResetGlobals()
         {
             found.Clear();
-            globalFloats.Clear();
         }
     }
 }

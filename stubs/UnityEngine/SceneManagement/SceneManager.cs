@@ -12,8 +12,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(string name) { sceneName = name; }
 
         public string name { get { return sceneName ?? ""; } }
-        public int buildIndex { get { return SceneManager.BuildIndex(sceneName); } }
-        public bool IsValid() { return sceneName != null; }
     }
 
     public static class SceneManager
@@ -33,13 +31,7 @@ namespace UnityEngine.SceneManagement
             return name == null ? -1 : buildOrder.IndexOf(name);
         }
 
-        static string NameOf(int buildIndex)
-        {
-            return buildIndex >= 0 && buildIndex < buildOrder.Count ? buildOrder[buildIndex] : null;
-        }
-
         public static void LoadScene(string sceneName) { pendingLoad = sceneName; }
-        public static void LoadScene(int sceneBuildIndex) { pendingLoad = NameOf(sceneBuildIndex); }
 
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
@@ -47,8 +39,6 @@ namespace UnityEngine.SceneManagement
             operations.Add(op);
             return op;
         }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(NameOf(sceneBuildIndex)); }
 
         // Runs after the frame's deferred destroys.
         internal static void EndOfFrame()
