@@ -293,6 +293,11 @@ public class StoryTests : GameTest
 		Assert.False(DialogueHandler.dialogueInProgress);
 		Assert.True(box == null);
 		Assert.False(PlayerInput.paused);
+
+		// A second conversation gets a box of its own.
+		Talk("farewell").CallSpawnDialogue();
+		Step(60);
+		Assert.Equal("Never shown.", Object.FindObjectOfType<DialogueBoxHandler>().GetDialogueBox().currentText.text);
 	}
 
 	[Fact]
