@@ -112,10 +112,8 @@ public class ArcadeManager : MonoBehaviour {
 				games[activeGame].scoresUpdated = true;
 			}
 			activeGame = -1;
-			
+			scorePopup.DismissPopup();
 		}
-		// Runs even when no game is active, so scorePopup must have been created by StartGame.
-		scorePopup.DismissPopup();
 	}
 
 	public void SaveArcade() {

@@ -848,7 +848,9 @@ public class DialogueBoxHandler : MonoBehaviour
                 }
                 sentenceLetterIndex = 0;
                 boxTextLetterIndex = 0;
-                initialized = false;
+                // A box kept for the end of the level is not set up again by Update.
+                if (!dialogueInformation.endOfLevel)
+                    initialized = false;
 
                 if(triggerNotebookNotificationOnClose)
                 {

@@ -156,7 +156,7 @@ public class Interactable : MonoBehaviour
                 }
                 // Activation needs the main button pressed this frame while no menu input or
                 // cutscene is active.
-                if (InputParser.YDown(1) && !MenuInput.instance.active && !CutsceneEvent.active)
+                if (InputParser.YDown((int)InputParser.ButtonType.Main) && !MenuInput.instance.active && !CutsceneEvent.active)
                 {
                     ActivateInteractable();
                 }

@@ -32,7 +32,7 @@ public class LoopingBackground : MonoBehaviour {
         {
             scrollingBackgrounds[i].transform.position -= new Vector3(1, 0, 0)* Time.deltaTime * movingSpeed;
             //move the left sprites to the back
-            if (scrollingBackgrounds[i].transform.position.x < -spriteExtension * scrollingBackgrounds[i].bounds.extents.x * 2)
+            if (scrollingBackgrounds[i].transform.position.x - transform.position.x < -spriteExtension * scrollingBackgrounds[i].bounds.extents.x * 2)
             {
                 // Jumps ahead by the full strip length so the loop stays seamless; this assumes
                 // all sprites have the same width.

@@ -88,7 +88,7 @@ public class MenuController : MonoBehaviour
         dialogue.ClearAllDialogues();
         popups.CleanUp();
 
-        if (endLevel.IsInitialized())
+        if (endLevel.IsInitialized() && endLevel.gameObject.activeSelf)
         {
             endLevel.TriggerCloseEndScreen();
         }

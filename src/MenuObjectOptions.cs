@@ -90,9 +90,9 @@ public class MenuObjectOptions : MenuObject {
         // Remembers which snapshot to restore on exit; it is only restored when the scene is not
         // "MenuMain".
         if (GameManager.instance.GetActiveSceneName() != "MenuMain") {
-            prevSnapshot = "Default";
-        } else {
             prevSnapshot = "In Pause";
+        } else {
+            prevSnapshot = "Default";
         }
         // The options screen always plays under the "Default" snapshot, switched instantly with a
         // zero transition time.

@@ -18,7 +18,7 @@ public class MenuObjectOptionsTutorial : ExtendedButton {
         // Owner and index are set only the first time; later calls only change the displayed
         // tutorial.
         if (!initialized) {
-            name = GetComponentInChildren<Text>();
+            name = GetComponentInChildren<Text>(true);
             objectBackground = GetComponent<Image>();
             index = inIndex;
             owner = inOwner;

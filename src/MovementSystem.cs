@@ -181,7 +181,7 @@ public class MovementSystem : MonoBehaviour
     {
         // Turns the 0..1 progress into seconds along the path. Pieces are checked in order against
         // running totals, e.g. times 2,1,3 put local time 2.5 in wait 0 at 0.5.
-        float localTime = ((progress % travelTime) * travelTime);
+        float localTime = progress * travelTime;
         float prevTime = 0;
         localProgress = 0;
 

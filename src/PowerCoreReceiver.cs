@@ -23,6 +23,7 @@ public class PowerCoreReceiver : MonoBehaviour {
 		if (!masterSwitch) {
 			masterSwitch = GetComponent<Switch> ();
 		}
+		triggerCollider = GetComponent<Collider2D> ();
 	}
 	
 	void Update () {

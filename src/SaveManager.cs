@@ -105,7 +105,8 @@ public static class SaveManager
     public static void Set(string key, float value) { values[key.ToUpperInvariant()] = value; }
 
     /// <summary>
-    /// Every value whose key contains the text, whatever its casing; keys come back upper case.
+    /// Every value whose key contains the text, whatever its casing; keys come back upper case and
+    /// values as bytes (the -1 a new case or evidence saves comes back as 255).
     /// </summary>
     public static SearchResult Search(string text)
     {
@@ -115,7 +116,7 @@ public static class SaveManager
         {
             if (v.Key.Contains(upper))
             {
-                result.Add(new KeyValuePair<string, byte>(v.Key, (byte)Math.Clamp(v.Value, 0, 255)));
+                result.Add(new KeyValuePair<string, byte>(v.Key, unchecked((byte)(long)v.Value)));
                 result.values.Add(new SaveValue { key = v.Key, value = v.Value });
             }
         }

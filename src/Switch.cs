@@ -3,8 +3,8 @@ using UnityEngine;
 using UnityEngine.Events;
 
 /// <summary>
-/// On/off state shared by Triggers, Interactables and scripts. Its registered Triggers follow
-/// every change at once; a change sent with sendInfo acts on the targets in the next Update, once
+/// On/off state shared by Triggers, Interactables and scripts. A change sent with sendInfo is passed
+/// on to its registered Triggers at once; every change acts on the targets in the next Update, once
 /// the Trigger has named the object that set it off.
 /// </summary>
 public class Switch : MonoBehaviour
@@ -72,6 +72,9 @@ public class Switch : MonoBehaviour
     private void SetState(bool on, bool sendInfo)
     {
         isActive = on;
+        sendPending = true;
+        if (!sendInfo)
+            return;
         triggers.RemoveAll(t => t == null);
         foreach (Trigger trigger in triggers)
         {
@@ -80,7 +83,6 @@ public class Switch : MonoBehaviour
             else
                 trigger.TurnOff(false, false);
         }
-        sendPending |= sendInfo;
     }
 
     private void Update()

@@ -124,9 +124,8 @@ public class Titanus : Enemy
         }
 
         //CheckChangeStateLock
-        if (checkChangeStateLock && changingStateTimer > 0)
+        if (checkChangeStateLock && (changingStateTimer -= Time.deltaTime) <= 0)
         {
-            changingStateTimer -= Time.deltaTime;
             checkChangeStateLock = false;
             anim.SetBool("lockChangeState", false);
         }

@@ -80,7 +80,7 @@ public class Trigger : MonoBehaviour
         if (isActive) {
             if(triggerActivationCallback != null) triggerActivationCallback.Invoke();
             activatedOnce = true;
-            // Here the master is not told, so the initial state only sets the flags.
+            // The master acts on its targets but does not pass the state on to its other triggers.
             TurnOn(true, false);
         }
         else {

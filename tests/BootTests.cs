@@ -144,14 +144,22 @@ public class BootTests : GameTest
 		LevelManager level = new GameObject("LevelManager").AddComponent<LevelManager>();
 		Step();
 
-		level.PauseGame(false);
-		Step(2);
-		Assert.True(level.GetPaused());
-		Assert.Equal(0f, Time.timeScale);
-		level.UnpauseGame();
-		Step(2);
-		Assert.False(level.GetPaused());
-		Assert.Equal(1f, Time.timeScale);
+		// Each pause and unpause waits 0.01 s before it takes effect, the second time as the first.
+		for (int round = 0; round < 2; round++)
+		{
+			level.PauseGame(false);
+			Step();
+			Assert.False(level.GetPaused());
+			Step();
+			Assert.True(level.GetPaused());
+			Assert.Equal(0f, Time.timeScale);
+			level.UnpauseGame();
+			Step();
+			Assert.True(level.GetPaused());
+			Step();
+			Assert.False(level.GetPaused());
+			Assert.Equal(1f, Time.timeScale);
+		}
 
 		level.SetGlobalHitstop(0.2f);
 		Step();
@@ -177,5 +185,13 @@ public class BootTests : GameTest
 		Assert.True(manager.CheckAchievementStatus("Maitre"));
 		Assert.False(manager.CheckAchievementStatus("Matchmaker"));
 		Assert.Equal(1, manager.GetHoldListCount());
+
+		// The queue shows one popup at a time; the last achievement but one brings "Top Notch Agent".
+		MenuPopUpHandler popups = Scene.Popups(null);
+		manager.UnlockAchievement("Matchmaker");
+		Assert.True(SaveManager.GetBool("Achievement Top Notch Agent"));
+		Step();
+		Assert.Equal(2, manager.GetHoldListCount());
+		Assert.Equal("Maitre", popups.GetActivePopupByType(PopupType.Achievement).GetComponentInChildren<Text>().text);
 	}
 }

@@ -80,10 +80,14 @@ public class BossTests : GameTest
 		t.SetInvulnerableTitanus();
 		Scene.Hit(t, 5);
 		Assert.Equal(20, t.hurtBox.GetHealth());
+		t.LockStateChange();
 		t.ChangeTitanusStage();
 		Assert.Same(t.behaviours[1], anim.runtimeAnimatorController);
 		Scene.Hit(t, 5);
 		Assert.Equal(15, t.hurtBox.GetHealth());
+		Assert.True(anim.GetBool("lockChangeState"));
+		Engine.Run(0.5f);
+		Assert.False(anim.GetBool("lockChangeState"));
 
 		Scene.Hit(t, 15);
 		Assert.Same(t.behaviours[2], anim.runtimeAnimatorController);

@@ -381,7 +381,10 @@ public class MenuTests : GameTest
 			start = controller.startLevel = StartLevelScreen(root);
 			end = controller.endLevel = LevelEndScreen(root);
 			controller.popups = Scene.Popups(root);
+			controller.interactables = Scene.UI<InteractablePopupHolder>(root, "Interactables");
+			controller.dialogue = DialogueHandler.instance;
 		});
+		menus.notebook.bioArea = Scene.UI<MenuObjectNotebookBio>(menus.notebook.gameObject, "Bio");
 		Scene.Player();
 		LevelManager level = new GameObject("LevelManager").AddComponent<LevelManager>();
 		level.world = World.Reptarria;
@@ -405,6 +408,7 @@ public class MenuTests : GameTest
 		Assert.False(start.GetActive());
 
 		Engine.Run(10f);
+		LevelManager.diedInLevel = true;
 		level.LevelEnd(new DialogueSpawner());
 		end.UpdateAnimBool(1);
 		Step(3);
@@ -433,8 +437,21 @@ public class MenuTests : GameTest
 
 		Scene.MenuPress(KeyCode.Return);
 		Assert.True(SaveManager.GetBool("LevelComplete factory"));
+		Assert.False(SaveManager.GetBool("invincible factory"));
 		Assert.False(end.gameObject.activeSelf);
 		Assert.True(LevelTransition.transitionActive);
+
+		// Later (a new level's banner has cleared the death) the player quits to the main menu: the
+		// closed end screen is not run again.
+		UnityEngine.Object.FindObjectOfType<LevelTransition>().SetLoadEmpty();
+		Engine.Run(3f);
+		LevelManager.diedInLevel = false;
+		GameManager.instance.CreateTransition("MenuMain");
+		Step();
+		UnityEngine.Object.FindObjectOfType<LevelTransition>().SetLoadEmpty();
+		Engine.Run(3f);
+		Assert.Equal("MenuMain", SceneManager.GetActiveScene().name);
+		Assert.False(SaveManager.GetBool("invincible factory"));
 	}
 
 	// The level start banner: world and accent images, mission title, typed description, level name.
@@ -513,12 +530,14 @@ public class MenuTests : GameTest
 
 		MenuObjectTutorial tutorial = null;
 		MenuObjectTutorialMotionButton arrows = null;
+		MenuObjectOptionsTutorials list = null;
 		Scene.Menus((root, controller) =>
 		{
 			GameObject go = Scene.Child(root, "Tutorial", false);
 			go.AddComponent<Animator>();
 			tutorial = controller.tutorial = go.AddComponent<MenuObjectTutorial>();
 			tutorial.tutorialScreens.Add(new MenuObjectTutorial.TutorialInfo { id = "Upgrades", name = "Upgrades", prefabToSpawn = prefab });
+			tutorial.tutorialScreens.Add(new MenuObjectTutorial.TutorialInfo { id = "Notebook", name = "Notebook", prefabToSpawn = prefab });
 			Scene.Controls(tutorial, "Dismiss");
 			Scene.Add<Mask>(go, "Mask");
 			arrows = Scene.Button<MenuObjectTutorialMotionButton>(go, "Arrows", () => tutorial.ProceedOrDismiss());
@@ -526,6 +545,14 @@ public class MenuTests : GameTest
 			arrows.gameObject.AddComponent<Animator>();
 			Scene.Add<Image>(arrows.gameObject, "LeftArrow");
 			Scene.Add<Image>(arrows.gameObject, "RightArrow");
+
+			GameObject listGo = Scene.Child(root, "Tutorials", false);
+			list = listGo.AddComponent<MenuObjectOptionsTutorials>();
+			list.pageUpDownMarkers = Scene.Child(listGo, "Markers");
+			Scene.Add<Image>(list.pageUpDownMarkers, "Up");
+			Scene.Add<Image>(list.pageUpDownMarkers, "Down");
+			GameObject rows = Scene.Child(listGo, "List");
+			for (int i = 1; i <= 2; i++) Scene.Add<Text>(Scene.Button<MenuObjectOptionsTutorial>(rows, "Tutorial_" + i).gameObject, "Name");
 		});
 		Step();
 
@@ -549,6 +576,11 @@ public class MenuTests : GameTest
 		Assert.False(tutorial.gameObject.activeSelf);
 		Assert.Empty(UnityEngine.Object.FindObjectsOfType<MenuObjectTutorialObject>());
 		Assert.True(SaveManager.GetBool("tutorial Upgrades"));
+
+		// The options screen's hidden tutorial list names its entries when it opens.
+		list.Initialize();
+		Assert.True(list.gameObject.activeSelf);
+		Assert.Equal(LocalizationDictionary.Translate("Upgrades").ToUpper(), list.GetComponentInChildren<Text>().text);
 	}
 
 	// Job 8: unlocked achievements queue and show one popup at a time; each leaves by itself and the
@@ -591,7 +623,17 @@ public class MenuTests : GameTest
 		Story();
 		MenuObjectPause pause = null;
 		MenuObjectPauseConfirm confirm = null;
-		Scene.Menus((root, controller) => pause = controller.pauseMenu = PauseScreen(root, out confirm));
+		MenuObjectOptions options = null;
+		Scene.Menus((root, controller) =>
+		{
+			pause = controller.pauseMenu = PauseScreen(root, out confirm);
+			GameObject optionsGo = Scene.Child(root, "PC Options", false);
+			options = optionsGo.AddComponent<MenuObjectOptions>();
+			Scene.Controls(options, "Return");
+			Slider(optionsGo, "MusicVolume");
+			Slider(optionsGo, "EffectsVolume");
+			Scene.Button<ExtendedButton>(optionsGo, "Controls");
+		});
 		LevelManager level = new GameObject("LevelManager").AddComponent<LevelManager>();
 		level.world = World.Reptarria;
 		level.levelName = "factory";
@@ -604,6 +646,13 @@ public class MenuTests : GameTest
 		Assert.Equal("In Pause", gm.audioMixer.currentSnapshot.name);
 		Assert.Equal("REPTARRIA: FACTORY", Label(pause.levelInfoArea, "LevelName"));
 		Assert.Equal("0:05", Label(pause.levelInfoArea, "Time"));
+
+		// The options opened from the pause menu play under "Default" and give "In Pause" back.
+		options.Initialize(pause.gameObject);
+		Assert.Equal("Default", gm.audioMixer.currentSnapshot.name);
+		options.ExitOptionsMenu();
+		Assert.Equal("In Pause", gm.audioMixer.currentSnapshot.name);
+		pause.SetActiveObject(pause.transform.Find("Resume").GetComponent<MenuButton>());
 
 		Scene.MenuPress(KeyCode.Return);
 		Assert.False(pause.gameObject.activeSelf);

@@ -137,13 +137,35 @@ static class StoryScene
 		return pane;
 	}
 
+	// The case files pane: one case button holding its three evidence slots.
+	static MenuObjectNotebookPane CaseFiles(GameObject nb)
+	{
+		GameObject p = Scene.UI(nb, "Case Files");
+		MenuObjectNotebookCaseFiles pane = p.AddComponent<MenuObjectNotebookCaseFiles>();
+		pane.investigationType = InvestigationType.bossProfile;
+		Scene.UI<Text>(p, "Pane Name");
+		Scene.UI<Image>(p, "Attention");
+		MenuObjectNotebookCaseFile caseFile = NoteButton<MenuObjectNotebookCaseFile>(p, "A_B_1");
+		caseFile.caseName = "Funderdome case";
+		for (int i = 1; i <= 3; i++)
+		{
+			GameObject e = Scene.UI(caseFile.gameObject, "Evidence " + i);
+			Image image = e.AddComponent<Image>();
+			e.AddComponent<MenuButton>().targetGraphic = image;
+			e.AddComponent<MenuObjectNotebookEvidence>();
+			Scene.UI<Image>(e, "Evidence Frame");
+			Scene.UI<Image>(e, "Clue Icon");
+		}
+		return pane;
+	}
+
 	static MenuObjectNotebook Notebook(GameObject mcGo)
 	{
 		GameObject nbGo = Scene.UI(mcGo, "Notebook");
 		nbGo.SetActive(false);
 		MenuObjectNotebook nb = nbGo.AddComponent<MenuObjectNotebook>();
-		nb.menuColors = new[] { MenuColors.ColorIdentifier.Magenta, MenuColors.ColorIdentifier.Orange };
-		nb.panes = new[] { Pane(nbGo, "Profiles", InvestigationType.profile), Pane(nbGo, "Clues", InvestigationType.clue) };
+		nb.menuColors = new[] { MenuColors.ColorIdentifier.Magenta, MenuColors.ColorIdentifier.Orange, MenuColors.ColorIdentifier.Green };
+		nb.panes = new[] { Pane(nbGo, "Profiles", InvestigationType.profile), Pane(nbGo, "Clues", InvestigationType.clue), CaseFiles(nbGo) };
 
 		GameObject h = Scene.UI(nbGo, "Highlight");
 		h.AddComponent<Image>();
@@ -370,8 +392,8 @@ public class StoryTests : GameTest
 	[Fact]
 	public void DiscoveredEntriesShowInTheNotebookAreMarkedFoundWhenViewedAndSurviveAReload()
 	{
-		InvestigationManager.instance.Discover("Boss");
-		InvestigationManager.instance.Discover("Love letter");
+		foreach (string found in new[] { "Boss", "Love letter", "Funderdome case", "Funderdome anchorite", "Hidden message" })
+			InvestigationManager.instance.Discover(found);
 		MenuObjectNotebook notebook = menus.GetNotebook();
 		notebook.CallInitialize(true);
 		Step(2);
@@ -404,6 +426,7 @@ public class StoryTests : GameTest
 		Assert.Same(reloaded.panes[0].noteObjects[0], NoteButtonOf(reloaded.panes[0], "Boss"));
 		Assert.Same(reloaded.panes[1].noteObjects[0], NoteButtonOf(reloaded.panes[1], "Love letter"));
 		Assert.Null(NoteButtonOf(reloaded.panes[0], "Freya"));
+		Assert.True(InvestigationManager.instance.GetCaseReadyToHandIn("Funderdome case"));
 	}
 
 	static ObjectiveManager Objectives(params ObjectiveManager.Objective[] list)
@@ -679,6 +702,23 @@ public class StoryTests : GameTest
 		Assert.True(LevelTransition.transitionActive);
 		Assert.Equal(1, flips);
 		Assert.True(after.isActive);
+	}
+
+	[Fact]
+	public void AnInLevelEndOfLevelConversationIsNotPlayedAgainWhileTheLevelIsLeft()
+	{
+		Player();
+		Step();
+		DialogueSpawner spawner = Talk("outro");
+		spawner.endOfLevel = true;
+		spawner.CallSpawnDialogue();
+		DialogueBoxHandler.DialogueBox parts = DialogueHandler.activeHandler.GetDialogueBox();
+		Step(40);
+		Scene.Press(KeyCode.LeftControl);
+		Step(40);
+		Assert.True(LevelTransition.transitionActive);
+		Assert.False(DialogueHandler.dialogueInProgress);
+		Assert.Equal("", parts.currentText.text);
 	}
 
 	[Fact]

@@ -112,8 +112,8 @@ public class WorldTests : GameTest
 		Assert.Equal(new Vector2(0, 3), Pos(platform));
 	}
 
-	// A level with a checkpoint, a spawn point room and a tracked crate, as its scene holds them.
-	static Player CheckpointLevel(out Checkpoint checkpoint, out Hurtbox crate)
+	// A level with a checkpoint, a tracked crate and a tracked once-plate that raises a bridge, as its scene holds them.
+	static Player CheckpointLevel(out Checkpoint checkpoint, out Hurtbox crate, out GameObject bridge)
 	{
 		Scene.Floor();
 		new GameObject("LevelManager").AddComponent<LevelManager>();
@@ -130,6 +130,11 @@ public class WorldTests : GameTest
 		crate.health = 3;
 		crateGo.AddComponent<CheckpointTrackable>();
 		crateGo.SetActive(true);
+		GameObject plate = Scene.Zone("Plate", new Vector2(0, 1), new Vector2(2, 2));
+		plate.AddComponent<Trigger>().enabler = Trigger.TriggerEnabler.Player;
+		Lever(plate, out bridge);
+		plate.AddComponent<CheckpointTrackable>();
+		plate.SetActive(true);
 		return player;
 	}
 
@@ -140,11 +145,15 @@ public class WorldTests : GameTest
 		Checkpoint checkpoint = null;
 		Hurtbox crate = null;
 		Player player = null;
-		UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => player = CheckpointLevel(out checkpoint, out crate);
+		GameObject bridge = null;
+		UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => player = CheckpointLevel(out checkpoint, out crate, out bridge);
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Factory 1");
 		Step(3);
 		crate.Damage(1);
 		Step();
+		player.transform.position = new Vector3(0, 0.8f, 0);
+		Step(3);
+		Assert.True(bridge.activeSelf);
 
 		player.transform.position = new Vector3(6, 0.8f, 0);
 		Step(3);
@@ -162,6 +171,7 @@ public class WorldTests : GameTest
 		Assert.Equal(new Vector2(6, 0.8f), Pos(player), new Vec2Tolerance(0.2f));
 		Assert.Equal(2, crate.GetHealth());
 		Assert.Equal(new Vector2(12, 0.5f), Pos(crate), new Vec2Tolerance(0.05f));
+		Assert.True(bridge.activeSelf);
 	}
 
 	// Job 4: a hazard respawn puts the player in the last spawn point reached, and resetOnRespawn plates start over.
@@ -316,7 +326,10 @@ public class WorldTests : GameTest
 		Assert.Equal(PowerCoreReceiver.ReceiverState.Activated, receiver.receiverState);
 		Assert.True(sw.isActive);
 		Assert.False(door.activeSelf);
+		core.transform.position = new Vector2(3.5f, 2);
 		Engine.Run(1f);
+		Assert.Equal(PowerCoreReceiver.ReceiverState.Activated, receiver.receiverState);
+		Assert.Equal(new Vector2(3.5f, 2), Pos(core));
 		Assert.True(sw.isActive);
 	}
 
@@ -639,6 +652,24 @@ public class WorldTests : GameTest
 		Assert.Equal(16f, endX, 2);
 	}
 
+	// A looping background away from the origin wraps its sprites around its own position.
+	[Fact]
+	public void LoopingBackgroundWrapsAroundItsOwnPosition()
+	{
+		GameObject go = Scene.Inactive("Skyline", new Vector2(50, 0));
+		LoopingBackground loop = go.AddComponent<LoopingBackground>();
+		loop.movingSpeed = 4;
+		loop.scrollingBackgrounds = new SpriteRenderer[3];
+		for (int i = 0; i < 3; i++)
+		{
+			loop.scrollingBackgrounds[i] = Scene.Add<SpriteRenderer>(go, "Sky " + i);
+			loop.scrollingBackgrounds[i].sprite = new Sprite { bounds = new Bounds(Vector3.zero, new Vector3(4, 4, 0)) };
+		}
+		go.SetActive(true);
+		Engine.Run(5f);
+		Assert.All(loop.scrollingBackgrounds, s => Assert.InRange(s.transform.position.x, 45.9f, 58.1f));
+	}
+
 	// Job 7: a cull zone keeps its contents off until the player is inside its active bounds, and off again after.
 	[Fact]
 	public void CullZoneSwitchesItsContentsAroundThePlayer()
@@ -750,7 +781,7 @@ public class WorldTests : GameTest
 		a.reset = Flag("Reset", t => t.resetArcade = true);
 		a.start = Flag("Start 0", t => t.startGame = 0);
 		a.score = Flag("Coin", t => t.giveScore = 15);
-		a.save = Flag("Save", t => t.saveArcade = true);
+		a.save = Flag("Save", t => { t.endGame = true; t.saveArcade = true; });
 		go.SetActive(true);
 		return a;
 	}
