@@ -48,10 +48,7 @@ public class UpgradeManager : MonoBehaviour
             }
         }
         playerLevel = 0;
-        while (playerLevel < levelThresholds.Length && orbCount >= levelThresholds[playerLevel])
-        {
-            playerLevel++;
-        }
+        CheckLevel();
 
         int slots = SaveManager.Search("UpgradeSlot_").Count;
         for (int i = 0; i < slots; i++)
@@ -67,7 +64,12 @@ public class UpgradeManager : MonoBehaviour
     public static void GetOrb()
     {
         orbCount++;
-        if (instance != null && playerLevel < instance.levelThresholds.Length && orbCount >= instance.levelThresholds[playerLevel])
+        CheckLevel();
+    }
+
+    static void CheckLevel()
+    {
+        while (instance != null && playerLevel < instance.levelThresholds.Length && orbCount >= instance.levelThresholds[playerLevel])
         {
             playerLevel++;
         }

@@ -41,10 +41,8 @@ public class BootTests : GameTest
 		Assert.True(SaveManager.GetBool("LEVELCOMPLETE FACTORY"));
 		Assert.Equal(70000, SaveManager.GetInt("ArcadeScore0"));
 		Assert.Equal(12.5f, SaveManager.GetFloat("TimeSec factory"));
-		var rollback = SaveManager.Search("!RB");
-		Assert.Equal("UPDATE:DASH STERLING:6!RB", Assert.Single(rollback).Key);
-		System.Collections.Generic.List<SaveManager.SaveValue> complete = SaveManager.Search("levelcomplete");
-		Assert.Single(complete);
+		Assert.Equal("UPDATE:DASH STERLING:6!RB", Assert.Single(SaveManager.Search("!RB")).Key);
+		Assert.Single(SaveManager.Search("levelcomplete"));
 	}
 
 	[Fact]

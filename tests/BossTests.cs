@@ -15,12 +15,7 @@ public class BossTests : GameTest
 		Scene.HPBars();
 	}
 
-	static RuntimeAnimatorController Controller(string name)
-	{
-		RuntimeAnimatorController c = new RuntimeAnimatorController();
-		c.name = name;
-		return c;
-	}
+	static RuntimeAnimatorController Controller(string name) { return new RuntimeAnimatorController { name = name }; }
 
 	static Hitbox AttackHitbox(Component owner, string name)
 	{
@@ -107,7 +102,7 @@ public class BossTests : GameTest
 		go.AddComponent<Hurtbox>().health = 6;
 		go.AddComponent<Animator>();
 		HanchoHand hand = go.AddComponent<HanchoHand>();
-		hand.spineCon = Scene.Child(go, "Spine").AddComponent<SpineController>();
+		hand.spineCon = Scene.Add<SpineController>(go, "Spine");
 		hand.isOnRight = localPos.x > 0;
 		if (bottom)
 		{
@@ -205,7 +200,7 @@ public class BossTests : GameTest
 		z.healAmount = 5;
 		z.dialogueSentences = new string[0];
 		z.decisionZones = new[] { new RogueZahra.DecisionZone { range = 3, footsies = 1 }, new RogueZahra.DecisionZone { range = 100, hops = 1, footsies = 1 } };
-		Scene.Child(z.gameObject, "Attacks").AddComponent<RZAttackController>();
+		Scene.Add<RZAttackController>(z.gameObject, "Attacks");
 		z.gameObject.SetActive(true);
 		Animator anim = z.GetComponent<Animator>();
 		Step(10);
@@ -254,8 +249,8 @@ public class BossTests : GameTest
 		go.AddComponent<EffectTrigger>();
 		FreyaDirector d = go.AddComponent<FreyaDirector>();
 		d.freya = freya;
-		d.gooCore = Scene.Child(go, "Goo Core").AddComponent<SpineController>();
-		d.coreVisual = Scene.Child(go, "Core").AddComponent<SpriteRenderer>();
+		d.gooCore = Scene.Add<SpineController>(go, "Goo Core");
+		d.coreVisual = Scene.Add<SpriteRenderer>(go, "Core");
 		d.coreMaterials = Enumerable.Range(0, 4).Select(i => new Material { name = "Core " + i }).ToArray();
 		d.gooStabilizers = new PhysObject[3];
 		d.stabilizerSockets = new FollowObject[3];
@@ -280,12 +275,9 @@ public class BossTests : GameTest
 		d.acidTile = Scene.Child(go, "Acid Tile");
 		d.bouncyTile = Scene.Child(go, "Bouncy Tile");
 		d.splatCurve = AnimationCurve.Linear(0, 0, 1, 1);
-		foreach (string side in new[] { "Left", "Right" })
-		{
-			GameObject fist = Scene.Child(go, "Boxer " + side);
-			fist.AddComponent<Rigidbody2D>().isKinematic = true;
-			if (side == "Left") d.boxerLeft = fist.GetComponent<Rigidbody2D>(); else d.boxerRight = fist.GetComponent<Rigidbody2D>();
-		}
+		d.boxerLeft = Scene.Add<Rigidbody2D>(go, "Boxer Left");
+		d.boxerRight = Scene.Add<Rigidbody2D>(go, "Boxer Right");
+		d.boxerLeft.isKinematic = d.boxerRight.isKinematic = true;
 		d.boxerLeftGuide = Scene.Child(go, "Left Guide");
 		d.boxerRightGuide = Scene.Child(go, "Right Guide");
 		d.boxerTarget = Scene.Child(go, "Boxer Target");
@@ -373,14 +365,14 @@ public class BossTests : GameTest
 		GameObject mirror = Scene.Child(go, "Mirror Camera");
 		d.mirrorCam = mirror.AddComponent<Camera>();
 		mirror.SetActive(false);
-		d.floor = Scene.Child(go, "Floor Drop").AddComponent<Animator>();
-		d.laser = Scene.Child(go, "Laser Pillars").AddComponent<Animator>();
-		d.finalExplosion = Scene.Child(go, "Final Explosion").AddComponent<Animator>();
-		d.soloEndDialogue = Scene.Child(go, "Solo End").AddComponent<Switch>();
-		d.doubleStartSwitch = Scene.Child(go, "Double Start").AddComponent<Switch>();
-		d.doubleEndDialogue = Scene.Child(go, "Double End").AddComponent<Switch>();
-		d.finalStartSwitch = Scene.Child(go, "Final Start").AddComponent<Switch>();
-		d.finalEndDialogue = Scene.Child(go, "Final End").AddComponent<Switch>();
+		d.floor = Scene.Add<Animator>(go, "Floor Drop");
+		d.laser = Scene.Add<Animator>(go, "Laser Pillars");
+		d.finalExplosion = Scene.Add<Animator>(go, "Final Explosion");
+		d.soloEndDialogue = Scene.Add<Switch>(go, "Solo End");
+		d.doubleStartSwitch = Scene.Add<Switch>(go, "Double Start");
+		d.doubleEndDialogue = Scene.Add<Switch>(go, "Double End");
+		d.finalStartSwitch = Scene.Add<Switch>(go, "Final Start");
+		d.finalEndDialogue = Scene.Add<Switch>(go, "Final End");
 		d.dialogueSentences = new string[0];
 		go.SetActive(true);
 		Dash rogue = d.rogueDash, rift = d.riftDash;

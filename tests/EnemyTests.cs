@@ -107,8 +107,8 @@ public class EnemyTests : GameTest
 		{
 			e.stunThreshold = 3;
 			e.stunThreshReset = 1;
-			e.GetComponent<Hurtbox>().spawnOnDeath = remains;
-			e.GetComponent<Hurtbox>().beatOnDestroy = 2;
+			e.hurtBox.spawnOnDeath = remains;
+			e.hurtBox.beatOnDestroy = 2;
 		}), new Vector2(0, 0.5f));
 		Enemy steady = Scene.Spawn<Enemy>(Scene.EnemyPrefab<Enemy>("Steady", 6, e => e.stunThreshold = -1), new Vector2(4, 0.5f));
 		Hurtbox hurt = enemy.GetComponent<Hurtbox>();
@@ -142,7 +142,7 @@ public class EnemyTests : GameTest
 		Player player = Scene.Player(new Vector2(6, 0.8f));
 		GameObject spit = Scene.ProjectilePrefab("Spit");
 		GameObject prefab = Scene.EnemyPrefab<Enemy>("Spitter", 3);
-		EnemyThrower thrower = Scene.Child(prefab, "Mouth").AddComponent<EnemyThrower>();
+		EnemyThrower thrower = Scene.Add<EnemyThrower>(prefab, "Mouth");
 		thrower.throwObjects = new[] { spit };
 		thrower.throwForce = new Vector2(6, 6);
 		Scene.Spawn<Enemy>(prefab, new Vector2(0, 0.5f));
@@ -190,7 +190,7 @@ public class EnemyTests : GameTest
 		Assert.Equal(8f, Scene.Named("Gas(Clone)").Single().GetComponent<Rigidbody2D>().velocity.x, 2);
 	}
 
-	float ClosestApproach(string shot, Transform target, int frames)
+	static float ClosestApproach(string shot, Transform target, int frames)
 	{
 		float best = float.MaxValue;
 		for (int i = 0; i < frames; i++)
@@ -241,9 +241,8 @@ public class EnemyTests : GameTest
 	public void LaserSizesItsBeamByRaycastAndRetracts()
 	{
 		GameObject wall = Scene.Box("Wall", new Vector2(4.5f, 1), new Vector2(1, 4));
-		GameObject go = Scene.Inactive("Laser");
+		GameObject go = Scene.Inactive("Laser", new Vector2(0, 1));
 		go.layer = LayerMask.NameToLayer("Enemy");
-		go.transform.position = new Vector2(0, 1);
 		BoxCollider2D col = go.AddComponent<BoxCollider2D>();
 		col.isTrigger = true;
 		col.size = new Vector2(0, 0.5f);
@@ -413,7 +412,7 @@ public class EnemyTests : GameTest
 	{
 		Scene.Player(new Vector2(-8, 0.8f));
 		EnemyHPBarSpawner bars = Scene.HPBars();
-		Enemy boss = Scene.Spawn<Enemy>(Scene.EnemyPrefab<Enemy>("Boss", 10, e => e.GetComponent<Hurtbox>().spawnHealthBarOnHit = false), new Vector2(0, 0.5f));
+		Enemy boss = Scene.Spawn<Enemy>(Scene.EnemyPrefab<Enemy>("Boss", 10, e => e.hurtBox.spawnHealthBarOnHit = false), new Vector2(0, 0.5f));
 		Step(2);
 		bars.SpawnBossHealthBar(boss.hurtBox);
 		BossHealthBarHandler bar = Object.FindObjectOfType<BossHealthBarHandler>();

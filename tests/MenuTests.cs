@@ -590,8 +590,7 @@ public class MenuTests : GameTest
 	{
 		Scene.Game("HubWorld");
 		MenuPopUpHandler handler = Scene.Popups(null);
-		AchievementsManager achievements = new GameObject("Achievements").AddComponent<AchievementsManager>();
-		achievements.achievements = new[] { new Achievement { name = "First" }, new Achievement { name = "Second" } };
+		AchievementsManager achievements = Scene.Achievements("First", "Second");
 		Step();
 
 		achievements.achievements[0].Unlock();

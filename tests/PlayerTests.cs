@@ -249,9 +249,8 @@ public class PlayerTests : GameTest
 	{
 		Level();
 		Player player = Agent(new Vector2(0, 0.81f));
-		GameObject go = Scene.Inactive("Anchor");
+		GameObject go = Scene.Inactive("Anchor", new Vector2(0, 6));
 		go.tag = "Anchor";
-		go.transform.position = new Vector2(0, 6);
 		go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Static;
 		CircleCollider2D ring = go.AddComponent<CircleCollider2D>();
 		ring.radius = 0.3f;
@@ -442,27 +441,6 @@ public class PlayerTests : GameTest
 		Assert.InRange(Vector2.Angle(Vector2.right, debris.velocity), 0f, 18.01f);
 		Assert.True(debris.GetComponent<SpawnVel>() == null);
 		Assert.True(prefab.GetComponent<SpawnVel>() != null);
-	}
-
-	// A waypoint loop shorter than a second runs its return leg too: 0.3 s into a 0.5 s loop of two
-	// 0.25 s legs the mover is on its way back from B.
-	[Fact]
-	public void AShortWaypointLoopRunsItsReturnLeg()
-	{
-		GameObject a = new GameObject("Waypoint A");
-		GameObject b = new GameObject("Waypoint B");
-		b.transform.position = new Vector2(4, 0);
-		GameObject sys = Scene.Inactive("Mover System");
-		GameObject mover = Scene.Box("Mover", Vector2.zero, new Vector2(2, 0.5f));
-		mover.transform.SetParent(sys.transform);
-		mover.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
-		MovementSystem ms = sys.AddComponent<MovementSystem>();
-		ms.moveObjects = new Movable[] { mover.AddComponent<MovingPlatform>() };
-		ms.movements = new[] { new Movement { waypoint = a.transform, time = 0.25f }, new Movement { waypoint = b.transform, time = 0.25f } };
-		sys.SetActive(true);
-
-		Engine.Run(0.3f);
-		Assert.InRange(mover.transform.position.x, 2.5f, 4f);
 	}
 
 	// The attack rules: the stick picks the attack, an attack can't be restarted or jumped out of

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
@@ -535,12 +536,11 @@ public class StoryTests : GameTest
 
 		GameObject cutGo = Scene.Inactive("Cutscene");
 		CutsceneEvent cutscene = cutGo.AddComponent<CutsceneEvent>();
-		System.Collections.Generic.List<string> fired = new System.Collections.Generic.List<string>();
+		List<string> fired = new List<string>();
 		cutscene.controlPoints = new CutsceneControlPoint[2];
 		for (int i = 0; i < 2; i++)
 		{
-			GameObject pointGo = new GameObject("Point " + i);
-			pointGo.transform.SetParent(cutGo.transform);
+			GameObject pointGo = Scene.Child(cutGo, "Point " + i);
 			pointGo.transform.position = new Vector3(10 + 10 * i, 5);
 			CutsceneControlPoint point = pointGo.AddComponent<CutsceneControlPoint>();
 			point.speed = 0.5f;

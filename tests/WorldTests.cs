@@ -3,6 +3,7 @@ using System.Linq;
 using CreativeSpore.SuperTilemapEditor;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -42,8 +43,8 @@ public class WorldTests : GameTest
 		mc.popups.popupPrefabs[3] = arcade;
 	}
 
-	// A platform running between two waypoints, stopped until a Switch starts it.
-	static MovementSystem Platform(out GameObject platform)
+	// A platform running between two waypoints, each leg legTime long, stopped until a Switch starts it.
+	static MovementSystem Platform(out GameObject platform, float legTime = 1, bool stopped = true)
 	{
 		GameObject a = new GameObject("Waypoint A"); a.transform.position = new Vector2(0, 3);
 		GameObject b = new GameObject("Waypoint B"); b.transform.position = new Vector2(4, 3);
@@ -53,10 +54,20 @@ public class WorldTests : GameTest
 		platform.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
 		MovementSystem ms = sys.AddComponent<MovementSystem>();
 		ms.moveObjects = new Movable[] { platform.AddComponent<MovingPlatform>() };
-		ms.movements = new[] { new Movement { waypoint = a.transform, time = 1 }, new Movement { waypoint = b.transform, time = 1 } };
-		ms.stopped = true;
+		ms.movements = new[] { new Movement { waypoint = a.transform, time = legTime }, new Movement { waypoint = b.transform, time = legTime } };
+		ms.stopped = stopped;
 		sys.SetActive(true);
 		return ms;
+	}
+
+	// A waypoint loop shorter than a second runs its return leg too: 0.3 s into a 0.5 s loop of two
+	// 0.25 s legs the mover is on its way back from B.
+	[Fact]
+	public void AShortWaypointLoopRunsItsReturnLeg()
+	{
+		Platform(out GameObject mover, 0.25f, false);
+		Engine.Run(0.3f);
+		Assert.InRange(mover.transform.position.x, 2.5f, 4f);
 	}
 
 	// Job 1: the player entering a Trigger turns its Switch on and the Switch runs the platform; leaving stops it.
@@ -146,8 +157,8 @@ public class WorldTests : GameTest
 		Hurtbox crate = null;
 		Player player = null;
 		GameObject bridge = null;
-		UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => player = CheckpointLevel(out checkpoint, out crate, out bridge);
-		UnityEngine.SceneManagement.SceneManager.LoadScene("Factory 1");
+		SceneManager.sceneLoaded += (scene, mode) => player = CheckpointLevel(out checkpoint, out crate, out bridge);
+		SceneManager.LoadScene("Factory 1");
 		Step(3);
 		crate.Damage(1);
 		Step();
@@ -165,7 +176,7 @@ public class WorldTests : GameTest
 		crate.transform.position = new Vector3(20, 0.5f, 0);
 		player.transform.position = new Vector3(30, 0.8f, 0);
 		Step(3);
-		UnityEngine.SceneManagement.SceneManager.LoadScene("Factory 1");
+		SceneManager.LoadScene("Factory 1");
 		Step(3);
 
 		Assert.Equal(new Vector2(6, 0.8f), Pos(player), new Vec2Tolerance(0.2f));
@@ -368,9 +379,8 @@ public class WorldTests : GameTest
 
 	static GooChunk Blob(Vector2 pos, Vector2 vel, int spread, float lifeTime = 0)
 	{
-		GameObject go = Scene.Inactive("Sticky Blob");
+		GameObject go = Scene.Inactive("Sticky Blob", pos);
 		go.layer = LayerMask.NameToLayer("Goo");
-		go.transform.position = pos;
 		Rigidbody2D rb = go.AddComponent<Rigidbody2D>();
 		rb.velocity = vel;
 		rb.gravityScale = 0;
@@ -761,13 +771,13 @@ public class WorldTests : GameTest
 			game.defaultNames = new[] { "AAA", "BBB", "CCC", "DDD", "EEE" };
 			game.defaultScores = new[] { 50, 40, 30, 20, 10 };
 			game.startTime = 10;
-			onBoard = game.activateOnScoreReached = Scene.Child(g, "On Board").AddComponent<Switch>();
-			top = game.activateOnHighscore = Scene.Child(g, "Top").AddComponent<Switch>();
+			onBoard = game.activateOnScoreReached = Scene.Add<Switch>(g, "On Board");
+			top = game.activateOnHighscore = Scene.Add<Switch>(g, "Top");
 			return game;
 		}
 		a.manager = go.AddComponent<ArcadeManager>();
 		a.manager.games = new[] { Game("Game 0", out a.onBoard, out a.top), Game("Game 1", out _, out _) };
-		a.manager.scoreSwitch = a.allBeaten = Scene.Child(go, "All Beaten").AddComponent<Switch>();
+		a.manager.scoreSwitch = a.allBeaten = Scene.Add<Switch>(go, "All Beaten");
 		a.manager.destroyIfBeatenBefore = new GameObject[0];
 		a.manager.enableIfBeatenBefore = new GameObject[0];
 		a.manager.timeUpPrefab = Engine.MakePrefab("Time Up Mask");
@@ -795,13 +805,13 @@ public class WorldTests : GameTest
 		Scene.Menus(WorldMenus);
 		Arcade a = null;
 		Player player = null;
-		UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+		SceneManager.sceneLoaded += (scene, mode) =>
 		{
 			Scene.Floor();
 			player = Scene.Player(new Vector2(0, 0.8f));
 			a = ArcadeRoom();
 		};
-		UnityEngine.SceneManagement.SceneManager.LoadScene("Arcade");
+		SceneManager.LoadScene("Arcade");
 		Step(2);
 
 		Switch lever = new GameObject("Lever").AddComponent<Switch>();
@@ -827,7 +837,7 @@ public class WorldTests : GameTest
 		Assert.Equal(-1, a.manager.activeGame);
 		Assert.False(a.onBoard.isActive);
 
-		UnityEngine.SceneManagement.SceneManager.LoadScene("Arcade");
+		SceneManager.LoadScene("Arcade");
 		Step(3);
 		Assert.Equal(45, a.manager.games[0].playerScore);
 		Assert.True(a.onBoard.isActive);

@@ -1,4 +1,4 @@
-// Stand-in for Spine.Unity.SkeletonAnimation (builds a skeleton and state on Awake; Update advances the tracks by scaled time).
+// Stand-in for Spine.Unity.SkeletonAnimation (a skeleton and its state; Update advances the tracks by scaled time).
 using System;
 using UnityEngine;
 
@@ -6,21 +6,12 @@ namespace Spine.Unity
 {
     public class SkeletonAnimation : MonoBehaviour
     {
-        [NonSerialized] public Spine.AnimationState state;
-        [NonSerialized] public Skeleton skeleton;
+        [NonSerialized] public Spine.AnimationState state = new Spine.AnimationState();
+        [NonSerialized] public Skeleton skeleton = new Skeleton();
         public float timeScale = 1f;
 
-        public Spine.AnimationState AnimationState { get { Initialize(); return state; } }
-        public Skeleton Skeleton { get { Initialize(); return skeleton; } }
-
-        void Initialize()
-        {
-            if (state != null) return;
-            skeleton = new Skeleton();
-            state = new Spine.AnimationState();
-        }
-
-        void Awake() { Initialize(); }
+        public Spine.AnimationState AnimationState { get { return state; } }
+        public Skeleton Skeleton { get { return skeleton; } }
 
         void Update() { state.Update(Time.deltaTime * timeScale); }
     }

@@ -8,20 +8,18 @@ namespace CreativeSpore.SuperTilemapEditor
     public class STETilemap : MonoBehaviour
     {
         public Vector2 CellSize = Vector2.one;
-        [NonSerialized] Dictionary<(int, int), Tile> tiles;
-
-        Dictionary<(int, int), Tile> Tiles { get { return tiles ?? (tiles = new Dictionary<(int, int), Tile>()); } }
+        [NonSerialized] readonly Dictionary<(int, int), Tile> tiles = new Dictionary<(int, int), Tile>();
 
         public Tile GetTile(int gridX, int gridY)
         {
             Tile tile;
-            Tiles.TryGetValue((gridX, gridY), out tile);
+            tiles.TryGetValue((gridX, gridY), out tile);
             return tile;
         }
 
         public void SetTile(int gridX, int gridY, Tile tile)
         {
-            if (tile == null) Tiles.Remove((gridX, gridY)); else Tiles[(gridX, gridY)] = tile;
+            if (tile == null) tiles.Remove((gridX, gridY)); else tiles[(gridX, gridY)] = tile;
         }
     }
 

@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.AsyncOperation (a scene load whose progress climbs over frames; stops at 0.9 until activation is allowed).
-using System;
-
 namespace UnityEngine
 {
     public class AsyncOperation : YieldInstruction
@@ -10,14 +8,5 @@ namespace UnityEngine
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed;
-
-        internal void Complete()
-        {
-            progress = 1f;
-            isDone = true;
-            if (completed != null)
-                completed(this);
-        }
     }
 }

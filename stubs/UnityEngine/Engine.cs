@@ -21,16 +21,10 @@ namespace UnityEngine
         internal static bool inEndOfFrame;
         internal static bool inFrame;
 
-        // Scene names in build order (the index OnLevelWasLoaded gets): a host may fill it; unknown names are added when first loaded.
-        public static List<string> SceneBuildOrder { get { return SceneManager.buildOrder; } }
-
         static partial void PhysicsStep(float dt);
         static partial void ResetPhysics();
         static partial void ResetUI();
-        static partial void ResetAudio();
-        static partial void ResetAnimation();
         static partial void ResetRendering();
-        static partial void ResetThirdParty();
         static partial void ResetMath();
 
         // A GameObject asset outside the scene: no messages, not found by Find*, kept across scene loads.
@@ -107,10 +101,7 @@ namespace UnityEngine
             Resources.ResetState();
             ResetPhysics();
             ResetUI();
-            ResetAudio();
-            ResetAnimation();
             ResetRendering();
-            ResetThirdParty();
             ResetMath();
         }
 
@@ -121,7 +112,7 @@ namespace UnityEngine
 
         // ---- messages ----
 
-        static MethodInfo[] FindMethods(Type type, string name)
+        internal static MethodInfo[] FindMethods(Type type, string name)
         {
             Dictionary<string, MethodInfo[]> byName;
             if (!methodCache.TryGetValue(type, out byName))
@@ -244,27 +235,38 @@ namespace UnityEngine
                     continue;
                 if (!go.activeInHierarchy)
                     return;
-                if (!c.awoken)
-                    Awaken(c);
-                if (IsEnabled(c) && !c.enabledSent && go.activeInHierarchy && !c.destroyed)
-                {
-                    c.enabledSent = true;
-                    Send(c, "OnEnable");
-                }
+                Wake(c);
             }
             foreach (Transform child in go.transform.children.ToArray())
                 if (child.gameObject.activeSelf && go.activeInHierarchy)
                     Activate(child.gameObject);
         }
 
-        static void Awaken(Component c)
+        // Awake (first time) then OnEnable, for a component whose object is active in the hierarchy.
+        static void Wake(Component c)
         {
-            c.awoken = true;
-            if (HasMethod(c.GetType(), "Start"))
-                pendingStart.Add(c);
-            else
-                c.started = true;
-            Send(c, "Awake");
+            if (!c.awoken)
+            {
+                c.awoken = true;
+                if (HasMethod(c.GetType(), "Start"))
+                    pendingStart.Add(c);
+                else
+                    c.started = true;
+                Send(c, "Awake");
+            }
+            if (IsEnabled(c) && !c.enabledSent && !c.destroyed && c.gameObject.activeInHierarchy)
+            {
+                c.enabledSent = true;
+                Send(c, "OnEnable");
+            }
+        }
+
+        static void SendOnDisable(Component c)
+        {
+            if (!c.enabledSent)
+                return;
+            c.enabledSent = false;
+            Send(c, "OnDisable");
         }
 
         // The object has just stopped being active in the hierarchy: OnDisable and its coroutines stop.
@@ -272,11 +274,7 @@ namespace UnityEngine
         {
             foreach (Component c in go.components.ToArray())
             {
-                if (c.enabledSent)
-                {
-                    c.enabledSent = false;
-                    Send(c, "OnDisable");
-                }
+                SendOnDisable(c);
                 StopCoroutines(c);
             }
             foreach (Transform child in go.transform.children.ToArray())
@@ -288,29 +286,16 @@ namespace UnityEngine
         {
             if (!b.awoken || b.destroyed || !b.gameObject.activeInHierarchy)
                 return;
-            if (b.enabled && !b.enabledSent)
-            {
-                b.enabledSent = true;
-                Send(b, "OnEnable");
-            }
-            else if (!b.enabled && b.enabledSent)
-            {
-                b.enabledSent = false;
-                Send(b, "OnDisable");
-            }
+            if (b.enabled)
+                Wake(b);
+            else
+                SendOnDisable(b);
         }
 
         internal static void ComponentAdded(Component c)
         {
             if (c.gameObject.activeInHierarchy)
-            {
-                Awaken(c);
-                if (IsEnabled(c) && !c.destroyed && !c.enabledSent && c.gameObject.activeInHierarchy)
-                {
-                    c.enabledSent = true;
-                    Send(c, "OnEnable");
-                }
-            }
+                Wake(c);
         }
 
         // ---- destruction ----
@@ -349,16 +334,9 @@ namespace UnityEngine
             {
                 if (c is Transform)
                     return;
-                if (c.enabledSent)
-                {
-                    c.enabledSent = false;
-                    Send(c, "OnDisable");
-                }
-                StopCoroutines(c);
+                SendOnDisable(c);
                 c.gameObject.components.Remove(c);
-                c.destroyed = true;
-                if (c.awoken)
-                    Send(c, "OnDestroy");
+                Kill(c);
                 return;
             }
             obj.destroyed = true;
@@ -372,14 +350,17 @@ namespace UnityEngine
             objects.Remove(go);
             go.destroyed = true;
             foreach (Component c in go.components.ToArray())
-            {
-                StopCoroutines(c);
-                c.destroyed = true;
-                if (c.awoken)
-                    Send(c, "OnDestroy");
-            }
+                Kill(c);
             foreach (Transform child in go.transform.children.ToArray())
                 DestroyTree(child.gameObject);
+        }
+
+        static void Kill(Component c)
+        {
+            StopCoroutines(c);
+            c.destroyed = true;
+            if (c.awoken)
+                Send(c, "OnDestroy");
         }
 
         // ---- coroutines ----

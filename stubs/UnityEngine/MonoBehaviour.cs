@@ -21,18 +21,13 @@ namespace UnityEngine
             return co;
         }
 
-        public Coroutine StartCoroutine(string methodName, object value = null)
+        public Coroutine StartCoroutine(string methodName)
         {
-            MethodInfo m = null;
-            for (System.Type t = GetType(); m == null && t != null; t = t.BaseType)
-                m = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (m == null)
-            {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-                return null;
-            }
-            IEnumerator routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
-            return StartCoroutine(routine);
+            foreach (MethodInfo m in Engine.FindMethods(GetType(), methodName))
+                if (m.GetParameters().Length == 0)
+                    return StartCoroutine((IEnumerator)m.Invoke(this, null));
+            Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+            return null;
         }
 
         public static void print(object message)

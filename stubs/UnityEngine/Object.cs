@@ -100,7 +100,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in Engine.objects.ToArray())
             {
-                if (!go.activeInHierarchy || go.destroyed)
+                if (!go.activeInHierarchy)
                     continue;
                 if (type.IsInstanceOfType(go))
                     yield return go;
@@ -323,14 +323,6 @@ namespace UnityEngine
                 map[value] = copy;
                 foreach (object item in (IList)value)
                     copy.Add(CopyValue(item, map));
-                return copy;
-            }
-            // Dictionaries and sets get a copy of their own, so clones don't share one.
-            if (t.IsGenericType && (t.GetGenericTypeDefinition() == typeof(Dictionary<,>) || t.GetGenericTypeDefinition() == typeof(HashSet<>)))
-            {
-                Type source = t.GetGenericTypeDefinition() == typeof(HashSet<>) ? typeof(IEnumerable<>) : typeof(IDictionary<,>);
-                object copy = t.GetConstructor(new[] { source.MakeGenericType(t.GetGenericArguments()) }).Invoke(new[] { value });
-                map[value] = copy;
                 return copy;
             }
             if (IsSerializableClass(t))

@@ -2,20 +2,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine
 {
     public class TextAsset : Object
     {
-        readonly byte[] data;
+        internal TextAsset(string text) { this.text = text; }
 
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
-        internal TextAsset(byte[] bytes) { data = bytes; }
-
-        public string text { get { return Encoding.UTF8.GetString(data).TrimStart('\uFEFF'); } }
-        public override string ToString() { return text; }
+        public string text { get; }
     }
 
     public static class Resources
@@ -33,7 +27,7 @@ namespace UnityEngine
             return Load(path, typeof(TextAsset)) ?? Load(path, typeof(GameObject));
         }
 
-        public static Object Load(string path, Type type)
+        static Object Load(string path, Type type)
         {
             string key = type.FullName + ":" + path;
             Object found;
@@ -48,22 +42,18 @@ namespace UnityEngine
         static Object Make(string path, Type type)
         {
             string name = path.Substring(path.LastIndexOf('/') + 1);
-            if (type == typeof(TextAsset) || type == typeof(Object))
+            if (type == typeof(TextAsset))
             {
                 string baseName = Path.Combine(AppContext.BaseDirectory, "Resources", path);
-                foreach (string ext in new[] { ".xml", ".txt", ".bytes", ".json" })
+                foreach (string ext in new[] { ".xml", ".txt" })
                     if (File.Exists(baseName + ext))
-                        return new TextAsset(File.ReadAllBytes(baseName + ext)) { name = name };
-                if (type == typeof(TextAsset))
-                    return null;
-                type = typeof(GameObject);
+                        return new TextAsset(File.ReadAllText(baseName + ext)) { name = name };
+                return null;
             }
             if (type == typeof(GameObject))
                 return Engine.MakePrefab(name);
             if (typeof(Component).IsAssignableFrom(type))
                 return Engine.MakePrefab(name).AddComponent(type);
-            if (type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null)
-                return null;
             Object asset = (Object)Activator.CreateInstance(type);
             asset.name = name;
             return asset;

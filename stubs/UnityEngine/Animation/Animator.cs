@@ -7,49 +7,34 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public RuntimeAnimatorController runtimeAnimatorController;
-        [NonSerialized] float speedValue = 1f;
+        [NonSerialized] public float speed = 1f;
 
-        [NonSerialized] Dictionary<string, double> parameters;
+        [NonSerialized] readonly Dictionary<string, double> parameters = new Dictionary<string, double>();
         [NonSerialized] string state;
         [NonSerialized] AnimationClip stateClip;
-
-        public float speed
-        {
-            get { return speedValue; }
-            set { speedValue = value; }
-        }
-
-        Dictionary<string, double> Parameters
-        {
-            get { return parameters ?? (parameters = new Dictionary<string, double>()); }
-        }
 
         double Get(string name)
         {
             double value;
-            return Parameters.TryGetValue(name, out value) ? value : 0;
+            return parameters.TryGetValue(name, out value) ? value : 0;
         }
 
-        public void SetBool(string name, bool value) { Parameters[name] = value ? 1 : 0; }
+        public void SetBool(string name, bool value) { parameters[name] = value ? 1 : 0; }
         public bool GetBool(string name) { return Get(name) != 0; }
-        public void SetFloat(string name, float value) { Parameters[name] = value; }
+        public void SetFloat(string name, float value) { parameters[name] = value; }
         public float GetFloat(string name) { return (float)Get(name); }
-        public void SetInteger(string name, int value) { Parameters[name] = value; }
+        public void SetInteger(string name, int value) { parameters[name] = value; }
         public int GetInteger(string name) { return (int)Get(name); }
         // No transitions run, so a trigger stays set until it is reset.
-        public void SetTrigger(string name) { Parameters[name] = 1; }
-        public void ResetTrigger(string name) { Parameters[name] = 0; }
+        public void SetTrigger(string name) { parameters[name] = 1; }
+        public void ResetTrigger(string name) { parameters[name] = 0; }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
             if (stateName == state && float.IsNegativeInfinity(normalizedTime))
                 return;
             state = stateName;
-            stateClip = null;
-            if (runtimeAnimatorController != null)
-                stateClip = Array.Find(runtimeAnimatorController.animationClips, c => c != null && c.name == stateName);
-            if (stateClip == null)
-                stateClip = new AnimationClip { name = stateName };
+            stateClip = new AnimationClip { name = stateName };
         }
 
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity)

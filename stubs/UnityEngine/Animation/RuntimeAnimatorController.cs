@@ -1,8 +1,7 @@
-// Stand-in for UnityEngine.RuntimeAnimatorController (a named controller; its clips give the lengths of same-named states).
+// Stand-in for UnityEngine.RuntimeAnimatorController (a named controller; no states or clips).
 namespace UnityEngine
 {
     public class RuntimeAnimatorController : Object
     {
-        public AnimationClip[] animationClips = new AnimationClip[0];
     }
 }

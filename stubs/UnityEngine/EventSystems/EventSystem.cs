@@ -40,11 +40,6 @@ namespace UnityEngine.EventSystems
 
         public void SetSelectedGameObject(GameObject selected)
         {
-            SetSelectedGameObject(selected, new BaseEventData(this));
-        }
-
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
-        {
             if (selecting)
             {
                 Debug.LogError("Attempting to select " + selected + " while already selecting an object.");
@@ -53,6 +48,7 @@ namespace UnityEngine.EventSystems
             if (selected == this.selected)
                 return;
             selecting = true;
+            BaseEventData pointer = new BaseEventData(this);
             Send<IDeselectHandler>(this.selected, h => h.OnDeselect(pointer));
             this.selected = selected;
             Send<ISelectHandler>(selected, h => h.OnSelect(pointer));

@@ -73,7 +73,7 @@ namespace UnityEngine
 					if ((body.constraints & RigidbodyConstraints2D.FreezePositionY) != 0) push.y = 0f;
 					body.position += push;
 					Vector2 n = push.normalized;
-					float into = Shape2D.Dot(body.velocity, n);
+					float into = Vector2.Dot(body.velocity, n);
 					if (into < 0f) body.velocity -= n * into;
 				}
 			}

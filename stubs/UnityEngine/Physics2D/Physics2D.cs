@@ -49,8 +49,7 @@ namespace UnityEngine
 
 		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
 		{
-			Collider2D[] all = OverlapPointAll(point, layerMask);
-			return all.Length > 0 ? all[0] : null;
+			return First(OverlapPointAll(point, layerMask));
 		}
 
 		public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers)
@@ -65,8 +64,7 @@ namespace UnityEngine
 
 		public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers)
 		{
-			Collider2D[] all = OverlapBoxAll(point, size, angle, layerMask);
-			return all.Length > 0 ? all[0] : null;
+			return First(OverlapBoxAll(point, size, angle, layerMask));
 		}
 
 		public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers)
@@ -99,7 +97,7 @@ namespace UnityEngine
 
 		static bool InMask(Collider2D c, int layerMask) { return (layerMask & (1 << c.gameObject.layer)) != 0; }
 
-		static RaycastHit2D First(RaycastHit2D[] hits) { return hits.Length > 0 ? hits[0] : new RaycastHit2D(); }
+		static T First<T>(T[] found) { return found.Length > 0 ? found[0] : default(T); }
 
 		static Shape2D TurnedBox(Vector2 center, Vector2 size, float angle)
 		{
@@ -123,7 +121,7 @@ namespace UnityEngine
 				direction = -direction;
 				distance = -distance;
 			}
-			Vector2 dir = direction == Vector2.zero ? Vector2.zero : direction.normalized;
+			Vector2 dir = direction.normalized;
 			List<RaycastHit2D> hits = new List<RaycastHit2D>();
 			foreach (Collider2D c in Object.FindObjectsOfType<Collider2D>())
 			{

@@ -13,8 +13,6 @@ namespace UnityEngine
 		public static Shape2D Box(Vector2 center, Vector2 half) { return new Shape2D { center = center, half = half }; }
 		public static Shape2D Circle(Vector2 center, float radius) { return new Shape2D { circle = true, center = center, radius = radius, half = new Vector2(radius, radius) }; }
 
-		public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
-
 		public Vector2 min { get { return center - half; } }
 		public Vector2 max { get { return center + half; } }
 
@@ -94,7 +92,7 @@ namespace UnityEngine
 			{
 				Vector2 oc = o - center;
 				if (oc.magnitude < radius - Eps) return true;
-				float b = Dot(oc, dir), disc = b * b - (Dot(oc, oc) - radius * radius);
+				float b = Vector2.Dot(oc, dir), disc = b * b - (Vector2.Dot(oc, oc) - radius * radius);
 				if (disc < 0f) return false;
 				t = -b - Mathf.Sqrt(disc);
 				if (t < -Eps || t > maxDist) return false;

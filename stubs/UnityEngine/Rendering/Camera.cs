@@ -15,7 +15,7 @@ namespace UnityEngine
             get
             {
                 foreach (Camera c in FindObjectsOfType<Camera>())
-                    if (c.enabled && c.gameObject.activeInHierarchy && c.CompareTag("MainCamera"))
+                    if (c.isActiveAndEnabled && c.CompareTag("MainCamera"))
                         return c;
                 return null;
             }

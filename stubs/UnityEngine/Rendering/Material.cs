@@ -5,10 +5,8 @@ namespace UnityEngine
 {
     public class Material : Object
     {
-        struct Property { public int id; public Vector4 value; }
-
         public Shader shader;
-        List<Property> properties = new List<Property>();
+        Dictionary<int, Vector4> properties = new Dictionary<int, Vector4>();
 
         public Material() { }
         public Material(Shader shader) { this.shader = shader; }
@@ -17,7 +15,7 @@ namespace UnityEngine
         {
             shader = source.shader;
             name = source.name;
-            properties = new List<Property>(source.properties);
+            properties = new Dictionary<int, Vector4>(source.properties);
         }
 
         public Color color
@@ -26,22 +24,15 @@ namespace UnityEngine
             set { SetColor("_Color", value); }
         }
 
-        int Index(int id) { return properties.FindIndex(p => p.id == id); }
-
         Vector4 Get(int id)
         {
-            int i = Index(id);
-            return i < 0 ? Vector4.zero : properties[i].value;
+            Vector4 value;
+            return properties.TryGetValue(id, out value) ? value : Vector4.zero;
         }
 
-        void Set(int id, Vector4 value)
-        {
-            int i = Index(id);
-            Property p = new Property { id = id, value = value };
-            if (i < 0) properties.Add(p); else properties[i] = p;
-        }
+        void Set(int id, Vector4 value) { properties[id] = value; }
 
-        public bool HasProperty(string name) { return Index(Shader.PropertyToID(name)) >= 0; }
+        public bool HasProperty(string name) { return properties.ContainsKey(Shader.PropertyToID(name)); }
 
         public void SetFloat(int id, float value) { Set(id, new Vector4(value, 0, 0, 0)); }
         public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }

@@ -15,9 +15,7 @@ namespace UnityEngine
         }
 
         [NonSerialized] bool playing;
-        [NonSerialized] List<Particle> particles;
-
-        List<Particle> Particles { get { return particles ?? (particles = new List<Particle>()); } }
+        [NonSerialized] readonly List<Particle> particles = new List<Particle>();
 
         public bool isPlaying { get { return playing; } }
 
@@ -27,17 +25,17 @@ namespace UnityEngine
 
         public int GetParticles(Particle[] buffer)
         {
-            int n = Math.Min(buffer.Length, Particles.Count);
-            Particles.CopyTo(0, buffer, 0, n);
+            int n = Math.Min(buffer.Length, particles.Count);
+            particles.CopyTo(0, buffer, 0, n);
             return n;
         }
 
         // Particles whose remaining lifetime is zero or less are dropped, as Unity kills them.
         public void SetParticles(Particle[] buffer, int size)
         {
-            Particles.Clear();
+            particles.Clear();
             for (int i = 0; i < size; i++)
-                if (buffer[i].remainingLifetime > 0f) Particles.Add(buffer[i]);
+                if (buffer[i].remainingLifetime > 0f) particles.Add(buffer[i]);
         }
     }
 }

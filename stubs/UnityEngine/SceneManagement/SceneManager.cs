@@ -16,7 +16,8 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        internal static readonly List<string> buildOrder = new List<string>();
+        // Scene names in load order: a scene's build index is its place here.
+        static readonly List<string> buildOrder = new List<string>();
         static string activeScene = "";
         static string pendingLoad;
         static readonly List<AsyncOperation> operations = new List<AsyncOperation>();
@@ -25,11 +26,6 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene> sceneUnloaded;
 
         public static Scene GetActiveScene() { return new Scene(activeScene); }
-
-        internal static int BuildIndex(string name)
-        {
-            return name == null ? -1 : buildOrder.IndexOf(name);
-        }
 
         public static void LoadScene(string sceneName) { pendingLoad = sceneName; }
 
@@ -51,7 +47,8 @@ namespace UnityEngine.SceneManagement
                 {
                     operations.Remove(op);
                     Load(op.sceneName);
-                    op.Complete();
+                    op.progress = 1f;
+                    op.isDone = true;
                 }
             }
             if (pendingLoad != null)
@@ -85,7 +82,7 @@ namespace UnityEngine.SceneManagement
                 sceneUnloaded(old);
             if (sceneLoaded != null)
                 sceneLoaded(GetActiveScene(), LoadSceneMode.Single);
-            int index = BuildIndex(name);
+            int index = buildOrder.IndexOf(name);
             foreach (GameObject go in survivors)
                 if (!go.destroyed)
                     foreach (Transform part in go.GetComponentsInChildren<Transform>())

@@ -1,11 +1,10 @@
-// Stand-in for UnityEngine.UI.Selectable (interactable, navigation with explicit or nearest-in-direction neighbours, Select).
+// Stand-in for UnityEngine.UI.Selectable (interactable, automatic navigation to the nearest neighbour in a direction, Select).
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
     public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler
     {
-        public Navigation navigation = new Navigation { mode = Navigation.Mode.Automatic };
         [SerializeField] bool m_Interactable = true;
         [SerializeField] Graphic m_TargetGraphic;
 
@@ -57,30 +56,26 @@ namespace UnityEngine.UI
 
         public virtual Selectable FindSelectableOnLeft()
         {
-            return Find(navigation.selectOnLeft, Navigation.Mode.Horizontal, Vector3.left);
+            return Find(Vector3.left);
         }
 
         public virtual Selectable FindSelectableOnRight()
         {
-            return Find(navigation.selectOnRight, Navigation.Mode.Horizontal, Vector3.right);
+            return Find(Vector3.right);
         }
 
         public virtual Selectable FindSelectableOnUp()
         {
-            return Find(navigation.selectOnUp, Navigation.Mode.Vertical, Vector3.up);
+            return Find(Vector3.up);
         }
 
         public virtual Selectable FindSelectableOnDown()
         {
-            return Find(navigation.selectOnDown, Navigation.Mode.Vertical, Vector3.down);
+            return Find(Vector3.down);
         }
 
-        Selectable Find(Selectable explicitTarget, Navigation.Mode axis, Vector3 localDir)
+        Selectable Find(Vector3 localDir)
         {
-            if (navigation.mode == Navigation.Mode.Explicit)
-                return explicitTarget;
-            if ((navigation.mode & axis) == 0)
-                return null;
             // Unity's automatic pick: the enabled, interactable selectable scoring highest on
             // dot(dir, offset) / offset.sqrMagnitude among those ahead.
             Vector3 dir = transform.rotation * localDir;
@@ -88,7 +83,7 @@ namespace UnityEngine.UI
             float bestScore = float.NegativeInfinity;
             foreach (Selectable s in FindObjectsOfType<Selectable>())
             {
-                if (s == this || !s.isActiveAndEnabled || !s.interactable || s.navigation.mode == Navigation.Mode.None)
+                if (s == this || !s.isActiveAndEnabled || !s.interactable)
                     continue;
                 Vector3 offset = s.transform.position - transform.position;
                 float dot = Vector3.Dot(dir, offset);
