@@ -728,9 +728,6 @@ public class CutsceneEvent : MonoBehaviour
 
     void OnFinishEvent()
     {
-        CheckpointManager.Instance.SaveCutscene(CheckpointManager.GenerateCutsceneID(name, transform, this));
-
-
         Letterbox.instance.StartTransitionOut();
 
         // Input stays locked when the level-end screen is showing.
@@ -743,6 +740,8 @@ public class CutsceneEvent : MonoBehaviour
         {
             finishTrigger.Switch(false);
         }
+
+        OnFinishCutScene();
     }
 
     private void RestoreGameState()

@@ -529,8 +529,38 @@ public class GooBlock : Goo
 
     }
 
+    /// <summary>
+    /// Each attack the caught player makes counts once, in the first step of its active frames:
+    /// the timer is held at zero through them and runs between attacks, dropping the count after
+    /// timeUntilAttacksReset without one. Once the attack that reaches numberOfAttacksToFree is
+    /// over, the player is let go, and the stay callback leaves it out until it has left the goo.
+    /// </summary>
     private void PlayerEscapeCheck()
     {
+        if (!Player.player.GetAtkCon().CanInterupt())
+        {
+            if (attackResetTimer > 0)
+            {
+                attackNum++;
+            }
+            attackResetTimer = 0;
+        }
+        else if (attackNum > 0 && attackNum >= numberOfAttacksToFree)
+        {
+            attackNum = 0;
+            playerCaught = false;
+            SetStopTrackingPlayer(true);
+            ReleaseObject(Player.player);
+            inObjects.RemoveAll(obj => obj == Player.player);
+        }
+        else
+        {
+            attackResetTimer += Time.fixedDeltaTime;
+            if (attackResetTimer >= timeUntilAttacksReset)
+            {
+                attackNum = 0;
+            }
+        }
     }
 
 
@@ -806,7 +836,7 @@ public class GooBlock : Goo
 
     void OnTriggerStay2D(Collider2D col)
     {
-        if(col.tag == "Enemy")
+        if(col.tag == "Enemy" || col.tag == "Anchor")
         {
             return;
         }

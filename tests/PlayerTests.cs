@@ -20,7 +20,7 @@ public class PlayerTests : GameTest
 
 	// The player prefab's effects, hook and attack child (a trigger hitbox that the attack switches
 	// on), and its aim cursor prefab.
-	static Player Agent(Vector2 pos, int health = 10)
+	internal static Player Agent(Vector2 pos, int health = 10)
 	{
 		return Scene.Player(pos, health, p =>
 		{
@@ -356,7 +356,7 @@ public class PlayerTests : GameTest
 	}
 
 	// Job 7: a conveyor carries a body along, a magnet-mode force zone lifts a magnetic body and holds
-	// it at its face, and a magnet zone pulls one up until it sticks to the magnet.
+	// it at its face, and a magnet zone pulls one up until it sticks to the magnet, dropping it when switched off.
 	[Fact]
 	public void ForceAndMagnetZonesMoveBodies()
 	{
@@ -399,6 +399,11 @@ public class PlayerTests : GameTest
 		Step(30);
 		Assert.Equal(y, lifted.transform.position.y, 2);
 		Assert.True(carried.transform.position.x > 3f);
+
+		magnetZone.Toggle(false);
+		Step(60);
+		Assert.Null(stuck.transform.parent);
+		Assert.InRange(stuck.transform.position.y, 0.35f, 0.45f);
 	}
 
 	// Job 7: a rope builds its chain of segments between its ends, and a spawned body starts with a

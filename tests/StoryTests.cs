@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -104,10 +105,13 @@ static class StoryScene
 		options.AddComponent<RectTransform>();
 		bubble.speechOptionsPrefab = options.AddComponent<NPCSpeechOptions>();
 		bubble.speechOptionsPrefab.nameOfInterest = Label(options, "Name").GetComponent<LocalizedText>();
-		foreach (string b in new[] { "Talk", "Connect", "Case", "Exit" })
+		NPCSpeechOptions menu = bubble.speechOptionsPrefab;
+		string[] names = { "Talk", "Connect", "Case", "Exit" };
+		UnityAction[] clicks = { menu.TriggerConversation, menu.TriggerDeduction, menu.TriggerCase, menu.TriggerExit };
+		for (int i = 0; i < names.Length; i++)
 		{
-			GameObject button = Scene.UI(options, b);
-			button.AddComponent<Button>();
+			GameObject button = Scene.UI(options, names[i]);
+			button.AddComponent<Button>().onClick.AddListener(clicks[i]);
 			Label(button, "Label");
 		}
 		return bubble;
@@ -360,7 +364,7 @@ public class StoryTests : GameTest
 	}
 
 	[Fact]
-	public void InteractingWithAnNpcOpensItsOptionsAndTalkStartsItsConversation()
+	public void InteractingWithAnNpcOpensItsOptionsExitClosesThemAndTalkStartsItsConversation()
 	{
 		Player();
 		NPC boss = Npc("Boss", new Vector2(1, 0.8f));
@@ -376,7 +380,16 @@ public class StoryTests : GameTest
 		Assert.Same(talk, MenuInput.instance.GetCurrentSelectedObject());
 		Assert.Equal("TALK", talk.GetComponentInChildren<Text>().text);
 
-		options.TriggerConversation();
+		Scene.MenuPress(KeyCode.S);
+		Assert.Same(options.transform.Find("Exit").GetComponent<Button>(), MenuInput.instance.GetCurrentSelectedObject());
+		Scene.MenuPress(KeyCode.Return);
+		Assert.True(options == null);
+		Assert.False(NPC.menuInteractableOpen);
+		Assert.False(DialogueHandler.dialogueInProgress);
+
+		Scene.Press(KeyCode.J);
+		options = boss.GetSpawnOptions();
+		Scene.MenuPress(KeyCode.Return);
 		Step(10);
 		Assert.True(options == null);
 		Assert.True(DialogueHandler.dialogueInProgress);
@@ -551,6 +564,7 @@ public class StoryTests : GameTest
 			point.onExit.AddListener(() => fired.Add("exit " + n));
 			cutscene.controlPoints[i] = point;
 		}
+		cutscene.onExit.AddListener(() => fired.Add("end"));
 		cutscene.endTranslationSpeed = 0.5f;
 		GameObject zone = Scene.Box("Cutscene Zone", new Vector2(4, 1), new Vector2(1, 4));
 		zone.GetComponent<BoxCollider2D>().isTrigger = true;
@@ -574,7 +588,7 @@ public class StoryTests : GameTest
 		Step(20);
 		Assert.False(CutsceneEvent.active);
 		Assert.Equal(20f, maxX, 2);
-		Assert.Equal(new[] { "exit Point 0", "enter Point 0", "exit Point 0", "enter Point 1" }, fired);
+		Assert.Equal(new[] { "exit Point 0", "enter Point 0", "exit Point 0", "enter Point 1", "end" }, fired);
 		Assert.True(Vector2.Distance(Camera.main.transform.position, room.FitPoint(p.transform.position)) < 0.5f);
 		Assert.False(PlayerInput.paused);
 		Assert.True(CheckpointManager.Instance.CheckCutsceneActivation(CheckpointManager.GenerateCutsceneID(cutGo.name, cutGo.transform, cutscene)));

@@ -454,12 +454,9 @@ public class WorldTests : GameTest
 		return body;
 	}
 
-	// Job 5: a kinetic swallowing blob catches a crate, pulls it to its centre and holds it there.
-	[Fact]
-	public void SwallowingGooBlockTrapsWhatEntersIt()
+	// A kinetic swallowing blob floating at (0, 5).
+	static GooBlock KineticBlob(int attacksToFree = 0, float attacksReset = 0)
 	{
-		Scene.Player(new Vector2(-8, 0.8f));
-		GooLevel();
 		GameObject blob = Scene.Inactive("Swallowing Blob", new Vector2(0, 5));
 		blob.AddComponent<Rigidbody2D>().gravityScale = 0;
 		blob.AddComponent<PhysObject>();
@@ -471,14 +468,90 @@ public class WorldTests : GameTest
 		block.gooType = Goo.GooType.Swallowing;
 		block.blockType = GooBlock.BlockType.Kinetic;
 		block.downForce = 4;
+		block.numberOfAttacksToFree = attacksToFree;
+		block.timeUntilAttacksReset = attacksReset;
 		blob.SetActive(true);
+		return block;
+	}
+
+	// Job 5: a kinetic swallowing blob catches a crate, pulls it to its centre and holds it there;
+	// an anchor passes through.
+	[Fact]
+	public void SwallowingGooBlockTrapsWhatEntersIt()
+	{
+		Scene.Player(new Vector2(-8, 0.8f));
+		GooLevel();
+		Transform goo = KineticBlob().transform;
 		PhysObject crate = Body("Crate", new Vector2(-3, 5), new Vector2(4, 0), 0);
+		PhysObject anchor = Body("Anchor", new Vector2(3, 5), new Vector2(-4, 0), 0);
+		anchor.tag = "Anchor";
 
 		Engine.Run(1.5f);
-		Assert.Same(goo.transform, crate.transform.parent);
+		Assert.Same(goo, crate.transform.parent);
 		Assert.Equal(new Vector2(0, 5), Pos(crate));
+		Assert.Null(anchor.transform.parent);
+		Assert.True(anchor.transform.position.x < -2f);
 		Engine.Run(0.5f);
 		Assert.Equal(new Vector2(0, 5), Pos(crate));
+	}
+
+	// Job 5: a player caught in a kinetic blob attacks its way out: attacks too far apart don't add
+	// up, three in a row free it, and the blob doesn't take it back while it falls out.
+	[Fact]
+	public void ACaughtPlayerAttacksItsWayOutOfAKineticBlob()
+	{
+		GooLevel();
+		new GameObject("LevelManager").AddComponent<LevelManager>();
+		Player player = PlayerTests.Agent(new Vector2(0, 5));
+		Transform goo = KineticBlob(3, 0.5f).transform;
+		Step(20);
+		Assert.Same(goo, player.transform.parent);
+
+		for (int i = 0; i < 3; i++)
+		{
+			Scene.Press(KeyCode.K);
+			Assert.True(player.CheckActState(Player.ActionState.Attacking));
+			player.EndAttack();
+			Engine.Run(0.6f);
+		}
+		Assert.Same(goo, player.transform.parent);
+		Assert.Equal(new Vector2(0, 5), Pos(player));
+
+		for (int i = 0; i < 3; i++)
+		{
+			Scene.Press(KeyCode.K);
+			Step(2);
+			player.EndAttack();
+			Step(2);
+		}
+		Assert.Null(player.transform.parent);
+		Engine.Run(1f);
+		Assert.Null(player.transform.parent);
+		Assert.True(player.transform.position.y < 3f);
+	}
+
+	// Job 5: two goo blobs at rest side by side link up, and a bridge is drawn across the gap.
+	[Fact]
+	public void RestingGooBlobsSideBySideAreBridged()
+	{
+		GooBlender left = Blender(new Vector2(0, 5)), right = Blender(new Vector2(1, 5));
+		Step(120);
+		Assert.Equal(new[] { right }, left.goosConnected);
+		SpriteRenderer bridge = Assert.Single(GameObject.Find("_CoreHolder").GetComponentsInChildren<SpriteRenderer>());
+		Assert.Equal(new Vector2(0.5f, 5), (Vector2)bridge.transform.position);
+		Assert.Equal(1f, bridge.transform.localScale.x, 3);
+		Assert.True(bridge.color.a > 0.3f);
+	}
+
+	static GooBlender Blender(Vector2 pos)
+	{
+		GameObject go = Scene.Inactive("Goo Blender", pos);
+		go.AddComponent<SpriteRenderer>().color = Color.green;
+		go.AddComponent<BoxCollider2D>().size = new Vector2(1.2f, 1.2f);
+		go.AddComponent<Rigidbody2D>();
+		GooBlender blender = go.AddComponent<GooBlender>();
+		go.SetActive(true);
+		return blender;
 	}
 
 	// Job 5: an acid pool (pivot on its surface) sinks and dissolves an acidic goo block that falls into it.

@@ -303,6 +303,9 @@ namespace UnityEngine
                 CopyFields(value, value, t, map);
                 return value;
             }
+            // A listener set in the inspector on an object of the copied hierarchy calls that object's copy.
+            if (value is Delegate call)
+                return call.Target is Object && map.TryGetValue(call.Target, out mapped) ? Delegate.CreateDelegate(t, mapped, call.Method) : value;
             if (map.TryGetValue(value, out mapped))
                 return mapped;
             if (value is Array array)

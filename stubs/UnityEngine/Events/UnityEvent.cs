@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Events (UnityEvent with runtime listeners; persistent inspector calls are not kept).
+// Stand-in for UnityEngine.Events (UnityEvent whose listeners stand for the inspector's calls; Instantiate copies them).
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Rigidbody2D (plain 2D body: velocity integrated by the Physics2D stand-in's fixed step).
+// Stand-in for UnityEngine.Rigidbody2D (plain 2D body: velocity integrated by the Physics2D stand-in's fixed step; a kinematic body at rest sleeps).
 using System;
 using System.Collections.Generic;
 
@@ -22,18 +22,21 @@ namespace UnityEngine
 
 		[NonSerialized] Vector2 linear;
 		[NonSerialized] bool sleeping;
+		// Time a kinematic body has stood still; at TimeToSleep it falls asleep, as the engine's bodies do.
+		[NonSerialized] float restTime;
+		const float TimeToSleep = 0.5f;
 		[NonSerialized] bool moveTo, turnTo;
 		[NonSerialized] Vector2 moveTarget;
 		[NonSerialized] float turnTarget;
 		// Velocity before this step's push-out, for Collision2D.relativeVelocity.
 		[NonSerialized] internal Vector2 impactVelocity;
 
-		public Vector2 velocity { get { return linear; } set { linear = value; sleeping = false; } }
+		public Vector2 velocity { get { return linear; } set { linear = value; Wake(); } }
 
 		public bool isKinematic
 		{
 			get { return bodyType == RigidbodyType2D.Kinematic; }
-			set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
+			set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; Wake(); }
 		}
 
 		internal Vector2 position
@@ -42,10 +45,11 @@ namespace UnityEngine
 			set { transform.position = new Vector3(value.x, value.y, transform.position.z); }
 		}
 
-		public void MovePosition(Vector2 target) { moveTarget = target; moveTo = true; sleeping = false; }
-		public void MoveRotation(float angle) { turnTarget = angle; turnTo = true; sleeping = false; }
+		public void MovePosition(Vector2 target) { moveTarget = target; moveTo = true; Wake(); }
+		public void MoveRotation(float angle) { turnTarget = angle; turnTo = true; Wake(); }
 		public void AddForce(Vector2 force) { velocity += force * Time.fixedDeltaTime; }
 		public void Sleep() { sleeping = true; }
+		void Wake() { sleeping = false; restTime = 0f; }
 		public bool IsSleeping() { return sleeping; }
 		public bool IsAwake() { return !sleeping; }
 
@@ -79,6 +83,12 @@ namespace UnityEngine
 		{
 			impactVelocity = linear;
 			if (bodyType == RigidbodyType2D.Static || sleeping) return;
+			if (bodyType == RigidbodyType2D.Kinematic && linear == Vector2.zero && !moveTo && !turnTo)
+			{
+				restTime += dt;
+				if (restTime >= TimeToSleep) { sleeping = true; return; }
+			}
+			else restTime = 0f;
 			if (IsDynamic)
 			{
 				linear += Physics2D.gravity * gravityScale * dt;
