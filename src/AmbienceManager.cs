@@ -55,6 +55,7 @@ public class AmbienceManager : MonoBehaviour {
 	}
 
 	private void UpdateLoopSource() {
+		if (loopSource == null) return;
 		if (initialized && enabled && fadeTimer < fadeTime) {
 			if (!loopSource.isPlaying) loopSource.Play();
 			fadeTimer = Mathf.MoveTowards(fadeTimer, fadeTime, Time.deltaTime);
@@ -79,7 +80,7 @@ public class AmbienceManager : MonoBehaviour {
 			float volume = cue.masterVolume - UnityEngine.Random.Range(0f, cue.volumeVariance);
 			// The negated pitchVariance goes to SoundManager, and the cue plays on the loop's
 			// mixer group.
-			SoundManager.Play(cue.clip, -cue.pitchVariance, false, volume, loopSource.outputAudioMixerGroup);
+			SoundManager.Play(cue.clip, -cue.pitchVariance, false, volume, loopSource != null ? loopSource.outputAudioMixerGroup : null);
 			cue.playTimer = UnityEngine.Random.Range(cue.frequency.x, cue.frequency.y);
 		}
 	}
