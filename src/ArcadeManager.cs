@@ -96,6 +96,7 @@ public class ArcadeManager : MonoBehaviour {
 			activeGame = game;
 			activeTimer = games[game].startTime;
 			activeScore = 0;
+			timeUpSpawned = false;
 			scorePopup = MenuPopUpHandler.instance.SpawnPopUp(new MenuPopUpHandler.PopupInformation(PopupType.Arcade, this));
 			Debug.Log("STARTO!");
 		}
@@ -111,6 +112,8 @@ public class ArcadeManager : MonoBehaviour {
 				Debug.Log("NEW RECORD: " + activeScore);
 				games[activeGame].scoresUpdated = true;
 			}
+			// A round ended during its time-up buffer gives the player back its vulnerability.
+			if (timeUpSpawned) Player.player.hurtBox.godMode = false;
 			activeGame = -1;
 			scorePopup.DismissPopup();
 		}
