@@ -903,9 +903,8 @@ public class CameraMovement : MonoBehaviour
                 }
             case CameraHorState.PushBackRight:
                 {
-                    // This distance is measured from the live camera, not from the room's
-                    // predicted position.
-                    horDistance = (player.transform.position.x - (Camera.main.transform.position.x + horPushbackBound));
+                    // This distance is measured from the room's predicted position.
+                    horDistance = (player.transform.position.x - (simulationRoom.cameraFuturePosition.x + horPushbackBound));
                     simulationRoom.horizontalMove = 0;
                     if (horDistance > 0 && !simulationRoom.cameraStuckRight)
                     {
@@ -931,7 +930,7 @@ public class CameraMovement : MonoBehaviour
                         horDistance = -horDistance;
                     }
 
-                    if (player.transform.position.x < Camera.main.transform.position.x - horInsideBound)
+                    if (player.transform.position.x < simulationRoom.cameraFuturePosition.x - horInsideBound)
                     {
                         simulationRoom.horizontalMove += horDistance * 0.01f;
                     }
@@ -946,7 +945,7 @@ public class CameraMovement : MonoBehaviour
                         }
                     }
 
-                    if (player.transform.position.x + Mathf.Abs(simulationRoom.horizontalMove) > Camera.main.transform.position.x + horInsideBound * 0.5f)
+                    if (player.transform.position.x + Mathf.Abs(simulationRoom.horizontalMove) > simulationRoom.cameraFuturePosition.x + horInsideBound * 0.5f)
                     {
                         simulationRoom.roomHorState = CameraHorState.MovingLeft;
                     }
@@ -987,6 +986,10 @@ public class CameraMovement : MonoBehaviour
                     {
                         simulationRoom.verticalMove = Mathf.Pow(outsideBoundTemp, polynomialFactorVertical) * Time.fixedDeltaTime * speedPerDeltaVer;
                     }
+                    else
+                    {
+                        simulationRoom.verticalMove = 0;
+                    }
 
                     if(polynomialFactorVertical % 2 == 0)
                     {
@@ -1003,6 +1006,7 @@ public class CameraMovement : MonoBehaviour
                 }
             case CameraVerState.MovingUp:
                 {
+                    simulationRoom.verticalMove = 0;
                     insideBoundTemp = simulationRoom.cameraStuckUp ? 0 : verInsideBound;
                     outsideBoundTemp = ((player.transform.position.y - ((simulationRoom.cameraFuturePosition.y + insideBoundTemp) + verInsideOffset)));
                     if (outsideBoundTemp > 0)
