@@ -76,6 +76,7 @@ public class DialogueBackgroundTransitionHandler : MonoBehaviour
         else if (type == TransitionType.Cut)
         {
         	inView.sprite = newBgSprite;
+        	inTransition = false;
         }	
         else if (type == TransitionType.FadeIn)
         {
