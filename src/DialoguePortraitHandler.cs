@@ -104,6 +104,7 @@ public class DialoguePortraitHandler : MonoBehaviour
             // The radio material is copied per portrait so colour changes do not affect the shared
             // asset.
             instRadioMaterial = Instantiate(DialogueHandler.instance.radioMaterial);
+            startingScanLineColor = instRadioMaterial.GetColor("_OverlayBlendColor");
         }
     }
 
