@@ -223,9 +223,11 @@ public class EffectTrigger : MonoBehaviour
                 if(whatSpawned.GetComponent<Suicide>() == null && whatSpawned.GetComponentInChildren<Suicide>() == null)
                 {
                     // Only instances without a Suicide component are tracked, because these stay
-                    // until CheckPurgeList or RemoveFromPurgeList destroys them.
+                    // until CheckPurgeList or RemoveFromPurgeList destroys them; the effect is
+                    // listed once and keeps its latest instance.
                     effect.SetSpawnedEffect(whatSpawned);
-                    effectsPurgeList.Add(effect);
+                    if (!effectsPurgeList.Contains(effect))
+                        effectsPurgeList.Add(effect);
                 }
             }
 
