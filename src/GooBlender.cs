@@ -116,6 +116,7 @@ public class GooBlender : MonoBehaviour
         // Create Core Holder and fill the sprite pool.
         if (coreHolder == null)
         {
+            cores.Clear();
             coreHolder = new GameObject();
             coreHolder.name = "_CoreHolder";
 
@@ -179,11 +180,21 @@ public class GooBlender : MonoBehaviour
             // with this blender at the bottom-left.
             blenders = CheckSquareConnection(GooConnection.ConnectionType.Up, blenders);
 
-            if (blenders.Count == 4)
+            if (blenders.Count == 4 && !HasCentralCore())
             {
-                centralConnections.Add(CreateCentralCoreConnection(blenders));
+                CreateCentralCoreConnection(blenders);
             }
         }
+    }
+
+    private bool HasCentralCore()
+    {
+        for (int i = 0; i < centralConnections.Count; i++)
+        {
+            if (centralConnections[i].owner == this && centralConnections[i].connectionSprite != null && !centralConnections[i].deleting)
+                return true;
+        }
+        return false;
     }
 
     public GooConnection GetConnection(GooConnection.ConnectionType connType)
@@ -203,7 +214,7 @@ public class GooBlender : MonoBehaviour
     {
         GooBlender goo = col.GetComponent<GooBlender>();
         // Only trigger partners are stored here; a link is made later, in CheckConnections.
-        if (!goosNearMe.Contains(goo))
+        if (goo != null && !goosNearMe.Contains(goo))
             goosNearMe.Add(goo);
     }
 
@@ -229,6 +240,8 @@ public class GooBlender : MonoBehaviour
         coreConnection.owner = blenders[0]; // First is always the original GooBlender.
         coreConnection.connections = blenders;
         coreConnection.connectionSprite = GetRenderableSprite();
+        if (coreConnection.connectionSprite == null)
+            return null;
         coreConnection.connectionSprite.sprite = mySprite.sprite;
         coreConnection.connectionSprite.color = mySprite.color;
 
@@ -478,7 +491,8 @@ public class GooBlender : MonoBehaviour
             if (gooCon.connectionSprite == null)
             {
                 gooCon.connectionSprite = GetRenderableSprite();
-                gooCon.connectionSprite.sprite = mySprite.sprite;
+                if (gooCon.connectionSprite != null)
+                    gooCon.connectionSprite.sprite = mySprite.sprite;
             }
 
 
