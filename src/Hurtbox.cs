@@ -131,8 +131,9 @@ public class Hurtbox : MonoBehaviour
 		}
 
 
-		// A hitbox whose name lacks onlyHurtBy is ignored; damage below minDamage never hurts.
-		if(invulnerable || damage < minDamage || (hitbox != null && !CheckHitName(hitbox.gameObject.name) ) )
+		// A hitbox whose name lacks onlyHurtBy is ignored; damage below minDamage never hurts,
+		// except the zero-damage call that finishes a death at zero health.
+		if(invulnerable || (damage < minDamage && !(damage == 0 && health <= 0)) || (hitbox != null && !CheckHitName(hitbox.gameObject.name) ) )
 		{
 			return false;
 		}
