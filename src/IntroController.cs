@@ -140,6 +140,7 @@ public class IntroController : MonoBehaviour
         // if none matches.
         if (defaultRes >= resolutions.Count)
         {
+            defaultRes = 0;
             for (int i = 0; i < resolutions.Count; i++)
             {
                 if (resolutions[i].width == Display.main.systemWidth)
