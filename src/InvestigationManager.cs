@@ -204,7 +204,7 @@ public class InvestigationManager : MonoBehaviour {
         if(o == null) {
             return null;
         } else {
-            return Resources.Load(o.image) as Sprite;
+            return Resources.Load<Sprite>(o.image);
         }
     }
 
