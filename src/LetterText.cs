@@ -72,9 +72,11 @@ public class LetterText {
 
                 // Inserting at letterCount rather than appending keeps the new letter in front of
                 // the closing tags already placed in the output.
-                outObject.text = outObject.text.Insert(letterCount, fullText[letterCount].ToString());
+                if (letterCount < fullText.Length) {
+                    outObject.text = outObject.text.Insert(letterCount, fullText[letterCount].ToString());
 
-                letterCount++;
+                    letterCount++;
+                }
             } else {
                 finishedWriting = true;
             }
