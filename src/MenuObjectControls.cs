@@ -17,12 +17,15 @@ public class MenuObjectControls : MenuObject
         // language.
         if (!initialized || currentLanguage != (int)LocalizationDictionary.language)
         {
-            initialized = true;
-            currentLanguage = (int)LocalizationDictionary.language;
-
             // The first pane's sibling index is remembered as the top slot; enabled panes move
             // there to draw in front.
-            activePaneSibIndex = panes[0].transform.GetSiblingIndex();
+            if (!initialized)
+            {
+                activePaneSibIndex = panes[0].transform.GetSiblingIndex();
+            }
+
+            initialized = true;
+            currentLanguage = (int)LocalizationDictionary.language;
 
             for (int i = 0; i < panes.Length; i++)
             {
@@ -33,6 +36,10 @@ public class MenuObjectControls : MenuObject
         }
 
         gameObject.SetActive(true);
+        if (activePane != null && activePane != panes[0])
+        {
+            activePane.DisablePane();
+        }
         panes[0].EnablePane();
     }
 
@@ -89,7 +96,10 @@ public class MenuObjectControls : MenuObject
     public void ResetControls()
     {
         CustomInput.ResetToDefault();
-        activePane.UpdateAllButtons();
+        for (int i = 0; i < panes.Length; i++)
+        {
+            panes[i].UpdateAllButtons();
+        }
     }
 
     public void SetActivePane(MenuObjectControlsPane newActive)
