@@ -295,6 +295,7 @@ public class MenuObjectLevelEnd : MenuObject
 
     void SetClueInformation()
     {
+        clueWrites.Clear();
         clueObject = InvestigationManager.instance.FindByName(LevelManager.levelManager.clueUnlock);
 		if (clueObject != null)
 		{
@@ -534,10 +535,10 @@ public class MenuObjectLevelEnd : MenuObject
         float minuteRecord = SaveManager.GetFloat("TimeMin" + strLevelName);
         float secondRecord = SaveManager.GetFloat("TimeSec" + strLevelName);
 
-        // A stored record of 0 is read as no record yet, so any time is saved on first completion;
+        // A stored record of 0:00 is read as no record yet, so any time is saved on first completion;
         // with a record of 2 minutes, a finish at 1 minute saves straight away, while a finish at
         // 2 minutes only saves if its seconds are lower.
-        if (minutes <= minuteRecord || minuteRecord == 0)
+        if (minutes <= minuteRecord || (minuteRecord == 0 && secondRecord == 0))
         {
             if (minutes == minuteRecord)
             {
@@ -565,7 +566,7 @@ public class MenuObjectLevelEnd : MenuObject
         int lowerBound = 0;
 
         // When the player level has reached the end of levelThresholds both bounds stay 0, the
-        // label reads "0/0" and the slider value becomes 0/0 (NaN).
+        // label reads "0/0" and the slider stays empty.
         if (UpgradeManager.instance.levelThresholds.Length > UpgradeManager.playerLevel)
         {
             if (UpgradeManager.playerLevel > 0)
@@ -592,7 +593,7 @@ public class MenuObjectLevelEnd : MenuObject
         {
             levelDisplay.text = LocalizationDictionary.Translate("LVL") + " " + internalLevel;
             // The cast to float keeps the division from truncating to 0 for any partial level.
-            levelSlider.value = (float)lowerBound / upperBound;
+            levelSlider.value = upperBound > 0 ? (float)lowerBound / upperBound : 0.0f;
         }
         else
         {
@@ -607,6 +608,14 @@ public class MenuObjectLevelEnd : MenuObject
 
     void CalculateNewSliderValue()
     {
+        // At the highest level there is no next threshold, so the bar stays empty.
+        if (internalLevel >= UpgradeManager.instance.levelThresholds.Length)
+        {
+            levelSlider.value = 0.0f;
+            levelEndValue = 0.0f;
+            return;
+        }
+
         int differenceBetweenLevels = 0;
 
         if (internalLevel > 0)
