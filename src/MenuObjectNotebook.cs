@@ -145,14 +145,14 @@ public class MenuObjectNotebook : MenuObject
             {
                 foreach (KeyValuePair<string, byte> alsoTemp in interactionstate)
                 {
-                    // Matching is a substring test, so an upper-cased name that is part of another
-                    // name also matches that other name's update keys.
-                    if (alsoTemp.Key.Contains(unlockObject.name.ToUpper()))
+                    op = alsoTemp.Key.Split(new char[]
                     {
-                        op = alsoTemp.Key.Split(new char[]
-                        {
-                            ':'
-                        });
+                        ':'
+                    });
+                    // Matching is on whole colon-separated parts, so an upper-cased name that is part
+                    // of another name does not match that other name's update keys.
+                    if (System.Array.IndexOf(op, unlockObject.name.ToUpper()) >= 0)
+                    {
 
                         // Only the text before the '!' is kept so int.Parse sees digits alone.
                         if (op[op.Length - 1].Contains("!RB"))
