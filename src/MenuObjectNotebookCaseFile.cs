@@ -114,21 +114,23 @@ public class MenuObjectNotebookCaseFile : MenuObjectNotebookObject
     }
 
     /// <summary>
-    /// The list has only non-"NO" slots, so when a "NO" entry comes before others, later indexes
-    /// point at the wrong slot.
+    /// The list has only non-"NO" slots, so they are filled in order and "NO" entries are
+    /// skipped.
     /// </summary>
     private void SetInvestigationSlots()
     {
+        int slot = 0;
         for (int i = 0; i < correctAccusation.evidenceNames.Length; i++)
         {
-            if (correctAccusation.evidenceNames[i] != "NO")
+            if (correctAccusation.evidenceNames[i] != "NO" && slot < evidenceSlots.Count)
             {
-                evidenceSlots[i].SetInvestigationObject(InvestigationManager.instance.FindByName(correctAccusation.evidenceNames[i]));
+                evidenceSlots[slot].SetInvestigationObject(InvestigationManager.instance.FindByName(correctAccusation.evidenceNames[i]));
+                slot++;
             }
-            else if(i < evidenceSlots.Count)
-            {
-                evidenceSlots[i].gameObject.SetActive(false);
-            }
+        }
+        for (; slot < evidenceSlots.Count; slot++)
+        {
+            evidenceSlots[slot].gameObject.SetActive(false);
         }
     }
     
