@@ -296,8 +296,8 @@ public class MenuObjectNotebookPane : MonoBehaviour
     {
         for (int btnIndex = 0; btnIndex < noteObjects.Length; btnIndex++)
         {
-            // Every slot must hold an object, since the name is read without a null check.
-            if (noteObjects[btnIndex].GetInvestigationObj().name == id)
+            // Slots without an object are skipped.
+            if (noteObjects[btnIndex].GetInvestigationObj() != null && noteObjects[btnIndex].GetInvestigationObj().name == id)
             {
                 // return it in a readable format
                 return noteObjects[btnIndex];
