@@ -86,6 +86,7 @@ public class MenuObjectGalleryArtPane : MenuObjectGalleryPane {
             i.EnableButton (false);
         }
         artContainer.transform.localPosition = Vector3.zero;
+        moveToPosition = false;
 
         if (SaveManager.GetBool ("gameCompleted")) {
             if (icon.gameObject.activeInHierarchy) {
@@ -122,6 +123,7 @@ public class MenuObjectGalleryArtPane : MenuObjectGalleryPane {
             i.DisableButton (false);
         }
         artContainer.transform.localPosition = Vector3.zero;
+        moveToPosition = false;
         gallery.SetActiveObject (null);
     }
 
@@ -150,11 +152,11 @@ public class MenuObjectGalleryArtPane : MenuObjectGalleryPane {
             // Entries 0 and 1 do not scroll the list. The last entry gets half a step, presumably
             // because it sits at the bottom.
             if (buttonIndex > 1 && buttonIndex < artPieces.Count - 1) {
-                newMoveToPos = artContainer.transform.localPosition;
+                newMoveToPos = moveToPosition ? newMoveToPos : artContainer.transform.localPosition;
                 newMoveToPos.y += distBetweenButtons;
                 moveToPosition = true;
             } else if (buttonIndex > 1 && buttonIndex <= artPieces.Count - 1) {
-                newMoveToPos = artContainer.transform.localPosition;
+                newMoveToPos = moveToPosition ? newMoveToPos : artContainer.transform.localPosition;
                 newMoveToPos.y += (distBetweenButtons * 0.5f);
                 moveToPosition = true;
             }
@@ -162,11 +164,11 @@ public class MenuObjectGalleryArtPane : MenuObjectGalleryPane {
             // This mirrors the half step that was taken when moving down to the last entry.
             if (buttonIndex == artPieces.Count - 2) {
                 Debug.Log ("Half Move");
-                newMoveToPos = artContainer.transform.localPosition;
+                newMoveToPos = moveToPosition ? newMoveToPos : artContainer.transform.localPosition;
                 newMoveToPos.y -= distBetweenButtons * 0.5f;
                 moveToPosition = true;
             } else if (buttonIndex > 0) {
-                newMoveToPos = artContainer.transform.localPosition;
+                newMoveToPos = moveToPosition ? newMoveToPos : artContainer.transform.localPosition;
                 Debug.Log("Full Move");
                 newMoveToPos.y -= distBetweenButtons;
                 moveToPosition = true;

@@ -92,6 +92,7 @@ public class MenuObjectGalleryMusicPane : MenuObjectGalleryPane {
             mog.EnableButton(false);
 
         musicContainer.transform.localPosition = Vector3.zero;
+        moveToPosition = false;
 
         if(SaveManager.GetBool("gameCompleted")) {
             // The icon lookup matches any child whose name contains "Icon", so this assumes one
@@ -130,6 +131,7 @@ public class MenuObjectGalleryMusicPane : MenuObjectGalleryPane {
             mog.DisableButton(false, false);
 
         musicContainer.transform.localPosition = Vector3.zero;
+        moveToPosition = false;
 
         gallery.SetActiveObject(null);
     }
@@ -159,7 +161,7 @@ public class MenuObjectGalleryMusicPane : MenuObjectGalleryPane {
             // Going down scrolls only between index 3 and the second to last, so the first rows
             // and the final row stay put.
             if(buttonIndex > 2 && buttonIndex < musicObjects.Count -1) { //Don't shift if the top is selected or there are not enough buttons to move
-                newMoveToPos = musicContainer.transform.localPosition;
+                newMoveToPos = moveToPosition ? newMoveToPos : musicContainer.transform.localPosition;
                 newMoveToPos.y += distBetweenButtons;
                 moveToPosition = true;
             }
@@ -168,7 +170,7 @@ public class MenuObjectGalleryMusicPane : MenuObjectGalleryPane {
             // Going up uses bounds one lower on each side than going down, so a round trip shifts
             // the container back by the same steps.
             if(buttonIndex > 1 && buttonIndex < musicObjects.Count -2) {
-                newMoveToPos = musicContainer.transform.localPosition;
+                newMoveToPos = moveToPosition ? newMoveToPos : musicContainer.transform.localPosition;
                 newMoveToPos.y -= distBetweenButtons;
                 moveToPosition = true;
             }

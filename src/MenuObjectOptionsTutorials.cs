@@ -100,13 +100,13 @@ public class MenuObjectOptionsTutorials : MonoBehaviour {
             return;
         if (buttonIndex > prevSelectedIndex) {
             if (buttonIndex > 2 && buttonIndex < tutObjects.Count - 2) {
-                newMoveToPos = tutorialsContainer.transform.localPosition;
+                newMoveToPos = moveToPosition ? newMoveToPos : tutorialsContainer.transform.localPosition;
                 newMoveToPos.y += distBetweenButtons;
                 moveToPosition = true;
             }
         } else if (buttonIndex < prevSelectedIndex) {
             if (buttonIndex > 1 && buttonIndex < tutObjects.Count - 3) {
-                newMoveToPos = tutorialsContainer.transform.localPosition;
+                newMoveToPos = moveToPosition ? newMoveToPos : tutorialsContainer.transform.localPosition;
                 newMoveToPos.y -= distBetweenButtons;
                 moveToPosition = true;
             }
@@ -126,6 +126,7 @@ public class MenuObjectOptionsTutorials : MonoBehaviour {
         if (initialized) {
             // Resets scrolling so the list opens at the top next time.
             tutorialsContainer.transform.localPosition = Vector3.zero;
+            moveToPosition = false;
         }
     }
 
