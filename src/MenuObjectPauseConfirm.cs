@@ -72,7 +72,8 @@ public class MenuObjectPauseConfirm : MonoBehaviour
         anim.SetTrigger("Close");
         // Buttons are disabled during the close animation to block double presses.
         confirmButton.interactable = false;
-        declineButton.interactable = false;
+        if (declineButton != null)
+            declineButton.interactable = false;
 
         waitingToQuitLevel = quitLevel;
     }
