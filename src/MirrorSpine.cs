@@ -57,11 +57,16 @@ public class MirrorSpine : MonoBehaviour
         {
             // Animations are compared by name and set only on change, so the copy is not restarted
             // every frame. The time is then copied so both stay in step.
-            if (animationState.GetCurrent(0).ToString() != tarSpine.animationState.GetCurrent(0).ToString())
+            var tarEntry = tarSpine.animationState.GetCurrent(0);
+            if (tarEntry != null)
             {
-                animationState.SetAnimation(0, tarSpine.animationState.GetCurrent(0).ToString(), tarSpine.loop);
+                var entry = animationState.GetCurrent(0);
+                if (entry == null || entry.ToString() != tarEntry.ToString())
+                {
+                    entry = animationState.SetAnimation(0, tarEntry.ToString(), tarSpine.loop);
+                }
+                entry.trackTime = tarEntry.trackTime;
             }
-            animationState.GetCurrent(0).trackTime = tarSpine.animationState.GetCurrent(0).trackTime;
         }
     }
 }
