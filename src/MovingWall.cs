@@ -34,7 +34,7 @@ public class MovingWall : MonoBehaviour
         Debug.DrawRay(transform.position, relativePos, Color.white);
 
         //Scalar
-        float dist = relativePos.x;
+        float dist = Vector2.Dot(relativePos, direction.normalized);
         
         float tarSpeed;
         if (dist < closeDist)
