@@ -93,9 +93,10 @@ public class ObjectiveManager : MonoBehaviour
 					if(Player.player.GetAtkCon().GetActiveAttackInfo().name == attackName)
 					{
 						active = false;
-						// This path expects an attached text entry and hides it before the menu
+						// This path hides any attached text entry before the menu
 						// clears it.
-						attachedText.gameObject.SetActive(false);
+						if (attachedText != null)
+							attachedText.gameObject.SetActive(false);
 						completed = true;
 					}
 				}
