@@ -34,9 +34,9 @@ public class ParticleMoveTo : MonoBehaviour
         // after that.
         if (waitTimer >= timeUntilMovement)
         {
-            ps.GetParticles(changeParticles);
+            int count = ps.GetParticles(changeParticles);
 
-            for (int i = 0; i < changeParticles.Length; i++)
+            for (int i = 0; i < count; i++)
             {
                 if (startChange == true)
                 {
@@ -63,7 +63,7 @@ public class ParticleMoveTo : MonoBehaviour
             }
 
             startChange = false;
-            ps.SetParticles(changeParticles, changeParticles.Length);
+            ps.SetParticles(changeParticles, count);
         }
         else
         {

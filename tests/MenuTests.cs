@@ -419,6 +419,8 @@ public class MenuTests : GameTest
 		MenuObjectLevelEndObject[] icons = end.GetObjectCountArea(MenuObjectLevelEnd.EndObjectType.Upgradium).objectDisplay.ToArray();
 		Assert.Equal(2, icons[0].GetComponent<Animator>().GetInteger("CollectedState"));
 		icons[0].TriggerCollectedEffect();
+		// The engine's emission gives the orb's particle system its particle.
+		icons[0].GetComponentInChildren<ParticleSystem>().SetParticles(new[] { new ParticleSystem.Particle { remainingLifetime = 1f } }, 1);
 		icons[0].TriggerAnimFinished();
 		Engine.Run(3f);
 		Assert.True(SaveManager.GetBool(orbs[0].GetUID()));
