@@ -156,7 +156,8 @@ public class PullSpring : PhysObject
     {
         Debug.Log("boop");
         Debug.Log("Damage: " + Mathf.CeilToInt(currDamage));
-        tarHitbox.Damage(Mathf.CeilToInt(currDamage), Vector2.Scale(currKnockback, Mathf.Sign(parent.transform.position.x - transform.position.x) * Vector2.right + Vector2.up));
+        float hitX = parent != null ? parent.transform.position.x : tarHitbox.transform.position.x;
+        tarHitbox.Damage(Mathf.CeilToInt(currDamage), Vector2.Scale(currKnockback, Mathf.Sign(hitX - transform.position.x) * Vector2.right + Vector2.up));
     }
 
     //Getters/setters
