@@ -73,8 +73,11 @@ public class RZHook : MonoBehaviour
         if (extendTimer >= extendTime) {
             extendTimer = extendTime;
             extending = false;
-            // Called with tarPhys as it stands, so firing with no target reaches HitPhys with
-            // null.
+            // Connects to tarPhys if there is one; a shot with no target simply ends here.
+            if (tarPhys == null) {
+                ResetHook();
+                return;
+            }
             HitPhys(tarPhys);
         }
 
