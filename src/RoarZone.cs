@@ -41,7 +41,7 @@ public class RoarZone : MonoBehaviour
         {
             int direction = titanus.GetFacingRight() ? 1 : -1;
             // The push accumulates every physics step the player stays inside.
-            Player.player.SetVel(new Vector2(Player.player.GetRB().velocity.x + forcePush * direction, deactivatePlayerTime));
+            Player.player.SetVel(new Vector2(Mathf.Clamp(Player.player.GetRB().velocity.x + forcePush * direction, -maxVelocity, maxVelocity), Player.player.GetRB().velocity.y));
         }
         else
         {
