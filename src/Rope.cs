@@ -255,20 +255,27 @@ public class Rope : MonoBehaviour {
 			}
 			// Segment 0 absorbs the remainder: length 7.5, height 2, 3 segments gives 7.5 - 4 =
 			// 3.5.
-			float extraLength = length - (segmentSize.y * (neededSegments - 1));
+			float extraLength = length - (segmentSize.y * (segments.Count - 1));
 			segments [0].col.size = new Vector2 (segmentSize.x, extraLength);
-			segments [0].hinge.anchor = new Vector2 (segments[0].hinge.anchor.x, extraLength/2);
+			if (segments [0].hinge != null) {
+				segments [0].hinge.anchor = new Vector2 (segments[0].hinge.anchor.x, extraLength/2);
+			}
 			segments [1].hinge.connectedAnchor = new Vector2 (segments[1].hinge.connectedAnchor.x, -extraLength/2);;
 			segments [1].dist.connectedAnchor = new Vector2 (segments[1].hinge.connectedAnchor.x, -extraLength/2);;
 			ropeDist.distance = length;
 			ropeDist.connectedAnchor = new Vector2 (0, extraLength/2);
+			if (neededSegments != segments.Count) {
+				return; // lastLength stays behind so the next FixedUpdate resizes again
+			}
 		} else if(SpringHook.hookedObject!=null && SpringHook.hookedObject.grabbable) { //If the distance is shorter than 2 segments (grabbing things)
 			if (length > segmentSize.y) { //If the length can still fit the rope collider, resize it and stop simulating it
 				if (segments.Count > 1) { //remove extra segments
 					RemoveSegment ();
 				}
 				segments [0].col.size = new Vector2 (segmentSize.x, length);
-				segments [0].hinge.anchor = new Vector2 (segments[0].hinge.anchor.x, length/2);
+				if (segments [0].hinge != null) {
+					segments [0].hinge.anchor = new Vector2 (segments[0].hinge.anchor.x, length/2);
+				}
 			} else {
 				Player.player.InitGrab (SpringHook.hookedObject);
 				Player.player.GetHook ().ResetHook ();
@@ -294,12 +301,16 @@ public class Rope : MonoBehaviour {
 			}
 			segments [index].hinge.connectedBody = newSeg.rb;
 			segments [index].hinge.connectedAnchor = Vector2.down * segmentSize.y / 2;
+		} else {
+			segments [index].hinge = GenerateHinge (segments [index].rb, newSeg.rb);
 		}
 		if (segments [index].dist != null) {
 			newSeg.dist = GenerateDistLimit (newSeg.rb, segments[index].dist.connectedBody, segments[index].dist.distance, true, segments [index].dist.connectedAnchor);
 			segments [index].dist.connectedBody = newSeg.rb;
 			segments [index].dist.connectedAnchor = Vector2.up * segmentSize.y / 2;
 			segments [index].dist.distance = segmentSize.y * 2.5f;
+		} else {
+			segments [index].dist = GenerateDistLimit (segments [index].rb, newSeg.rb, segmentSize.y * 2.5f);
 		}
 
 		segments [index].col.size = new Vector2 (segmentSize.x, segmentSize.y);
@@ -322,10 +333,16 @@ public class Rope : MonoBehaviour {
 		if (segments [index].hinge != null) {
 			segments [index + 1].hinge.connectedBody = segments [index].hinge.connectedBody;
 			segments [index + 1].hinge.connectedAnchor = segments [index].hinge.connectedAnchor;
+		} else {
+			Destroy (segments [index + 1].hinge);
+			segments [index + 1].hinge = null;
 		}
 		if (segments [index].dist != null) {
 			segments [index + 1].dist.connectedBody = segments [index].dist.connectedBody;
 			segments [index + 1].dist.connectedAnchor = segments [index].dist.connectedAnchor;
+		} else {
+			Destroy (segments [index + 1].dist);
+			segments [index + 1].dist = null;
 		}
 
 		Destroy (segments [index].gameObject);
@@ -356,7 +373,7 @@ public class Rope : MonoBehaviour {
 			return;
 		}
 		
-		while (segments.Count >= index) {
+		while (segments.Count > index) {
 			Debug.Log ("Clearing " + (segments.Count-1));
 			Destroy (segments [segments.Count-1].gameObject);
 			segments.RemoveAt (segments.Count-1);
