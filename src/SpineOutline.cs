@@ -126,7 +126,8 @@ public class SpineOutline : MonoBehaviour
 				tempMat[i] = FindRimMat (meshRenderer.sharedMaterials [i].name);
 				if (overrideColor)
 				{
-					SetOutlineColor(overrideColor, forcedColor);
+					tempMat[i] = FindOverrideMat(meshRenderer.sharedMaterials[i].name);
+					tempMat[i].SetColor("_BaseColor", forcedColor);
 				}
 			}
 		}
@@ -145,7 +146,8 @@ public class SpineOutline : MonoBehaviour
 						tempMat[i] = FindRimMat_Shaft(meshRenderer.sharedMaterials[i].name);
 						if (overrideColor)
 						{
-							SetOutlineColor(overrideColor, forcedColor);
+							tempMat[i] = FindOverrideMat_Shaft(meshRenderer.sharedMaterials[i].name);
+							tempMat[i].SetColor("_BaseColor", forcedColor);
 						}
 					}
 				}
@@ -184,6 +186,19 @@ public class SpineOutline : MonoBehaviour
 		return outlineMaterials_LightShaft[0];
 	}
 
+	Material FindOverrideMat_Shaft(string baseMatName)
+	{
+		for (int i = 0; i < outlineMaterials_LightShaft.Length; i++)
+		{
+			Material m = overrideMat[outlineMaterials.Length + i];
+			if (m != null && CheckMat(baseMatName, m.name))
+			{
+				return m;
+			}
+		}
+		return overrideMat[outlineMaterials.Length];
+	}
+
 	/// <summary>
 	/// This loop runs over the length of outlineMaterials but reads from overrideMat, which
 	/// InitOverrides sizes to at least that length.
@@ -198,25 +213,27 @@ public class SpineOutline : MonoBehaviour
 			}
 		}
 		//Assume first is for all missing outlines.
-		return outlineMaterials[0];
+		return overrideMat[0];
 	}
 
 	/// <summary>
-	/// Recolouring runs only when the colour differs from the last forced one. Slot i takes
-	/// override copy i, whose _BaseColor is then set. Any other call restores the matched rim
-	/// materials.
+	/// Each slot takes the override copy matched to its material, whose _BaseColor is then set.
+	/// Any other call restores the matched rim materials.
 	/// </summary>
 	public void SetOutlineColor(bool overrideEnabled, Color color = new Color())//Color if you want multi-color NPCs.
 	{
 		overrideColor = overrideEnabled;
 		tempMat = otherRenderer.sharedMaterials;
+		if (tempMat.Length < meshRenderer.sharedMaterials.Length)
+		{
+			tempMat = new Material[meshRenderer.sharedMaterials.Length];
+		}
 		for(int i = 0; i < meshRenderer.sharedMaterials.Length; i++)
 		{
-			if (overrideColor && color != forcedColor) {
-				tempMat[i] = overrideMat[i];
+			if (overrideColor) {
+				tempMat[i] = FindOverrideMat(meshRenderer.sharedMaterials[i].name);
 				forcedColor = color;
 				tempMat[i].SetColor ("_BaseColor", forcedColor);
-				overrideMat[i] = tempMat[i];
 			} else {
 				tempMat [i] = FindRimMat (meshRenderer.sharedMaterials [i].name);
 			}
