@@ -242,7 +242,7 @@ public class Trigger : MonoBehaviour
 
     void OnTriggerStay2D(Collider2D other) {
         // for when you're enabling with a player that has full health
-        if (otherHurtbox != null && otherHurtbox.GetHealth() == otherHurtbox.GetMaxHealth()) {
+        if (other.tag == "Player" && otherHurtbox != null && otherHurtbox.GetHealth() == otherHurtbox.GetMaxHealth()) {
             if (!objectsInside.Contains(other.gameObject))
                 objectsInside.Add(other.gameObject);
         }
