@@ -15,9 +15,8 @@ public class UpgradeOrb : Collectable {
         if(!initialized) {
             base.Initialize();
             startPos = transform.position;
-            // Reads levelManager before the null check on the next line, so this line runs even
-            // when that check would skip.
-            uID = "Upgradium" + LevelManager.levelManager.levelName + orbID;
+            // Uses an empty level name when no level manager exists.
+            uID = "Upgradium" + (LevelManager.levelManager != null ? LevelManager.levelManager.levelName : string.Empty) + orbID;
             if(LevelManager.levelManager != null) LevelManager.levelManager.AddLevelOrb(this);
             // An orb already in the save shows as a ghost and cannot be collected again.
             if(SaveManager.GetBool(uID)) {
