@@ -132,6 +132,12 @@ public class BootTests : GameTest
 		Assert.Same(gm.audioMixer, loop.outputAudioMixerGroup.audioMixer);
 		Assert.True(loop.isPlaying && loop.volume > 0.2f);
 		Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.clip != null && s.clip.name == "Bird");
+
+		// An ambience of cues only, with no loop source, still plays its cues.
+		AmbienceManager cuesOnly = new GameObject("Cues Only").AddComponent<AmbienceManager>();
+		cuesOnly.audioCues = new[] { new AmbienceManager.AudioCue { clip = new AudioClip { name = "Cricket" }, frequency = new Vector2(0.1f, 0.2f) } };
+		Step(30);
+		Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.clip != null && s.clip.name == "Cricket" && s.isPlaying);
 	}
 
 	[Fact]

@@ -93,6 +93,24 @@ public class BossTests : GameTest
 		Assert.False(BossBar().GetComponent<Animator>().GetBool("On Screen"));
 	}
 
+	// Titanus's roar pushes the player away up to maxVelocity and leaves its fall alone.
+	[Fact]
+	public void TitanusRoarPushesThePlayerUpToMaxVelocityAndLetsItFall()
+	{
+		Player player = Scene.Player(new Vector2(0, 5f));
+		Titanus t = Scene.Enemy<Titanus>(Scene.Inactive("Titanus", new Vector2(-8, 1)), 20);
+		t.dialogueSentences = new string[0];
+		t.gameObject.SetActive(true);
+		Step(3);
+		t.SetFacingRight(true);
+		GameObject zone = Scene.Zone("Roar", new Vector2(0, 4), new Vector2(20, 8));
+		zone.AddComponent<RoarZone>().maxVelocity = 5;
+		zone.SetActive(true);
+		Step(20);
+		Assert.True(player.GetRB().velocity.y < -1f);
+		Assert.InRange(player.GetRB().velocity.x, 4.9f, 5.01f);
+	}
+
 	static HanchoHand Hand(Hancho hancho, string name, Vector2 localPos, bool bottom)
 	{
 		GameObject go = Scene.Child(hancho.gameObject, name);
@@ -232,6 +250,28 @@ public class BossTests : GameTest
 		Scene.Hit(z, 20);
 		Assert.True(z == null);
 		Assert.True(SaveManager.GetBool("Achievement Don't Beat Yourself Up"));
+	}
+
+	// Rogue Zahra's hook fired at a point with no target ends once it is fully out.
+	[Fact]
+	public void RogueZahrasHookThatCatchesNothingEnds()
+	{
+		Scene.Player(new Vector2(-4, 0.8f));
+		RogueZahra z = Scene.Enemy<RogueZahra>(Scene.Inactive("Rogue Zahra", new Vector2(2, 0.5f)), 20);
+		z.gameObject.AddComponent<EffectTrigger>();
+		z.dialogueSentences = new string[0];
+		z.decisionZones = new[] { new RogueZahra.DecisionZone { range = 100, footsies = 1 } };
+		z.hook = Scene.Add<RZHook>(z.gameObject, "Hook");
+		z.hook.hookCurve = AnimationCurve.Linear(0, 0, 1, 1);
+		z.hook.extendTime = 0.2f;
+		Scene.Add<RZAttackController>(z.gameObject, "Attacks");
+		z.gameObject.SetActive(true);
+		Step(5);
+
+		z.hook.Fire(new Vector2(6, 4));
+		Assert.True(z.hook.GetActive());
+		Engine.Run(0.4f);
+		Assert.False(z.hook.GetActive());
 	}
 
 	[Fact]

@@ -133,6 +133,23 @@ public class EnemyTests : GameTest
 		Assert.True(enemy == null);
 		Assert.Single(Scene.Named("Remains(Clone)"));
 		Assert.Equal(2, Scene.Named("Beat(Clone)").Count);
+
+		// A hurtbox with a damage threshold still dies when its delayed death runs out, and when
+		// its health is set to zero.
+		Enemy armoured = Scene.Spawn<Enemy>(Scene.EnemyPrefab<Enemy>("Armoured", 2, e =>
+		{
+			e.hurtBox.minDamage = 2;
+			e.hurtBox.delayDeathTime = 0.2f;
+		}), new Vector2(0, 0.5f));
+		Enemy plated = Scene.Spawn<Enemy>(Scene.EnemyPrefab<Enemy>("Plated", 3, e => e.hurtBox.minDamage = 2), new Vector2(4, 0.5f));
+		Step(5);
+		Scene.Hit(armoured, 2);
+		Assert.Equal(0, armoured.hurtBox.GetHealth());
+		Engine.Run(0.5f);
+		Assert.True(armoured == null);
+		plated.hurtBox.SetHealth(0);
+		Step();
+		Assert.True(plated == null);
 	}
 
 	// Job 3: the thrower's clip event throws a ballistic shot that reaches the player.

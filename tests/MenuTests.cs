@@ -385,19 +385,7 @@ public class MenuTests : GameTest
 			controller.dialogue = DialogueHandler.instance;
 		});
 		menus.notebook.bioArea = Scene.UI<MenuObjectNotebookBio>(menus.notebook.gameObject, "Bio");
-		Scene.Player();
-		LevelManager level = new GameObject("LevelManager").AddComponent<LevelManager>();
-		level.world = World.Reptarria;
-		level.levelName = "factory";
-		UpgradeOrb[] orbs = new UpgradeOrb[2];
-		for (int i = 0; i < 2; i++)
-		{
-			orbs[i] = new GameObject("Orb " + (i + 1)).AddComponent<UpgradeOrb>();
-			orbs[i].orbID = i + 1;
-		}
-		orbs[0].gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
-		Step(3);
-		Assert.True(orbs[0].GetCollected());
+		LevelManager level = FactoryWithTwoOrbs(out UpgradeOrb[] orbs);
 
 		start.Initialize(false);
 		Assert.Equal(LocalizationDictionary.Translate("factory"), Label(start.gameObject, "LevelName"));
@@ -454,6 +442,73 @@ public class MenuTests : GameTest
 		Engine.Run(3f);
 		Assert.Equal("MenuMain", SceneManager.GetActiveScene().name);
 		Assert.False(SaveManager.GetBool("invincible factory"));
+	}
+
+	// Typed text that ends in a closing tag finishes with the whole text shown.
+	[Fact]
+	public void TypedTextEndingInATagFinishes()
+	{
+		Story();
+		Text text = Scene.Add<Text>(null, "Description");
+		text.font = new Font();
+		LetterText writer = new LetterText(text, 0f, "<b>Hi</b>");
+		for (int i = 0; i < 20 && !writer.GetFinishedWriting(); i++) writer.WriteText();
+		Assert.True(writer.GetFinishedWriting());
+		Assert.Equal("<b>Hi</b>", text.text);
+	}
+
+	// A player already at the top level collects an orb: the end screen counts it and reaches its exit.
+	[Fact]
+	public void LevelEndAtTheTopLevelStillCountsTheOrb()
+	{
+		Scene.UpgradeManager(new[] { 1 }, 0);
+		Scene.Game("Factory");
+		Story().AddComponent<UpgradePermanentsHolder>();
+		MenuObjectLevelEnd end = null;
+		Scene.Menus((root, controller) =>
+		{
+			end = controller.endLevel = LevelEndScreen(root);
+			controller.popups = Scene.Popups(root);
+			controller.interactables = Scene.UI<InteractablePopupHolder>(root, "Interactables");
+			controller.dialogue = DialogueHandler.instance;
+		});
+		LevelManager level = FactoryWithTwoOrbs(out UpgradeOrb[] orbs);
+		UpgradeManager.orbCount = 1;
+		UpgradeManager.playerLevel = 1;
+		Engine.Run(10f);
+		level.LevelEnd(new DialogueSpawner());
+		end.UpdateAnimBool(1);
+		Step(3);
+		MenuObjectLevelEndObject[] icons = end.GetObjectCountArea(MenuObjectLevelEnd.EndObjectType.Upgradium).objectDisplay.ToArray();
+		icons[0].TriggerCollectedEffect();
+		icons[0].GetComponentInChildren<ParticleSystem>().SetParticles(new[] { new ParticleSystem.Particle { remainingLifetime = 1f } }, 1);
+		icons[0].TriggerAnimFinished();
+		Engine.Run(3f);
+		Assert.Equal(2, UpgradeManager.orbCount);
+		Assert.Equal(1, UpgradeManager.playerLevel);
+		Assert.True(icons[1].GetComponent<Animator>().GetBool("OnScreen"));
+		icons[1].TriggerAnimFinished();
+		Step(2);
+		Assert.Equal(MenuObjectLevelEnd.LevelEndState.ReadyToExit, end.GetState());
+	}
+
+	// The player in the factory level with two orbs; the first, where the player stands, is picked up.
+	LevelManager FactoryWithTwoOrbs(out UpgradeOrb[] orbs)
+	{
+		Scene.Player();
+		LevelManager level = new GameObject("LevelManager").AddComponent<LevelManager>();
+		level.world = World.Reptarria;
+		level.levelName = "factory";
+		orbs = new UpgradeOrb[2];
+		for (int i = 0; i < 2; i++)
+		{
+			orbs[i] = new GameObject("Orb " + (i + 1)).AddComponent<UpgradeOrb>();
+			orbs[i].orbID = i + 1;
+		}
+		orbs[0].gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
+		Step(3);
+		Assert.True(orbs[0].GetCollected());
+		return level;
 	}
 
 	// The level start banner: world and accent images, mission title, typed description, level name.
@@ -676,6 +731,31 @@ public class MenuTests : GameTest
 		UnityEngine.Object.FindObjectOfType<LevelTransition>().SetLoadEmpty();
 		Engine.Run(3f);
 		Assert.Equal("HubWorld", SceneManager.GetActiveScene().name);
+	}
+
+	// A quit confirmation window without a No button still closes the pause menu and quits to the hub.
+	[Fact]
+	public void APauseConfirmWithoutANoButtonStillQuitsToTheHub()
+	{
+		Scene.Game("Factory");
+		Story();
+		MenuObjectPause pause = null;
+		MenuObjectPauseConfirm confirm = null;
+		Scene.Menus((root, controller) => { pause = controller.pauseMenu = PauseScreen(root, out confirm); });
+		UnityEngine.Object.DestroyImmediate(confirm.transform.Find("No").gameObject);
+		LevelManager level = new GameObject("LevelManager").AddComponent<LevelManager>();
+		level.world = World.Reptarria;
+		level.levelName = "factory";
+		Step();
+
+		Scene.MenuPress(KeyCode.Escape);
+		confirm.Initialize();
+		confirm.FinishedOpen();
+		confirm.CloseConfirmWindow(true);
+		confirm.FinishedClose();
+		Step();
+		Assert.False(pause.gameObject.activeSelf);
+		Assert.True(LevelTransition.transitionActive);
 	}
 
 	static string Label(GameObject area, string name)

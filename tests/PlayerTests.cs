@@ -174,6 +174,21 @@ public class PlayerTests : GameTest
 		Assert.True(enemy == null);
 	}
 
+	// An attack objective with no line on screen (never shown, as QuitGame checks every objective)
+	// completes when checked mid-attack.
+	[Fact]
+	public void AnAttackObjectiveWithNoShownLineCompletesWhenCheckedMidAttack()
+	{
+		Level();
+		Agent(new Vector2(0, 0.81f));
+		Step(5);
+		ObjectiveManager.Objective slash = new ObjectiveManager.Objective { name = "Slash", type = ObjectiveManager.Objective.ObjectiveType.ActionPerformed, actionToPerform = Player.ActionState.Attacking, attackName = "Slash" };
+		Input.SetKey(KeyCode.K, true);
+		Step();
+		slash.CheckCompleted();
+		Assert.True(slash.GetCompleted());
+	}
+
 	// Job 3: a hit that lands during a dodge passes through, adds the dodge beat and a global hit-stop.
 	[Fact]
 	public void DodgeLetsAHitPassAndAddsBeat()
@@ -275,6 +290,32 @@ public class PlayerTests : GameTest
 		}
 		Assert.False(player.GetHook().GetActive());
 		Assert.True(top > 7f);
+	}
+
+	// A pull spring with no parent but a target hurtbox, pulled and let go, snaps back and hits its target.
+	[Fact]
+	public void AReleasedPullSpringWithoutAParentHitsItsTarget()
+	{
+		Level();
+		Agent(new Vector2(-20, 0.81f));
+		GameObject target = Scene.Box("Target", new Vector2(3, 5), Vector2.one);
+		Hurtbox hurt = target.AddComponent<Hurtbox>();
+		hurt.health = 10;
+		GameObject go = Scene.Inactive("Spring", new Vector2(0, 5));
+		go.AddComponent<Rigidbody2D>().gravityScale = 0;
+		go.AddComponent<CircleCollider2D>().radius = 0.2f;
+		PullSpring spring = go.AddComponent<PullSpring>();
+		spring.tarHitbox = hurt;
+		spring.velCurve = spring.damageCurve = AnimationCurve.Linear(0, 1, 1, 1);
+		spring.maxDamage = 4;
+		go.SetActive(true);
+		Step(2);
+
+		go.transform.position = new Vector2(-5, 5);
+		spring.SetHooked(true);
+		Step();
+		for (int i = 0; i < 120 && hurt.GetHealth() == 10; i++) Step();
+		Assert.Equal(6, hurt.GetHealth());
 	}
 
 	// Job 5: a defeated enemy drops beat orbs that home in and add beat; holding heal spends a beat
@@ -446,6 +487,33 @@ public class PlayerTests : GameTest
 		Assert.InRange(Vector2.Angle(Vector2.right, debris.velocity), 0f, 18.01f);
 		Assert.True(debris.GetComponent<SpawnVel>() == null);
 		Assert.True(prefab.GetComponent<SpawnVel>() != null);
+	}
+
+	// A rope whose start end is free keeps no joint pinning its first segment, and cutting a
+	// segment keeps the segments before it.
+	[Fact]
+	public void AFreeRopeKeepsItsFirstSegmentFreeAndACutKeepsTheSegmentsBeforeIt()
+	{
+		Level();
+		GameObject ropeGo = Scene.Inactive("Rope", new Vector2(0, 5));
+		ropeGo.AddComponent<LineRenderer>();
+		Rope rope = ropeGo.AddComponent<Rope>();
+		rope.startTar = new GameObject("Rope Start");
+		rope.startTar.transform.position = new Vector2(-3, 5);
+		rope.endTar = new GameObject("Rope End");
+		rope.endTar.transform.position = new Vector2(3, 5);
+		rope.segmentSize = new Vector2(0.2f, 1f);
+		ropeGo.SetActive(true);
+		Step(2);
+
+		Rigidbody2D[] segs = ropeGo.GetComponentsInChildren<Rigidbody2D>();
+		Assert.Equal(5, segs.Length);
+		Assert.Null(segs[0].GetComponent<HingeJoint2D>());
+		Assert.Null(segs[0].GetComponent<DistanceJoint2D>());
+
+		rope.CutRope(segs[2].gameObject);
+		Step();
+		Assert.Equal(2, ropeGo.GetComponentsInChildren<Rigidbody2D>().Length);
 	}
 
 	// The attack rules: the stick picks the attack, an attack can't be restarted or jumped out of

@@ -443,6 +443,18 @@ public class StoryTests : GameTest
 		Assert.True(InvestigationManager.instance.GetCaseReadyToHandIn("Funderdome case"));
 	}
 
+	// Looking up a profile that is not in the notebook passes the pane's empty slots and finds nothing.
+	[Fact]
+	public void LookingUpAnEntryMissingFromItsPaneFindsNothing()
+	{
+		InvestigationManager.instance.Discover("Boss");
+		MenuObjectNotebook notebook = menus.GetNotebook();
+		notebook.CallInitialize(true);
+		Step(2);
+		Assert.Same(notebook.panes[0].noteObjects[0], notebook.GetObjectFromName("Boss"));
+		Assert.Null(notebook.GetObjectFromName("Freya"));
+	}
+
 	static ObjectiveManager Objectives(params ObjectiveManager.Objective[] list)
 	{
 		GameObject go = Scene.Inactive("Objectives");

@@ -136,6 +136,18 @@ public class UpgradeTests : GameTest
 		Assert.Equal(0, UpgradeManager.playerLevel);
 	}
 
+	// An orb in a scene with no level manager still takes its save key and, saved, shows as a ghost.
+	[Fact]
+	public void AnOrbWithoutALevelManagerTakesItsSaveKeyAndShowsItsGhost()
+	{
+		SaveManager.Set("Upgradium1", true);
+		UpgradeOrb orb = new GameObject("Orb 1").AddComponent<UpgradeOrb>();
+		orb.orbID = 1;
+		Step(2);
+		Assert.Equal("Upgradium1", orb.GetUID());
+		Assert.NotNull(orb.transform.Find("Upgradium Collected(Clone)"));
+	}
+
 	// A save without slots equips nothing (not upgrade 0); empty and unknown indexes stay empty.
 	[Fact]
 	public void OnlySavedSlotsWithKnownUpgradesAreEquipped()

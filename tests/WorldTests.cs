@@ -104,6 +104,33 @@ public class WorldTests : GameTest
 		Assert.Equal(stoppedAt, platform.transform.position.x);
 	}
 
+	// A PlayerFullHealth trigger goes off when the player leaves, though a crate passed through
+	// while the player was inside.
+	[Fact]
+	public void AFullHealthTriggerGoesOffWhenThePlayerLeavesThoughACratePassedThrough()
+	{
+		Scene.Floor();
+		Player player = Scene.Player(new Vector2(-6, 0.8f));
+		GameObject zone = Scene.Zone("Plate", new Vector2(8, 1), new Vector2(2, 2));
+		Trigger trigger = zone.AddComponent<Trigger>();
+		trigger.enabler = Trigger.TriggerEnabler.PlayerFullHealth;
+		trigger.type = Trigger.TriggerType.Repeat;
+		Switch sw = zone.AddComponent<Switch>();
+		zone.SetActive(true);
+		Step(3);
+
+		player.transform.position = new Vector2(8, 0.8f);
+		Step(3);
+		Assert.True(sw.isActive);
+		GameObject crate = Scene.Box("Crate", new Vector2(8.5f, 0.4f), Vector2.one * 0.5f);
+		crate.AddComponent<Rigidbody2D>();
+		Step(3);
+		crate.transform.position = new Vector2(20, 0.4f);
+		player.transform.position = new Vector2(-6, 0.8f);
+		Step(3);
+		Assert.False(sw.isActive);
+	}
+
 	// A switch sent to a waypoint halts the platform there; switched off it returns to the first one.
 	[Fact]
 	public void SwitchWithWaypointsSendsThePlatformToThemAndBack()
@@ -121,6 +148,20 @@ public class WorldTests : GameTest
 		sw.FlipCurrentState();
 		Engine.Run(2f);
 		Assert.Equal(new Vector2(0, 3), Pos(platform));
+	}
+
+	// A wall sent left runs at its far speed while the player is more than farDist ahead of it.
+	[Fact]
+	public void AWallMovingLeftSpeedsUpWhileThePlayerIsFarAhead()
+	{
+		Scene.Floor();
+		Scene.Player(new Vector2(-25, 0.81f));
+		MovingWall wall = new GameObject("Wall").AddComponent<MovingWall>();
+		wall.direction = new Vector2(-1, 0);
+		Step();
+		float x = wall.transform.position.x;
+		Engine.Run(1f);
+		Assert.InRange(x - wall.transform.position.x, 9f, 11f);
 	}
 
 	// A level with a checkpoint, a tracked crate and a tracked once-plate that raises a bridge, as its scene holds them.
@@ -541,6 +582,18 @@ public class WorldTests : GameTest
 		Assert.Equal(new Vector2(0.5f, 5), (Vector2)bridge.transform.position);
 		Assert.Equal(1f, bridge.transform.localScale.x, 3);
 		Assert.True(bridge.color.a > 0.3f);
+
+		// After a reload, blobs lying on a ledge (a plain collider) are bridged from the new pool,
+		// and a closed 2x2 square gets one core, listed once by each member.
+		SceneManager.LoadScene("Goo");
+		Step();
+		Scene.Box("Ledge", new Vector2(0.5f, 4.2f), new Vector2(4, 0.5f));
+		GooBlender a = Blender(new Vector2(0, 5)), b = Blender(new Vector2(1, 5)), c = Blender(new Vector2(0, 6)), d = Blender(new Vector2(1, 6));
+		Step(180);
+		Assert.Contains(b, a.goosConnected);
+		Assert.Equal(5, GameObject.Find("_CoreHolder").GetComponentsInChildren<SpriteRenderer>().Length);
+		foreach (GooBlender g in new[] { a, b, c, d })
+			Assert.Single(g.centralConnections);
 	}
 
 	static GooBlender Blender(Vector2 pos)
@@ -920,5 +973,56 @@ public class WorldTests : GameTest
 		a.save.SetActive(true);
 		Assert.Equal(45, SaveManager.GetInt("ArcadeScore0"));
 		Assert.Equal(0, SaveManager.GetInt("ArcadeScore1"));
+	}
+
+	// A second round started in the same room counts down and shows its time-up mask too.
+	[Fact]
+	public void ASecondArcadeRoundInTheSameRoomShowsItsTimeUpToo()
+	{
+		Object.DontDestroyOnLoad(Scene.Achievements("The Wizard", "Top Notch Agent").gameObject);
+		Scene.Menus(WorldMenus);
+		Arcade a = null;
+		Player player = null;
+		SceneManager.sceneLoaded += (scene, mode) =>
+		{
+			Scene.Floor();
+			player = Scene.Player(new Vector2(0, 0.8f));
+			a = ArcadeRoom();
+		};
+		SceneManager.LoadScene("Arcade");
+		Step(2);
+		Switch lever = new GameObject("Lever").AddComponent<Switch>();
+		lever.activeWhenOn = new[] { a.reset, a.start };
+		lever.TurnOn(true);
+		Step(2);
+		Engine.Run(10.1f);
+		Assert.Single(Scene.Named("Time Up Mask(Clone)"));
+		a.save.SetActive(true);
+		Assert.Equal(-1, a.manager.activeGame);
+
+		a.start.SetActive(false);
+		a.start.SetActive(true);
+		Assert.Equal(0, a.manager.activeGame);
+		Engine.Run(10.1f);
+		Assert.Equal(2, Scene.Named("Time Up Mask(Clone)").Count);
+		Assert.True(player.hurtBox.health > 0);
+	}
+
+	// A mirror whose own skeleton has no animation yet takes its target's animation and time.
+	[Fact]
+	public void AMirrorTakesItsTargetsAnimationAndTime()
+	{
+		Scene.MainCamera();
+		GameObject target = new GameObject("Target");
+		Spine.Unity.SkeletonAnimation skel = target.AddComponent<Spine.Unity.SkeletonAnimation>();
+		skel.state.SetAnimation(0, "Run", true);
+		SpineController tar = target.AddComponent<SpineController>();
+		GameObject copy = new GameObject("Mirror");
+		copy.AddComponent<Spine.Unity.SkeletonAnimation>();
+		MirrorSpine mirror = copy.AddComponent<MirrorSpine>();
+		mirror.tarSpine = tar;
+		Step(10);
+		Assert.Equal("Run", mirror.animationState.GetCurrent(0).ToString());
+		Assert.InRange(mirror.animationState.GetCurrent(0).trackTime, 0.1f, 0.2f);
 	}
 }
