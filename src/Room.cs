@@ -40,12 +40,12 @@ public class Room : MonoBehaviour
 
     public bool IsPointInside(Vector3 point)
     {
-        bool flag = true;
-        flag &= point.x <= transform.position.x + roomExtent.x;
-        flag &= point.x >= transform.position.x - roomExtent.x;
-        flag &= point.y <= transform.position.y + roomExtent.y;
-        flag &= point.y >= transform.position.y - roomExtent.y;
-        return flag;
+        bool inside = true;
+        inside &= point.x <= transform.position.x + roomExtent.x;
+        inside &= point.x >= transform.position.x - roomExtent.x;
+        inside &= point.y <= transform.position.y + roomExtent.y;
+        inside &= point.y >= transform.position.y - roomExtent.y;
+        return inside;
     }
     public Vector3 ClosestPointInside(Vector3 point)
     {
@@ -72,7 +72,7 @@ public class Room : MonoBehaviour
             cameraOrthoSize = currentCutscene.aimedSize;
         }
 
-        Vector3 point2 = point;
+        Vector3 fittedPoint = point;
         // Refreshed here because it is hidden and not kept current elsewhere.
         roomExtent = roomSize * 0.5f;
         if (checkingForCamera) {
@@ -81,37 +81,37 @@ public class Room : MonoBehaviour
             cameraStuckUp = false;
             cameraStuckDown = false;
         }
-        float num = point.y + cameraOrthoSize;
-        float num2 = point.y + -cameraOrthoSize;
-        float num3 = point.x + cameraOrthoSize * 1.77777779f;
-        float num4 = point.x + -cameraOrthoSize * 1.77777779f;
-        if (num3 >= transform.position.x + roomExtent.x)
+        float viewTop = point.y + cameraOrthoSize;
+        float viewBottom = point.y + -cameraOrthoSize;
+        float viewRight = point.x + cameraOrthoSize * 1.77777779f;
+        float viewLeft = point.x + -cameraOrthoSize * 1.77777779f;
+        if (viewRight >= transform.position.x + roomExtent.x)
         {
-            point2.x = transform.position.x + roomExtent.x - cameraOrthoSize * 1.77777779f;
+            fittedPoint.x = transform.position.x + roomExtent.x - cameraOrthoSize * 1.77777779f;
             if (checkingForCamera)
             {
                 cameraStuckRight = true;
             }
         }
-        else if (num4 <= transform.position.x - roomExtent.x)
+        else if (viewLeft <= transform.position.x - roomExtent.x)
         {
-            point2.x = transform.position.x - roomExtent.x + cameraOrthoSize * 1.77777779f;
+            fittedPoint.x = transform.position.x - roomExtent.x + cameraOrthoSize * 1.77777779f;
             if (checkingForCamera)
             {
                 cameraStuckLeft = true;
             }
         }
-        if (num >= transform.position.y + roomExtent.y)
+        if (viewTop >= transform.position.y + roomExtent.y)
         {
-            point2.y = transform.position.y + roomExtent.y - cameraOrthoSize;
+            fittedPoint.y = transform.position.y + roomExtent.y - cameraOrthoSize;
             if (checkingForCamera)
             {
                 cameraStuckUp = true;
             }
         }
-        else if (num2 <= transform.position.y - roomExtent.y)
+        else if (viewBottom <= transform.position.y - roomExtent.y)
         {
-            point2.y = transform.position.y - roomExtent.y + cameraOrthoSize;
+            fittedPoint.y = transform.position.y - roomExtent.y + cameraOrthoSize;
             if (checkingForCamera)
             {
                 cameraStuckDown = true;
@@ -119,9 +119,9 @@ public class Room : MonoBehaviour
         }
         // When the view is taller than the room it centres vertically, overriding the edge clamp
         // above.
-        if (num - num2 > roomSize.y)
+        if (viewTop - viewBottom > roomSize.y)
         {
-            point2.y = transform.position.y;
+            fittedPoint.y = transform.position.y;
             if (checkingForCamera)
             {
                 cameraStuckUp = true;
@@ -129,9 +129,9 @@ public class Room : MonoBehaviour
             cameraStuckDown = true;
         }
         // Same for width: a view wider than the room centres horizontally.
-        if (num3 - num4 > roomSize.x)
+        if (viewRight - viewLeft > roomSize.x)
         {
-            point2.x = transform.position.x;
+            fittedPoint.x = transform.position.x;
             if (checkingForCamera)
             {
                 cameraStuckLeft = true;
@@ -139,7 +139,7 @@ public class Room : MonoBehaviour
             cameraStuckRight = true;
         }
         cameraOrthoSize = previousSize;
-        return point2;
+        return fittedPoint;
     }
     void Start()
     {
