@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Job 6: each boss driven through its phases by the events its clips would call.
+// Each boss driven through its phases by the events its clips would call.
 public class BossTests : GameTest
 {
 	public BossTests()

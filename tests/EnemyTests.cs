@@ -13,7 +13,7 @@ public class EnemyTests : GameTest
 		Scene.Floor();
 	}
 
-	// Job 1: a walker that sees the player turns to it (the clip's TurnAround event), walks to it and turns at a wall.
+	// A walker that sees the player turns to it (the clip's TurnAround event), walks to it and turns at a wall.
 	[Fact]
 	public void WalkerSeesPlayerWalksTowardItAndTurnsAtAWall()
 	{
@@ -39,7 +39,7 @@ public class EnemyTests : GameTest
 		Assert.True(walker.transform.position.x > minX + 0.5f);
 	}
 
-	// Job 1: a charger whose clip sets charging runs into the wall, hurts itself and is knocked back.
+	// A charger whose clip sets charging runs into the wall, hurts itself and is knocked back.
 	[Fact]
 	public void ChargerChargesIntoAWallAndIsKnockedBack()
 	{
@@ -58,7 +58,7 @@ public class EnemyTests : GameTest
 		Assert.True(charger.transform.position.x < 4f);
 	}
 
-	// Job 1: a flyer patrols back and forth inside its bounds; a FlyerBounds zone gives it new ones.
+	// A flyer patrols back and forth inside its bounds; a FlyerBounds zone gives it new ones.
 	[Fact]
 	public void FlyerPatrolsItsBoundsAndTakesNewBoundsFromAZone()
 	{
@@ -95,7 +95,7 @@ public class EnemyTests : GameTest
 		Assert.True(maxX > 5f, "patrols the zone's wider box: " + maxX);
 	}
 
-	// Job 2: hits lower health, the second passes the stun threshold, EndStun (clip event) ends it,
+	// Hits lower health, the second passes the stun threshold, EndStun (clip event) ends it,
 	// and the killing hit spawns the remains and beats and removes the enemy; a threshold below 0 never stuns.
 	[Fact]
 	public void HitsStunPastTheThresholdAndDeathLeavesRemainsAndBeats()
@@ -152,7 +152,7 @@ public class EnemyTests : GameTest
 		Assert.True(plated == null);
 	}
 
-	// Job 3: the thrower's clip event throws a ballistic shot that reaches the player.
+	// The thrower's clip event throws a ballistic shot that reaches the player.
 	[Fact]
 	public void ThrowerThrowsAShotThatReachesThePlayer()
 	{
@@ -182,7 +182,7 @@ public class EnemyTests : GameTest
 		return Scene.Spawn<Turret>(prefab, new Vector2(0, 0.5f));
 	}
 
-	// Job 3: a tracking turret sees the player and its Fire event shoots at it.
+	// A tracking turret sees the player and its Fire event shoots at it.
 	[Fact]
 	public void TurretSeesThePlayerAndFiresAtIt()
 	{
@@ -195,7 +195,7 @@ public class EnemyTests : GameTest
 		Assert.True(ClosestApproach("Gas(Clone)", player.transform, 120) < 0.6f);
 	}
 
-	// Job 3 rule: an untracked turret fires at the thrower's own throw velocity, not at unit speed.
+	// An untracked turret fires at the thrower's own throw velocity, not at unit speed.
 	[Fact]
 	public void UntrackedTurretFiresAtItsThrowForce()
 	{
@@ -219,7 +219,7 @@ public class EnemyTests : GameTest
 		return best;
 	}
 
-	// Job 3: a bomb bounces off the floor and explodes on the first hurtbox it meets.
+	// A bomb bounces off the floor and explodes on the first hurtbox it meets.
 	[Fact]
 	public void BombBouncesOffTheFloorAndExplodesOnAHurtbox()
 	{
@@ -253,7 +253,7 @@ public class EnemyTests : GameTest
 		Assert.True(Scene.Named("Explosion(Clone)").Single().transform.position.x > 3.5f);
 	}
 
-	// Job 3: the laser's raycast sizes its beam and collider; off, it retracts and turns off.
+	// The laser's raycast sizes its beam and collider; off, it retracts and turns off.
 	[Fact]
 	public void LaserSizesItsBeamByRaycastAndRetracts()
 	{
@@ -283,7 +283,7 @@ public class EnemyTests : GameTest
 		Assert.False(line.enabled);
 	}
 
-	// Job 4: a spawner spawns on its interval up to its cap, and spawns again when one is gone.
+	// A spawner spawns on its interval up to its cap, and spawns again when one is gone.
 	[Fact]
 	public void SpawnerSpawnsOnItsIntervalUpToItsCap()
 	{
@@ -341,7 +341,7 @@ public class EnemyTests : GameTest
 		return wave;
 	}
 
-	// Job 4: the closet's zone Switch starts it through onTurnOn, its waves spawn in turn and the event
+	// The closet's zone Switch starts it through onTurnOn, its waves spawn in turn and the event
 	// finishes once the must-defeat enemies are gone.
 	[Fact]
 	public void EventWaveSpawnsItsWavesAndFinishesWhenTheyAreDefeated()
@@ -371,7 +371,7 @@ public class EnemyTests : GameTest
 		Assert.Single(Scene.Named("Grunt(Clone)"));
 	}
 
-	// Job 4: a closet finished before a checkpoint save is restored finished by the checkpoint load and never spawns again.
+	// A closet finished before a checkpoint save is restored finished by the checkpoint load and never spawns again.
 	[Fact]
 	public void EventWaveFinishedAtACheckpointStaysFinishedAfterRespawn()
 	{
@@ -401,7 +401,7 @@ public class EnemyTests : GameTest
 		Assert.Single(finished);
 	}
 
-	// Job 5: a damaged enemy gets an HP bar that shows its health and follows it.
+	// A damaged enemy gets an HP bar that shows its health and follows it.
 	[Fact]
 	public void DamagedEnemyGetsAnHPBarThatFollowsIt()
 	{
@@ -423,7 +423,7 @@ public class EnemyTests : GameTest
 		Assert.Equal(1.5f, bar.transform.position.y, 2);
 	}
 
-	// Job 5: the boss bar shows the boss's health, trails the damage and leaves when it is empty.
+	// The boss bar shows the boss's health, trails the damage and leaves when it is empty.
 	[Fact]
 	public void BossBarShowsTheBossHealthAndLeavesWhenEmpty()
 	{

@@ -31,7 +31,7 @@ public class MenuTests : GameTest
 		clipEvent();
 	}
 
-	// Job 1: directional input moves focus along the ExtendedButton neighbours; A runs the focused
+	// Directional input moves focus along the ExtendedButton neighbours; A runs the focused
 	// button's press event and B the menu's own event.
 	[Fact]
 	public void MenuInputMovesFocusAndSubmitsTheFocusedButton()
@@ -62,7 +62,7 @@ public class MenuTests : GameTest
 		Assert.Equal(1, back);
 	}
 
-	// Job 3: the options screen's sliders and motion buttons apply and save their settings, and a
+	// The options screen's sliders and motion buttons apply and save their settings, and a
 	// key rebound on the controls screen drives CustomInput.
 	[Fact]
 	public void OptionsApplyAndSaveSettingsAndRebindKeys()
@@ -148,7 +148,7 @@ public class MenuTests : GameTest
 		Assert.Equal(1, language.GetCurrentItemIndex());
 	}
 
-	// Job 2: the main menu focuses Play; Extras opens the gallery, where art opens in the large
+	// The main menu focuses Play; Extras opens the gallery, where art opens in the large
 	// viewer, a chosen song plays (and again restores the menu song) and the commendations list
 	// redacts hidden locked achievements.
 	[Fact]
@@ -266,7 +266,7 @@ public class MenuTests : GameTest
 		return pane;
 	}
 
-	// Job 5: the hub's level select lists WOR_MainData's worlds and levels, shows a locked level as
+	// The hub's level select lists WOR_MainData's worlds and levels, shows a locked level as
 	// "???" until its unlock variable is set, and confirming a level starts the transition to it.
 	[Fact]
 	public void LevelSelectListsLevelsHidesLockedOnesAndLoadsTheChosenLevel()
@@ -364,9 +364,9 @@ public class MenuTests : GameTest
 		return levelSelect;
 	}
 
-	// Job 6: the start banner types the level's objective and starts the timer; the end tally saves
-	// the best time and completion, counts the orb the player picked up into experience (upgrades
-	// job 3), queues the unlocked upgrade's popup and then transitions on.
+	// The start banner types the level's objective and starts the timer; the end tally saves
+	// the best time and completion, counts the orb the player picked up into experience, queues
+	// the unlocked upgrade's popup and then transitions on.
 	[Fact]
 	public void LevelStartAndEndTallyTheLevel()
 	{
@@ -574,7 +574,7 @@ public class MenuTests : GameTest
 		return end;
 	}
 
-	// Job 7: the upgrade station's tutorial opens its prefab, pages with right, closes with A after
+	// The upgrade station's tutorial opens its prefab, pages with right, closes with A after
 	// the last page and is saved as seen.
 	[Fact]
 	public void TutorialOpensPagesClosesAndIsSavedAsSeen()
@@ -640,7 +640,7 @@ public class MenuTests : GameTest
 		Assert.Equal(LocalizationDictionary.Translate("Upgrades").ToUpper(), list.GetComponentInChildren<Text>().text);
 	}
 
-	// Job 8: unlocked achievements queue and show one popup at a time; each leaves by itself and the
+	// Unlocked achievements queue and show one popup at a time; each leaves by itself and the
 	// next follows once the exit clip ends; a second locked-upgrade notice is refused while one shows.
 	[Fact]
 	public void PopupsShowOneAtATimeAndDismiss()
@@ -670,7 +670,7 @@ public class MenuTests : GameTest
 		Assert.Null(handler.SpawnPopUp(new MenuPopUpHandler.PopupInformation(PopupType.UpgradeLocked)));
 	}
 
-	// Job 4: Start in a level opens the pause menu with the level's name and time; resume unpauses;
+	// Start in a level opens the pause menu with the level's name and time; resume unpauses;
 	// Return asks for confirmation and then transitions to the hub.
 	[Fact]
 	public void PauseShowsLevelInfoResumesAndQuitsToTheHub()

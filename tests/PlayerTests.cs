@@ -107,7 +107,7 @@ public class PlayerTests : GameTest
 		return new[] { current, anim, seg0, seg1 };
 	}
 
-	// Job 1: held right runs the player right on the floor, a jump leaves the ground and lands, a wall stops it.
+	// Held right runs the player right on the floor, a jump leaves the ground and lands, a wall stops it.
 	[Fact]
 	public void RunsJumpsLandsAndStopsAtAWall()
 	{
@@ -137,7 +137,7 @@ public class PlayerTests : GameTest
 		Assert.True(player.transform.position.x > x);
 	}
 
-	// Job 2: the attack button starts an attack whose hitbox damages the enemy's hurtbox with knockback and
+	// The attack button starts an attack whose hitbox damages the enemy's hurtbox with knockback and
 	// hit-stop; the clip's events end it, and a second attack brings the enemy to zero health and it dies.
 	[Fact]
 	public void AttackDamagesKnocksBackAndKillsAnEnemy()
@@ -189,7 +189,7 @@ public class PlayerTests : GameTest
 		Assert.True(slash.GetCompleted());
 	}
 
-	// Job 3: a hit that lands during a dodge passes through, adds the dodge beat and a global hit-stop.
+	// A hit that lands during a dodge passes through, adds the dodge beat and a global hit-stop.
 	[Fact]
 	public void DodgeLetsAHitPassAndAddsBeat()
 	{
@@ -210,7 +210,7 @@ public class PlayerTests : GameTest
 		Assert.Equal(10, player.hurtBox.health);
 	}
 
-	// Job 4: aiming the hook at a light body locks onto it; the hook pulls it in and the player grabs
+	// Aiming the hook at a light body locks onto it; the hook pulls it in and the player grabs
 	// it; a second press aims the throw and the clip's Throw event launches it.
 	[Fact]
 	public void HookPullsInAndGrabsABodyAndAThrowLaunchesIt()
@@ -258,7 +258,7 @@ public class PlayerTests : GameTest
 		Assert.True(crate.GetComponent<FixedJoint2D>() == null);
 	}
 
-	// Job 4: hooking an anchor reels the player to it and launches the player on past it.
+	// Hooking an anchor reels the player to it and launches the player on past it.
 	[Fact]
 	public void HookingAnAnchorLaunchesThePlayer()
 	{
@@ -318,7 +318,7 @@ public class PlayerTests : GameTest
 		Assert.Equal(6, hurt.GetHealth());
 	}
 
-	// Job 5: a defeated enemy drops beat orbs that home in and add beat; holding heal spends a beat
+	// A defeated enemy drops beat orbs that home in and add beat; holding heal spends a beat
 	// segment for health every beatHealTime; the HUD's health and beat bars follow.
 	[Fact]
 	public void BeatOrbsAddBeatAndHoldingHealSpendsItForHealth()
@@ -363,7 +363,7 @@ public class PlayerTests : GameTest
 		Assert.Equal(0.5f, hud[2].material.GetFloat("_CutoffPerc"), 3);
 	}
 
-	// Job 6: hits lower health; at zero the player dies, is held frozen for deathWait and the scene
+	// Hits lower health; at zero the player dies, is held frozen for deathWait and the scene
 	// reloads through GameManager.ResetScene.
 	[Fact]
 	public void PlayerDiesAtZeroHealthAndTheSceneReloads()
@@ -396,7 +396,7 @@ public class PlayerTests : GameTest
 		Assert.True(player == null);
 	}
 
-	// Job 7: a conveyor carries a body along, a magnet-mode force zone lifts a magnetic body and holds
+	// A conveyor carries a body along, a magnet-mode force zone lifts a magnetic body and holds
 	// it at its face, and a magnet zone pulls one up until it sticks to the magnet, dropping it when switched off.
 	[Fact]
 	public void ForceAndMagnetZonesMoveBodies()
@@ -447,7 +447,7 @@ public class PlayerTests : GameTest
 		Assert.InRange(stuck.transform.position.y, 0.35f, 0.45f);
 	}
 
-	// Job 7: a rope builds its chain of segments between its ends, and a spawned body starts with a
+	// A rope builds its chain of segments between its ends, and a spawned body starts with a
 	// random velocity within its spread.
 	[Fact]
 	public void RopeBuildsItsSegmentsAndSpawnVelLaunchesABody()

@@ -9,7 +9,7 @@ public class UpgradeTests : GameTest
 		for (int i = 0; i < indexes.Length; i++) SaveManager.Set("UpgradeSlot_" + i, indexes[i]);
 	}
 
-	// Job 1: the save's slots are equipped when the player starts, and its level's bonus health is added.
+	// The save's slots are equipped when the player starts, and its level's bonus health is added.
 	[Fact]
 	public void PlayerStartsWithSavedUpgradesEquippedAndBonusHealth()
 	{
@@ -36,7 +36,7 @@ public class UpgradeTests : GameTest
 		Assert.Equal(40, player.hurtBox.GetMaxHealth());
 	}
 
-	// Job 2: each upgrade's effect while equipped, and none after DequipAll.
+	// Each upgrade's effect while equipped, and none after DequipAll.
 	[Fact]
 	public void UpgradeEffectsApplyWhileEquippedAndAreUndoneOnUnequip()
 	{
@@ -72,7 +72,7 @@ public class UpgradeTests : GameTest
 		Assert.Equal(Player.ActionState.Hurt, player.GetActState());
 	}
 
-	// Job 4: in the menu, upgrades above the player's level are locked and buttons without an upgrade
+	// In the menu, upgrades above the player's level are locked and buttons without an upgrade
 	// hidden; a slot takes an upgrade and gives it back; closing saves each slot.
 	[Fact]
 	public void MenuFillsAndFreesASlotAndSavesIt()

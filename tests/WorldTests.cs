@@ -70,7 +70,7 @@ public class WorldTests : GameTest
 		Assert.InRange(mover.transform.position.x, 2.5f, 4f);
 	}
 
-	// Job 1: the player entering a Trigger turns its Switch on and the Switch runs the platform; leaving stops it.
+	// The player entering a Trigger turns its Switch on and the Switch runs the platform; leaving stops it.
 	[Fact]
 	public void TriggerTurnsItsSwitchOnAndTheSwitchRunsThePlatform()
 	{
@@ -190,7 +190,7 @@ public class WorldTests : GameTest
 		return player;
 	}
 
-	// Job 4: touching a checkpoint records it; after the death reload the player stands there and the crate is as it was saved.
+	// Touching a checkpoint records it; after the death reload the player stands there and the crate is as it was saved.
 	[Fact]
 	public void CheckpointIsRestoredAfterTheDeathReload()
 	{
@@ -226,7 +226,7 @@ public class WorldTests : GameTest
 		Assert.True(bridge.activeSelf);
 	}
 
-	// Job 4: a hazard respawn puts the player in the last spawn point reached, and resetOnRespawn plates start over.
+	// A hazard respawn puts the player in the last spawn point reached, and resetOnRespawn plates start over.
 	[Fact]
 	public void HazardRespawnSendsThePlayerToTheLastSpawnPointAndResetsTriggers()
 	{
@@ -279,7 +279,7 @@ public class WorldTests : GameTest
 		return sw;
 	}
 
-	// Job 2: in range the prompt turns activatable; the interact button flips the Switch once.
+	// In range the prompt turns activatable; the interact button flips the Switch once.
 	[Fact]
 	public void InteractButtonInRangeFlipsTheSwitchAndDrivesThePrompt()
 	{
@@ -325,7 +325,7 @@ public class WorldTests : GameTest
 		Assert.True(popup == null);
 	}
 
-	// Job 2: the upgrade station opens the upgrade screen for a levelled player who has seen the tutorial.
+	// The upgrade station opens the upgrade screen for a levelled player who has seen the tutorial.
 	[Fact]
 	public void UpgradeStationOpensTheUpgradeScreen()
 	{
@@ -352,7 +352,7 @@ public class WorldTests : GameTest
 		Assert.True(menu.gameObject.activeSelf);
 	}
 
-	// Job 3: a power core in the receiver's zone is drawn in and flips the receiver's Switch once.
+	// A power core in the receiver's zone is drawn in and flips the receiver's Switch once.
 	[Fact]
 	public void PowerCorePulledIntoItsReceiverFlipsTheSwitch()
 	{
@@ -437,7 +437,7 @@ public class WorldTests : GameTest
 
 	static GooTile[] Tiles() { return Object.FindObjectsOfType<GooTile>(); }
 
-	// Job 5: a goo blob hitting a wall spreads right-wall tiles up and down it and is gone; the cleaner removes tiles.
+	// A goo blob hitting a wall spreads right-wall tiles up and down it and is gone; the cleaner removes tiles.
 	[Fact]
 	public void GooBlobHittingAWallSpreadsTilesAlongItAndTheCleanerRemovesThem()
 	{
@@ -515,7 +515,7 @@ public class WorldTests : GameTest
 		return block;
 	}
 
-	// Job 5: a kinetic swallowing blob catches a crate, pulls it to its centre and holds it there;
+	// A kinetic swallowing blob catches a crate, pulls it to its centre and holds it there;
 	// an anchor passes through.
 	[Fact]
 	public void SwallowingGooBlockTrapsWhatEntersIt()
@@ -536,7 +536,7 @@ public class WorldTests : GameTest
 		Assert.Equal(new Vector2(0, 5), Pos(crate));
 	}
 
-	// Job 5: a player caught in a kinetic blob attacks its way out: attacks too far apart don't add
+	// A player caught in a kinetic blob attacks its way out: attacks too far apart don't add
 	// up, three in a row free it, and the blob doesn't take it back while it falls out.
 	[Fact]
 	public void ACaughtPlayerAttacksItsWayOutOfAKineticBlob()
@@ -571,7 +571,7 @@ public class WorldTests : GameTest
 		Assert.True(player.transform.position.y < 3f);
 	}
 
-	// Job 5: two goo blobs at rest side by side link up, and a bridge is drawn across the gap.
+	// Two goo blobs at rest side by side link up, and a bridge is drawn across the gap.
 	[Fact]
 	public void RestingGooBlobsSideBySideAreBridged()
 	{
@@ -607,7 +607,7 @@ public class WorldTests : GameTest
 		return blender;
 	}
 
-	// Job 5: an acid pool (pivot on its surface) sinks and dissolves an acidic goo block that falls into it.
+	// An acid pool (pivot on its surface) sinks and dissolves an acidic goo block that falls into it.
 	[Fact]
 	public void AcidPoolDissolvesAnAcidicBlock()
 	{
@@ -670,7 +670,7 @@ public class WorldTests : GameTest
 		return cm;
 	}
 
-	// Job 6: the camera follows the player inside a room, and a Transition eases it into the next room.
+	// The camera follows the player inside a room, and a Transition eases it into the next room.
 	[Fact]
 	public void CameraFollowsThePlayerInItsRoomAndEasesIntoTheNext()
 	{
@@ -704,7 +704,7 @@ public class WorldTests : GameTest
 		Assert.True(cm.transform.position.x >= 20 + 7 * 16f / 9f - 0.1f);
 	}
 
-	// Job 6: a shake zone shakes the camera around its rest point while the player is inside, and stops on exit.
+	// A shake zone shakes the camera around its rest point while the player is inside, and stops on exit.
 	[Fact]
 	public void ShakeZoneShakesTheCameraWhileThePlayerIsInside()
 	{
@@ -738,7 +738,7 @@ public class WorldTests : GameTest
 		Assert.Null(cm.GetLoadedAsset());
 	}
 
-	// Job 6: a rail takes the camera over once its trigger is on, runs its points with their events and hands back.
+	// A rail takes the camera over once its trigger is on, runs its points with their events and hands back.
 	[Fact]
 	public void CameraRailRunsItsPointsAndHandsTheCameraBack()
 	{
@@ -806,7 +806,7 @@ public class WorldTests : GameTest
 		Assert.All(loop.scrollingBackgrounds, s => Assert.InRange(s.transform.position.x, 45.9f, 58.1f));
 	}
 
-	// Job 7: a cull zone keeps its contents off until the player is inside its active bounds, and off again after.
+	// A cull zone keeps its contents off until the player is inside its active bounds, and off again after.
 	[Fact]
 	public void CullZoneSwitchesItsContentsAroundThePlayer()
 	{
@@ -841,7 +841,7 @@ public class WorldTests : GameTest
 		return Object.FindObjectsOfType<AudioSource>().Where(s => s.isPlaying).Select(s => s.clip.name).ToArray();
 	}
 
-	// Job 7: EffectTrigger spawns the named effect and plays its sound; inside an override zone the zone's effect plays instead.
+	// EffectTrigger spawns the named effect and plays its sound; inside an override zone the zone's effect plays instead.
 	[Fact]
 	public void EffectTriggerPlaysNamedEffectsAndAnOverrideZoneSwapsThem()
 	{
@@ -922,7 +922,7 @@ public class WorldTests : GameTest
 		return a;
 	}
 
-	// Job 8: a round counts time and score on its popup, time-up kills the player, the best score
+	// A round counts time and score on its popup, time-up kills the player, the best score
 	// survives the death reload and flips the game's switch, and saving writes ArcadeScore<i>.
 	[Fact]
 	public void ArcadeRoundKeepsItsBestScoreAcrossTheReloadAndSavesIt()
