@@ -922,33 +922,40 @@ public class WorldTests : GameTest
 		return a;
 	}
 
+	Arcade arcade;
+	Player arcadePlayer;
+
+	// The arcade room with the player on its floor, built again at each load, and its round
+	// started by a lever.
+	void StartArcadeRound()
+	{
+		Object.DontDestroyOnLoad(Scene.Achievements("The Wizard", "Top Notch Agent").gameObject);
+		Scene.Menus(WorldMenus);
+		SceneManager.sceneLoaded += (scene, mode) =>
+		{
+			Scene.Floor();
+			arcadePlayer = Scene.Player(new Vector2(0, 0.8f));
+			arcade = ArcadeRoom();
+		};
+		SceneManager.LoadScene("Arcade");
+		Step(2);
+		Switch lever = new GameObject("Lever").AddComponent<Switch>();
+		lever.activeWhenOn = new[] { arcade.reset, arcade.start };
+		lever.TurnOn(true);
+		Step(2);
+	}
+
 	// A round counts time and score on its popup, time-up kills the player, the best score
 	// survives the death reload and flips the game's switch, and saving writes ArcadeScore<i>.
 	[Fact]
 	public void ArcadeRoundKeepsItsBestScoreAcrossTheReloadAndSavesIt()
 	{
-		Object.DontDestroyOnLoad(Scene.Achievements("The Wizard", "Top Notch Agent").gameObject);
-		Scene.Menus(WorldMenus);
-		Arcade a = null;
-		Player player = null;
-		SceneManager.sceneLoaded += (scene, mode) =>
-		{
-			Scene.Floor();
-			player = Scene.Player(new Vector2(0, 0.8f));
-			a = ArcadeRoom();
-		};
-		SceneManager.LoadScene("Arcade");
-		Step(2);
-
-		Switch lever = new GameObject("Lever").AddComponent<Switch>();
-		lever.activeWhenOn = new[] { a.reset, a.start };
-		lever.TurnOn(true);
-		Step(2);
-		Assert.Equal(0, a.manager.activeGame);
+		StartArcadeRound();
+		Assert.Equal(0, arcade.manager.activeGame);
 		for (int i = 0; i < 3; i++)
 		{
-			a.score.SetActive(true);
-			a.score.SetActive(false);
+			arcade.score.SetActive(true);
+			arcade.score.SetActive(false);
 		}
 		Engine.Run(3f);
 		MenuPopUp popup = Object.FindObjectOfType<MenuPopUp>();
@@ -957,20 +964,20 @@ public class WorldTests : GameTest
 
 		Engine.Run(7.1f);
 		Assert.NotNull(GameObject.Find("Time Up Mask(Clone)"));
-		Assert.True(player.hurtBox.health > 0);
+		Assert.True(arcadePlayer.hurtBox.health > 0);
 		Engine.Run(2.1f);
-		Assert.True(player.hurtBox.health <= 0);
-		Assert.Equal(-1, a.manager.activeGame);
-		Assert.False(a.onBoard.isActive);
+		Assert.True(arcadePlayer.hurtBox.health <= 0);
+		Assert.Equal(-1, arcade.manager.activeGame);
+		Assert.False(arcade.onBoard.isActive);
 
 		SceneManager.LoadScene("Arcade");
 		Step(3);
-		Assert.Equal(45, a.manager.games[0].playerScore);
-		Assert.True(a.onBoard.isActive);
-		Assert.False(a.top.isActive);
-		Assert.False(a.allBeaten.isActive);
+		Assert.Equal(45, arcade.manager.games[0].playerScore);
+		Assert.True(arcade.onBoard.isActive);
+		Assert.False(arcade.top.isActive);
+		Assert.False(arcade.allBeaten.isActive);
 
-		a.save.SetActive(true);
+		arcade.save.SetActive(true);
 		Assert.Equal(45, SaveManager.GetInt("ArcadeScore0"));
 		Assert.Equal(0, SaveManager.GetInt("ArcadeScore1"));
 	}
@@ -979,33 +986,18 @@ public class WorldTests : GameTest
 	[Fact]
 	public void ASecondArcadeRoundInTheSameRoomShowsItsTimeUpToo()
 	{
-		Object.DontDestroyOnLoad(Scene.Achievements("The Wizard", "Top Notch Agent").gameObject);
-		Scene.Menus(WorldMenus);
-		Arcade a = null;
-		Player player = null;
-		SceneManager.sceneLoaded += (scene, mode) =>
-		{
-			Scene.Floor();
-			player = Scene.Player(new Vector2(0, 0.8f));
-			a = ArcadeRoom();
-		};
-		SceneManager.LoadScene("Arcade");
-		Step(2);
-		Switch lever = new GameObject("Lever").AddComponent<Switch>();
-		lever.activeWhenOn = new[] { a.reset, a.start };
-		lever.TurnOn(true);
-		Step(2);
+		StartArcadeRound();
 		Engine.Run(10.1f);
 		Assert.Single(Scene.Named("Time Up Mask(Clone)"));
-		a.save.SetActive(true);
-		Assert.Equal(-1, a.manager.activeGame);
+		arcade.save.SetActive(true);
+		Assert.Equal(-1, arcade.manager.activeGame);
 
-		a.start.SetActive(false);
-		a.start.SetActive(true);
-		Assert.Equal(0, a.manager.activeGame);
+		arcade.start.SetActive(false);
+		arcade.start.SetActive(true);
+		Assert.Equal(0, arcade.manager.activeGame);
 		Engine.Run(10.1f);
 		Assert.Equal(2, Scene.Named("Time Up Mask(Clone)").Count);
-		Assert.True(player.hurtBox.health > 0);
+		Assert.True(arcadePlayer.hurtBox.health > 0);
 	}
 
 	// A mirror whose own skeleton has no animation yet takes its target's animation and time.
