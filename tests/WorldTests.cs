@@ -982,7 +982,8 @@ public class WorldTests : GameTest
 		Assert.Equal(0, SaveManager.GetInt("ArcadeScore1"));
 	}
 
-	// A second round started in the same room counts down and shows its time-up mask too.
+	// A round ended during its time-up buffer leaves the player vulnerable again, and a second
+	// round started in the same room counts down and shows its time-up mask too.
 	[Fact]
 	public void ASecondArcadeRoundInTheSameRoomShowsItsTimeUpToo()
 	{
@@ -991,6 +992,7 @@ public class WorldTests : GameTest
 		Assert.Single(Scene.Named("Time Up Mask(Clone)"));
 		arcade.save.SetActive(true);
 		Assert.Equal(-1, arcade.manager.activeGame);
+		Assert.False(arcadePlayer.hurtBox.godMode);
 
 		arcade.start.SetActive(false);
 		arcade.start.SetActive(true);
