@@ -123,7 +123,7 @@ public class GooBlock : Goo
                 {
                     tilePos = hit2D.point;
                     tilePos.y = Mathf.Floor(tilePos.y) - .5f;
-                    tilePos.x = Mathf.Round(tilePos.x) + .5f;
+                    tilePos.x = Mathf.Ceil(tilePos.x) - .5f;
                    
                     GooManager.ValidityStatus status = GooManager.instance.CheckTileValidity(hit2D.collider.gameObject, tilePos);
                     if(status == GooManager.ValidityStatus.Pass)
@@ -134,13 +134,14 @@ public class GooBlock : Goo
                     }
                 }
 
-                if(newTile && gooSplat == null)
+                if(gooSplat == null)
                 {
                     gooSplat = new GameObject().AddComponent<GooSplat>();
                     gooSplat.name = " Goo Splat";
                     gooSplat.blockOverride = true;
                     gooSplat.Initialize(Mathf.Infinity, GooType.Slippery);
-                    gooSplat.AddToWatchList(slime.GetComponent<GooTile>());
+                    if (newTile)
+                        gooSplat.AddToWatchList(slime.GetComponent<GooTile>());
                 }
 
                 break;
@@ -595,6 +596,9 @@ public class GooBlock : Goo
 
     private void CheckSlipperyGooCollision(GooBlock inBlock, int xDir, Vector2 passVeloctiy)
     {
+        // Blocks too big to merge into any size prefab stay as they are.
+        if (inBlock.gooSize + gooSize > GooManager.instance.slipperySizePrefabs.Length)
+            return;
         inBlock.col.isTrigger = true;
         col.isTrigger = true;
 
@@ -685,7 +689,6 @@ public class GooBlock : Goo
     {
         if (gooType == GooType.Acidic)
         {
-            madeAcidic = true;
             timeUnitlChangeBack = changeTime;
 
             if (targetParentSpriteObject != null)
@@ -694,7 +697,8 @@ public class GooBlock : Goo
 
                 // Only the first renderer's colour is saved, and it is restored to all of them.
                 // Renderers with different tints come back uniform.
-                if (targetSpriteRenderers != null && targetSpriteRenderers.Length > 0 && targetSpriteRenderers[0] != null)
+                // A block already acidified keeps the colour saved before its first change.
+                if (!madeAcidic && targetSpriteRenderers != null && targetSpriteRenderers.Length > 0 && targetSpriteRenderers[0] != null)
                 {
                     prevColor = targetSpriteRenderers[0].color;
                 }
@@ -704,6 +708,7 @@ public class GooBlock : Goo
                     targetSpriteRenderers[i].color = targetColor;
                 }
             }
+            madeAcidic = true;
         }
     }
 

@@ -92,8 +92,12 @@ public class GooChunk : Goo
         hitInfo = Physics2D.CircleCast(transform.position, 0.5f, physObj.GetRB().velocity.normalized, 0.5f, mask);
         if (hitInfo.collider != null)
         {
+            oneWaySide = false;
             if (hitInfo.collider.tag == "NoGoo")
+            {
                 GameObject.Destroy(this.gameObject);
+                return;
+            }
             else if (hitInfo.collider.tag == "OneWay")
             {
                 // Passing through a one-way platform from its open side makes no splat.

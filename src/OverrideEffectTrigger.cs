@@ -167,8 +167,8 @@ public class OverrideEffectTrigger : MonoBehaviour {
                             {
                                 targetTrigger.GetEffectsDictionary()[overrideEffects[i].name].currentOverwriteInstance = null;
                             }
-                            i_effectDictionary[overrideEffects[i].name].overwritingSound = false;
                         }
+                        i_effectDictionary[overrideEffects[i].name].overwritingSound = false;
                     }
                 }
             }

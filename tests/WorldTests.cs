@@ -636,6 +636,93 @@ public class WorldTests : GameTest
 		Assert.True(crate == null);
 	}
 
+	// Acid blobs tint an acid pool for their lifetime; then it takes back its own colour.
+	[Fact]
+	public void AcidBlobsTintAnAcidPoolUntilTheyWearOff()
+	{
+		Scene.Player(new Vector2(-8, 0.8f));
+		GooLevel();
+		GameObject pool = Scene.Zone("Acid Pool", new Vector2(0, 2), new Vector2(4, 2));
+		SpriteRenderer sprite = pool.AddComponent<SpriteRenderer>();
+		sprite.color = Color.green;
+		GooBlock acid = pool.AddComponent<GooBlock>();
+		acid.gooType = Goo.GooType.Acidic;
+		acid.targetColor = Color.yellow;
+		pool.SetActive(true);
+		Blob(new Vector2(-1, 4), new Vector2(0, -8), 0, 1f).gooType = Goo.GooType.Acidic;
+		Blob(new Vector2(1, 4), new Vector2(0, -8), 0, 1f).gooType = Goo.GooType.Acidic;
+
+		Engine.Run(0.5f);
+		Assert.Equal(Color.yellow, sprite.color);
+		Engine.Run(1f);
+		Assert.Equal(Color.green, sprite.color);
+	}
+
+	// A goo manager with slippery ground tiles and one block size, over a tilemap floor whose top is at y = 0.
+	static void SlipperyLevel()
+	{
+		GameObject tiles = new GameObject("Level Tilemap");
+		STETilemap map = tiles.AddComponent<STETilemap>();
+		for (int x = -20; x < 20; x++)
+			map.SetTile(x, -1, new Tile { collData = new TileColliderData { type = eTileCollider.Full } });
+		Scene.Floor(40).transform.SetParent(tiles.transform, true);
+
+		GameObject managerGo = Scene.Inactive("GooManager");
+		GooManager manager = managerGo.AddComponent<GooManager>();
+		manager.gooSettings.Add(new GooManager.GooSettings
+		{
+			name = "Slippery",
+			gooType = Goo.GooType.Slippery,
+			splatPrefabs = new GooManager.SplatPrefabs { ground = TilePrefab("Slippery Ground") },
+		});
+		manager.slipperySizePrefabs = new[] { Engine.MakePrefab("Slippery Block") };
+		managerGo.SetActive(true);
+	}
+
+	// A slippery goo block of size one: a half-unit body on the PhysObject layer.
+	static GooBlock SlipperyBlock(Vector2 pos, Vector2 vel)
+	{
+		PhysObject body = Body("Slippery Block", pos, vel, 1);
+		body.gameObject.layer = LayerMask.NameToLayer("PhysObject");
+		GooBlock block = body.gameObject.AddComponent<GooBlock>();
+		block.gooType = Goo.GooType.Slippery;
+		return block;
+	}
+
+	// A slippery block lays goo in the cell under it where it starts, and one dropped from the
+	// air lays its goo, all in one splat, where it lands and slides.
+	[Fact]
+	public void SlipperyBlocksLayGooInTheCellsUnderThem()
+	{
+		Scene.Player(new Vector2(-8, 0.8f));
+		SlipperyLevel();
+		SlipperyBlock(new Vector2(2.7f, 0.25f), Vector2.zero);
+		SlipperyBlock(new Vector2(6, 3), new Vector2(3, 0));
+
+		Engine.Run(1.5f);
+		GooTile[] tiles = Tiles();
+		Assert.Equal(new[] { new Vector2(2.5f, -0.5f) }, tiles.Select(Pos).Where(p => p.x < 5));
+		GooTile[] slid = tiles.Where(t => t.transform.position.x > 5).ToArray();
+		Assert.True(slid.Length > 2);
+		Assert.NotNull(slid[0].GetSplatHolder());
+		Assert.All(slid, t => Assert.Same(slid[0].GetSplatHolder(), t.GetSplatHolder()));
+	}
+
+	// Two slippery blocks whose sizes add up past the largest block both stay, on the floor.
+	[Fact]
+	public void SlipperyBlocksTooBigToMergeBothStay()
+	{
+		Scene.Player(new Vector2(-8, 0.8f));
+		SlipperyLevel();
+		GooBlock fast = SlipperyBlock(new Vector2(0, 0.25f), new Vector2(3, 0));
+		GooBlock still = SlipperyBlock(new Vector2(2, 0.25f), Vector2.zero);
+
+		Engine.Run(1f);
+		Assert.True(still.gameObject.activeSelf);
+		Assert.True(fast.gameObject.activeSelf);
+		Assert.True(fast.transform.position.y > 0 && still.transform.position.y > 0);
+	}
+
 	// A goo platform takes the blob whole: its cover for the goo shows for the blob's lifetime.
 	[Fact]
 	public void GooPlatformTakesTheBlobWhole()
@@ -656,6 +743,41 @@ public class WorldTests : GameTest
 		Assert.Empty(Tiles());
 		Engine.Run(1f);
 		Assert.False(cover.activeSelf);
+	}
+
+	// A blob hitting a no-goo wall is gone without spreading goo or bursting.
+	[Fact]
+	public void GooBlobOnANoGooWallSpreadsNothing()
+	{
+		Scene.Player(new Vector2(-8, 0.8f));
+		GameObject wall = GooLevel();
+		wall.tag = "NoGoo";
+		GooChunk blob = Blob(new Vector2(2, 3.2f), new Vector2(12, 0), 2);
+		blob.deathParticle = Engine.MakePrefab("Goo Burst");
+		Engine.Run(0.5f);
+
+		Assert.True(blob == null);
+		Assert.Empty(Tiles());
+		Assert.Null(GameObject.Find("Goo Burst(Clone)"));
+	}
+
+	// A slow sideways touch of a one-way platform makes no splat, and the blob thrown on at the
+	// wall afterwards still spreads wall goo from the cell it hit.
+	[Fact]
+	public void ASlowOneWayTouchLeavesTheNextSplatOnTheWallItHits()
+	{
+		Scene.Player(new Vector2(-8, 0.8f));
+		GooLevel();
+		Scene.Box("One-Way Platform", new Vector2(1, -0.25f), new Vector2(2, 0.5f)).tag = "OneWay";
+		GooChunk blob = Blob(new Vector2(1, 0.6f), new Vector2(0.9f, -0.3f), 2);
+		Step(3);
+		Assert.Empty(Tiles());
+
+		blob.GetComponent<Rigidbody2D>().velocity = new Vector2(12, 0);
+		Engine.Run(0.5f);
+		GooTile[] tiles = Tiles();
+		Assert.Equal(new[] { 0.5f, 1.5f, 2.5f }, tiles.Select(t => t.transform.position.y).OrderBy(y => y).ToArray());
+		Assert.All(tiles, t => Assert.Equal(3, t.GetGooID()));
 	}
 
 	static CameraMovement CameraRig()
@@ -875,6 +997,20 @@ public class WorldTests : GameTest
 		Engine.Run(0.5f);
 		Assert.Equal("Dust(Clone)", effects.PlayEffect("Land").name);
 		Assert.Null(effects.PlayEffect("Unknown"));
+
+		// A trigger without the zone's effect passing through leaves the next one its override.
+		GameObject barrel = Scene.Box("Barrel", new Vector2(-3, 0.5f), Vector2.one);
+		barrel.SetActive(false);
+		barrel.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+		barrel.AddComponent<EffectTrigger>().effects = new[] { Effect("Hit", Engine.MakePrefab("Sparks"), "hit") };
+		barrel.SetActive(true);
+		barrel.transform.position = new Vector2(6, 0.5f);
+		Step(2);
+		barrel.transform.position = new Vector2(-3, 0.5f);
+		Engine.Run(0.5f);
+		crate.transform.position = new Vector2(6, 0.5f);
+		Step(2);
+		Assert.Equal("Splash(Clone)", effects.PlayEffect("Land").name);
 	}
 
 	// An arcade room as its scene holds it: the manager with two games, their switches, and trigger
