@@ -120,7 +120,7 @@ public class HookHighlight : MonoBehaviour
 	}
 
 
-	private void Update()
+	protected void Update()
 	{
 		// Turning on stops once alpha reaches 1; turning off stops once alpha reaches 0, so
 		// neither fade reruns each frame.

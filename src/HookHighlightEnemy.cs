@@ -11,12 +11,15 @@ public class HookHighlightEnemy : HookHighlight
         enemy = GetComponent<Enemy>();
     }
     // Update is called once per frame
-    void Update()
+    new void Update()
     {
-        // Check if the enemy is hookable.
+        // Check if the enemy is hookable; the base update fades the highlight in or out by the
+        // player's distance and the held state.
         if (enemy.hookable)
         {
-            TurnOnAnchorHighlight();
+            base.Update();
         }
+        else
+            TurnOffAnchorHighlight();
     }
 }

@@ -292,6 +292,35 @@ public class PlayerTests : GameTest
 		Assert.True(top > 7f);
 	}
 
+	// An enemy's hook highlight (its prefab's indicator sprite; the arrow stays off for a moving body)
+	// fades in while the player is in reach and fades out when the player leaves or the enemy stops
+	// being hookable.
+	[Fact]
+	public void AnEnemyHookHighlightFadesInInReachAndOutWhenOutOfReachOrUnhookable()
+	{
+		Level();
+		Player player = Agent(new Vector2(0, 0.81f));
+		GameObject glow = Scene.Child(player.GetHook().defaultHighlight, "Glow");
+		glow.tag = "HookIndicator";
+		glow.AddComponent<SpriteRenderer>();
+		Enemy enemy = Scene.Enemy<Enemy>(Scene.Inactive("Grunt", new Vector2(3, 0.5f)), 5, e => e.hookable = true);
+		enemy.gameObject.AddComponent<HookHighlightEnemy>();
+		enemy.gameObject.SetActive(true);
+		Step(40);
+		SpriteRenderer sprite = enemy.GetComponentInChildren<SpriteRenderer>();
+		Assert.Equal(1f, sprite.color.a);
+
+		player.transform.position = new Vector3(40, 0.81f, 0);
+		Step(40);
+		Assert.Equal(0f, sprite.color.a);
+		player.transform.position = new Vector3(0, 0.81f, 0);
+		Step(40);
+		Assert.Equal(1f, sprite.color.a);
+		enemy.hookable = false;
+		Step(40);
+		Assert.Equal(0f, sprite.color.a);
+	}
+
 	// A pull spring with no parent but a target hurtbox, pulled and let go, snaps back and hits its target.
 	[Fact]
 	public void AReleasedPullSpringWithoutAParentHitsItsTarget()
