@@ -205,7 +205,7 @@ public class MenuObjectPause : MenuObject
 
             // Tutorials are closed after the screen is hidden so the tutorial area does not stay
             // open into gameplay.
-            if (tutorialArea.gameObject.activeInHierarchy)
+            if (tutorialArea.gameObject.activeSelf)
                 tutorialArea.CloseTutorialArea();
         }
     }
@@ -501,12 +501,13 @@ public class MenuObjectPause : MenuObject
 
     public void EnableAllButtons(bool enable)
     {
-        // The notebook stays locked without a profile even when all buttons are enabled.
+        // The notebook stays locked without a profile, and return where the return check disables
+        // it, even when all buttons are enabled.
         notebook.interactable = CheckCanOpenNotebook() && enable;
         // In the demo build options stay disabled whatever is passed.
         if (!GameManager.instance.demoBuild)
             options.interactable = enable;
-        quit.interactable = enable;
+        quit.interactable = CheckReturnButton() && enable;
         resume.interactable = enable;
         manual.interactable = enable;
     }

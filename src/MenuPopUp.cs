@@ -118,7 +118,7 @@ public class MenuPopUp : MonoBehaviour
                 {
                     nameText = txt;
                 }
-                else if (txt.name.Contains(""))
+                else if (txt.name.Contains("Description"))
                 {
                     descriptionText = txt;
                 }

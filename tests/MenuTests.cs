@@ -641,12 +641,14 @@ public class MenuTests : GameTest
 	}
 
 	// Unlocked achievements queue and show one popup at a time; each leaves by itself and the
-	// next follows once the exit clip ends; a second locked-upgrade notice is refused while one shows.
+	// next follows once the exit clip ends; a second locked-upgrade notice is refused while one shows;
+	// an upgrade card writes its description into its Description text, not its button's label.
 	[Fact]
 	public void PopupsShowOneAtATimeAndDismiss()
 	{
 		Scene.Game("HubWorld");
 		MenuPopUpHandler handler = Scene.Popups(null);
+		Scene.Add<Text>(handler.popupPrefabs[0].transform.Find("Dismiss").gameObject, "Label").gameObject.AddComponent<LocalizedText>();
 		AchievementsManager achievements = Scene.Achievements("First", "Second");
 		Step();
 
@@ -668,6 +670,9 @@ public class MenuTests : GameTest
 		MenuPopUp locked = handler.SpawnPopUp(new MenuPopUpHandler.PopupInformation(PopupType.UpgradeLocked));
 		Assert.NotNull(locked);
 		Assert.Null(handler.SpawnPopUp(new MenuPopUpHandler.PopupInformation(PopupType.UpgradeLocked)));
+
+		MenuPopUp card = handler.SpawnPopUp(new MenuPopUpHandler.PopupInformation(PopupType.Upgrade, (Sprite)null, "Dash", "Activate a Terminal"));
+		Assert.Equal(LocalizationDictionary.Translate("Activate a Terminal"), Label(card.gameObject, "Description"));
 	}
 
 	// Start in a level opens the pause menu with the level's name and time; resume unpauses;
@@ -756,6 +761,42 @@ public class MenuTests : GameTest
 		Step();
 		Assert.False(pause.gameObject.activeSelf);
 		Assert.True(LevelTransition.transitionActive);
+	}
+
+	// In the tutorial level Return stays disabled after going back from the manual, and resuming
+	// with the manual open closes it, so the next pause opens without it.
+	[Fact]
+	public void TheTutorialLevelPauseKeepsReturnDisabledAndResumingClosesTheManual()
+	{
+		Scene.Game("Tutorial Level");
+		Story();
+		MenuObjectPause pause = null;
+		MenuObjectPauseConfirm confirm = null;
+		Scene.Menus((root, controller) => { pause = controller.pauseMenu = PauseScreen(root, out confirm); });
+		GameObject manual = pause.GetComponentInChildren<MenuObjectOptionsTutorials>(true).gameObject;
+		MenuButton manualButton = pause.transform.Find("Manual").GetComponent<MenuButton>();
+		manualButton.GetComponent<ExtendedButton>().pressEvents.Add(Scene.Event(ActivatedBy.A, () => manual.SetActive(true)));
+		pause.events.Add(Scene.Event(ActivatedBy.B, pause.GoBack));
+		new GameObject("LevelManager").AddComponent<LevelManager>().levelName = "tutorial";
+		Step();
+
+		Scene.MenuPress(KeyCode.Escape);
+		Assert.False(pause.GetReturnButton().interactable);
+		pause.SetActiveObject(manualButton);
+		Scene.MenuPress(KeyCode.Return);
+		Assert.True(manual.activeSelf);
+		Scene.MenuPress(KeyCode.Escape);
+		Assert.False(manual.activeSelf);
+		Assert.False(pause.GetReturnButton().interactable);
+
+		Scene.MenuPress(KeyCode.Return);
+		Assert.True(manual.activeSelf);
+		pause.SetActiveObject(pause.transform.Find("Resume").GetComponent<MenuButton>());
+		Scene.MenuPress(KeyCode.Return);
+		Assert.False(pause.gameObject.activeSelf);
+		Scene.MenuPress(KeyCode.Escape);
+		Assert.True(pause.gameObject.activeSelf);
+		Assert.False(manual.activeSelf);
 	}
 
 	static string Label(GameObject area, string name)
