@@ -413,7 +413,7 @@ public class DialogueBoxHandler : MonoBehaviour
             {
                 inlineEndTag.Add(closeTag);
 
-                boxTextLetterIndex = startIndex + bTag.Length;
+                boxTextLetterIndex = boxTextLetterIndex + bTag.Length;
 
                 ReadInlineTag(startIndex, true);
             }
@@ -752,9 +752,14 @@ public class DialogueBoxHandler : MonoBehaviour
         {
             //run next sentences
             sentenceIndex++;
-            if (box.dI.dialogues[conversationIndex].sentences[sentenceIndex] != null)
+            if (sentenceIndex < box.dI.dialogues[conversationIndex].sentences.Count)
             {
                 SetCurrentSentence(box.dI.dialogues[conversationIndex].sentences[sentenceIndex]);
+            }
+            else
+            {
+                //Close dialogue -- the failed if was on the last sentence
+                TurnOffDialogue();
             }
         }
     }
@@ -1132,7 +1137,7 @@ public class DialogueBoxHandler : MonoBehaviour
                 {
                     if (sentenceInformation.backgroundTagData.Length < 3 || sentenceInformation.backgroundTagData[2] == null || sentenceInformation.backgroundTagData[2] != "long")
                     {
-                        box.backgroundImage.CreateBackgroundTransition(sentenceInformation.backgroundTagData[1], DialogueBackgroundTransitionHandler.TransitionType.FadeOut, sentenceInformation.backgroundTagData[2]);
+                        box.backgroundImage.CreateBackgroundTransition(sentenceInformation.backgroundTagData[1], DialogueBackgroundTransitionHandler.TransitionType.FadeOut, sentenceInformation.backgroundTagData.Length < 3 ? null : sentenceInformation.backgroundTagData[2]);
                     }
                 }
                 break;

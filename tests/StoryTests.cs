@@ -55,13 +55,21 @@ static class StoryScene
 	}
 
 	// A dialogue box prefab: box, text, name and forward arrow, with the small portrait or (full
-	// screen) the title and the four portrait slots.
+	// screen) the background, the title and the four portrait slots.
 	static GameObject DialogueBox(string name, bool fullScreen)
 	{
 		GameObject box = Engine.MakePrefab(name);
 		box.AddComponent<RectTransform>();
 		box.AddComponent<Animator>();
 		box.AddComponent<DialogueBoxHandler>();
+		if (fullScreen)
+		{
+			GameObject scenery = Scene.UI(box, "Background");
+			scenery.AddComponent<Animator>();
+			DialogueBackgroundTransitionHandler fade = scenery.AddComponent<DialogueBackgroundTransitionHandler>();
+			fade.inView = Scene.UI<Image>(scenery, "In View");
+			fade.waiting = Scene.UI<Image>(scenery, "Waiting");
+		}
 		for (int i = 1; fullScreen && i <= 4; i++)
 		{
 			GameObject slot = Scene.UI(box, "Character " + i);
@@ -257,6 +265,12 @@ public class StoryTests : GameTest
 	}
 
 	static Player Player() { return Scene.Player(new Vector2(0, 1)); }
+
+	// A conversation of the test dialogue file as read, for a line the shipped file doesn't hold.
+	static Dialogues Conversation(string id)
+	{
+		return System.Array.Find(XMLReader.GetDialogueFile("StoryTalk", true).dialogues, d => d.id == id);
+	}
 
 	// An NPC as the hub holds it: the NPC and its condition, talking about the letter once it is found.
 	NPC Npc(string name, Vector2 pos)
@@ -624,6 +638,17 @@ public class StoryTests : GameTest
 		Step(5);
 		Assert.False(DialogueHandler.dialogueInProgress);
 		Assert.False(SaveManager.GetBool("met Skip"));
+
+		// A false if on the last line closes the box as well.
+		Conversation("farewell").sentences[1].next = "if met Skip true skipped";
+		spawner = Talk("farewell");
+		spawner.sentenceID = "bye";
+		spawner.CallSpawnDialogue();
+		Step(40);
+		Assert.Equal("Off you go.", DialogueHandler.activeHandler.GetDialogueBox().currentText.text);
+		Scene.Press(KeyCode.LeftControl);
+		Step(5);
+		Assert.False(DialogueHandler.dialogueInProgress);
 	}
 
 	[Fact]
@@ -655,6 +680,7 @@ public class StoryTests : GameTest
 	{
 		Player();
 		Step();
+		Conversation("briefing").sentences[2].background = "fadeOut office";
 		DialogueSpawner spawner = Talk("briefing");
 		spawner.boxType = DialogueHandler.BoxType.FullScreen;
 		spawner.CallSpawnDialogue();
@@ -687,6 +713,10 @@ public class StoryTests : GameTest
 		Scene.Press(KeyCode.LeftControl);
 		slots[0].TriggerTransitionFinished();
 		slots[1].TriggerTransitionFinished();
+		Step(10);
+		Assert.Equal("", parts.currentText.text);
+		Assert.True(parts.backgroundImage.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("FadeOut"));
+		parts.backgroundImage.TransitionEnded();
 		Step(40);
 		Assert.Equal("Fine.", parts.currentText.text);
 		Assert.Equal(DialoguePortraitHandler.PortraitState.OnScreenInFocus, slots[0].GetState());
