@@ -453,14 +453,12 @@ public class Enemy : Actor
             // Player above enemy - can only complete if it can jump to player.
             if ((currDist.y > jumpDropThreshold.x))
             {
-                // With the player outside the vertical band at target range, this forces cantReach
-                // to true even if a jump or drop was found above.
-                cantReach = true;
+                cantReach = !jumpUpIfBelow || !CheckJump(true);
             }
             // Player below enemy - can only complete if it can drop past the player.
             else if (currDist.y < jumpDropThreshold.y)
             {
-                cantReach = true;
+                cantReach = !dropDownIfAbove || !CheckDrop();
             }
         }
     }

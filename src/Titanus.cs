@@ -240,8 +240,9 @@ public class Titanus : Enemy
 
     public void JumpToOppositeCorner()
     {
-        // Facing right jumps to stompLocation1, facing left to stompLocation2.
-        Vector3 newPosition = facingRight ? stompLocation1.transform.position : stompLocation2.transform.position;
+        // Facing right jumps to the right corner (stompLocation2), facing left to the left one
+        // (stompLocation1).
+        Vector3 newPosition = facingRight ? stompLocation2.transform.position : stompLocation1.transform.position;
         Jump(newPosition, biteJumpHeight);
     }
 
@@ -459,6 +460,7 @@ public class Titanus : Enemy
         clawing = false;
         jumping = false;
         stomping = false;
+        AbortSpit();
         biteConnected = false;
         laser = false;
         biting = false;

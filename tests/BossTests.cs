@@ -34,13 +34,14 @@ public class BossTests : GameTest
 	[Fact]
 	public void TitanusWalksToAWallThrowsChangesStageAndDies()
 	{
-		Scene.Player(new Vector2(-6, 0.8f));
+		Player player = Scene.Player(new Vector2(-6, 0.8f), 10, p => Scene.Add<MeshRenderer>(p.gameObject, "Skeleton"));
 		GameObject bomb = Scene.ProjectilePrefab("Titanus Bomb");
 		GameObject door = Scene.Inactive("Exit Door");
 		Titanus t = Scene.Enemy<Titanus>(Scene.Inactive("Titanus", new Vector2(4, 1)), 20);
 		t.GetComponent<BoxCollider2D>().size = new Vector2(2, 2);
 		t.hurtBox.dontDestroyOnDeath = true;
 		t.moveSpeed = 4;
+		t.maxVel = 20;
 		t.turnAroundAtWall = false;
 		t.stompLocation1 = new GameObject("Stomp Left");
 		t.stompLocation1.transform.position = new Vector2(-9, 0);
@@ -72,6 +73,18 @@ public class BossTests : GameTest
 		GameObject thrown = Scene.Named("Titanus Bomb(Clone)").Single();
 		Assert.True(thrown.GetComponent<Rigidbody2D>().velocity.x > 0);
 
+		// A state reset while the player is held in the bite shows the player again; from the
+		// left corner, facing the centre, the boss jumps to the right corner (stepped until it lands).
+		t.EnableBite();
+		t.Hit(player.hurtBox);
+		Assert.False(player.GetRenderer().enabled);
+		t.ResetStates();
+		Assert.True(player.GetRenderer().enabled);
+		t.JumpToOppositeCorner();
+		Step();
+		for (int i = 0; i < 120 && t.GetRB().velocity.y != 0; i++) Step();
+		Assert.InRange(t.transform.position.x, 8f, 10f);
+
 		t.SetInvulnerableTitanus();
 		Scene.Hit(t, 5);
 		Assert.Equal(20, t.hurtBox.GetHealth());
@@ -88,7 +101,7 @@ public class BossTests : GameTest
 		Assert.Same(t.behaviours[2], anim.runtimeAnimatorController);
 		t.ActivateExit();
 		Assert.True(door.activeSelf);
-		Assert.Equal(new Vector3(8, -3.5f, 0), door.transform.position);
+		Assert.Equal(new Vector3(-8, -3.5f, 0), door.transform.position);
 		t.ClearHealthBar();
 		Assert.False(BossBar().GetComponent<Animator>().GetBool("On Screen"));
 	}

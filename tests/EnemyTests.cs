@@ -39,6 +39,27 @@ public class EnemyTests : GameTest
 		Assert.True(walker.transform.position.x > minX + 0.5f);
 	}
 
+	// A walker that reaches its target range below a player on a ledge, before the ledge is in
+	// jump reach, jumps up once it is.
+	[Fact]
+	public void WalkerBelowThePlayerAtTargetRangeJumpsUpOnceTheLedgeIsInReach()
+	{
+		Scene.Player(new Vector2(3.5f, 2.3f));
+		Scene.Box("Ledge", new Vector2(5.5f, 0.75f), new Vector2(5, 1.5f));
+		Enemy walker = Scene.Spawn<Enemy>(Scene.EnemyPrefab<Enemy>("Grunt", 5, e =>
+		{
+			e.moveSpeed = 2;
+			e.jumpHeight = 2;
+			e.jumpDist = 2;
+			e.jumpUpIfBelow = true;
+			e.targetDistance = new Vector2(0, 3);
+			e.jumpDropThreshold = new Vector2(1, -1);
+		}), new Vector2(-3, 0.5f));
+
+		Engine.Run(5f);
+		Assert.True(walker.transform.position.y > 1.9f);
+	}
+
 	// A charger whose clip sets charging runs into the wall, hurts itself and is knocked back.
 	[Fact]
 	public void ChargerChargesIntoAWallAndIsKnockedBack()
