@@ -376,8 +376,8 @@ public class PhysObject : MonoBehaviour
         {
             launchHit.hitEffect = launchHitEffect;
         }
-        // Launched players hurt only non-players and other launched bodies hurt only non-enemies,
-        // so nothing damages its own side.
+        // A launched player hurts no enemies, and other launched bodies (a thrown crate, a
+        // knocked-back enemy) hurt no players.
         if (this is Player)
         {
             launchHit.hitsEnemies = false;
