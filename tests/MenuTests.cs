@@ -771,8 +771,7 @@ public class MenuTests : GameTest
 		Scene.Game("Tutorial Level");
 		Story();
 		MenuObjectPause pause = null;
-		MenuObjectPauseConfirm confirm = null;
-		Scene.Menus((root, controller) => { pause = controller.pauseMenu = PauseScreen(root, out confirm); });
+		Scene.Menus((root, controller) => { pause = controller.pauseMenu = PauseScreen(root, out _); });
 		GameObject manual = pause.GetComponentInChildren<MenuObjectOptionsTutorials>(true).gameObject;
 		MenuButton manualButton = pause.transform.Find("Manual").GetComponent<MenuButton>();
 		manualButton.GetComponent<ExtendedButton>().pressEvents.Add(Scene.Event(ActivatedBy.A, () => manual.SetActive(true)));
